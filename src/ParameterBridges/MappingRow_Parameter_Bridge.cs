@@ -1,0 +1,2116 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Autodesk.Revit.DB;
+using RvRoomLink;
+using RvRoomLink.DataModels;
+using RvRoomLink.ViewModels;
+using RevitHelpers;
+using RevitLinkModels;
+using x318f93524337b7dc;
+using x48f48d1623759550;
+using x693e9b746503e337;
+#nullable disable
+
+namespace DataFactory;
+
+
+public static class RoomLinkExtensions
+{
+    private static ObservableCollection<CatItem> cachedCategoryItems = null;
+    private static int doorCategoryId = 0;
+    private static int windowCategoryId = 0;
+    private static List<int> spatialCategoryIds = new List<int>()
+    {
+        ElementIdConverter.x6d58bcd61c285530(new ElementId(BuiltInCategory.OST_Rooms)),
+        ElementIdConverter.x6d58bcd61c285530(new ElementId(BuiltInCategory.OST_Areas)),
+        ElementIdConverter.x6d58bcd61c285530(new ElementId(BuiltInCategory.OST_MEPSpaces))
+    };
+
+    public static ElementOffset FindNearestRoomCandidate(this SpatialElement spatialElement, ReferenceIntersector intersector, List<LinkTransformContext> linkSources, ExpandDirection direction, Dictionary<ElementId, List<LinkTransformContext>> sourcesByHitId, Dictionary<ElementId, List<ElementId>> categoryIdsBySource)
+    {
+        if (spatialElement.Location == null)
+            return null;
+        XYZ origin = (spatialElement.Location as LocationPoint).Point;
+        double baseElevation = spatialElement.Level.ProjectElevation + spatialElement.GetBaseOffset();
+        double computationElevation = spatialElement.Level.GetComputationElevation();
+        double rise = computationElevation - baseElevation + 1.0;
+        double startZ = baseElevation + rise;
+        XYZ start = new XYZ(origin.X, origin.Y, startZ);
+        XYZ rayDirection = direction.ToDirectionVector();
+        List<ElementOffset> candidates = new List<ElementOffset>();
+        foreach (ReferenceWithContext hit in intersector.Find(start, rayDirection))
+        {
+            Element found = null;
+            Reference reference = hit.GetReference();
+            double proximity = hit.Proximity;
+            if (direction == ExpandDirection.Up)
+                proximity += rise;
+            else if (direction == ExpandDirection.Down)
+                proximity -= rise;
+            if (sourcesByHitId.TryGetValue(reference.ElementId, out List<LinkTransformContext> sources))
+            {
+                foreach (LinkTransformContext source in sources)
+                {
+                    if (!categoryIdsBySource.TryGetValue(source.ElementId, out List<ElementId> categoryIds))
+                        continue;
+                    if (source.Document.IsLinked)
+                        found = source.Document.GetElement(reference.LinkedElementId);
+                    else
+                        found = App.Context.L.GetElement(reference.ElementId);
+                    if (found == null || !categoryIds.Contains(found.Category.Id))
+                        continue;
+                    candidates.Add(new ElementOffset
+                    {
+                        Element = found,
+                        Offset = proximity
+                    });
+                }
+            }
+            else
+            {
+                ElementId activeDocumentId = new ElementId((long)App.InitialIndex);
+                if (!categoryIdsBySource.TryGetValue(activeDocumentId, out List<ElementId> activeCategoryIds))
+                    continue;
+                found = App.Context.L.GetElement(reference.ElementId);
+                if (found != null && activeCategoryIds.Contains(found.Category.Id))
+                {
+                    candidates.Add(new ElementOffset
+                    {
+                        Element = found,
+                        Offset = proximity
+                    });
+                }
+            }
+        }
+        if (candidates.Count > 0)
+            return candidates.OrderBy(candidate => candidate.Offset).First();
+        return null;
+    }
+
+    private static double GetComputationElevation(this Level level)
+    {
+        double projectElevation = level.ProjectElevation;
+        Parameter parameter = level.get_Parameter((BuiltInParameter)(-1006939));
+        if (parameter != null)
+            projectElevation += parameter.AsDouble();
+        return projectElevation;
+    }
+
+    public static double GetBaseOffset(this SpatialElement spatialElement)
+    {
+        Autodesk.Revit.DB.Mechanical.Space space = spatialElement as Autodesk.Revit.DB.Mechanical.Space;
+        if (space != null)
+            return space.BaseOffset;
+        Autodesk.Revit.DB.Architecture.Room room = spatialElement as Autodesk.Revit.DB.Architecture.Room;
+        return room != null ? room.BaseOffset : 0.0;
+    }
+
+    public static XYZ ToDirectionVector(this ExpandDirection direction)
+    {
+        switch (direction)
+        {
+            case ExpandDirection.Up:
+                return XYZ.BasisZ;
+            case ExpandDirection.Down:
+                return -XYZ.BasisZ;
+            case ExpandDirection.UpAndDown:
+                break;
+        }
+        return (XYZ) null;
+    }
+
+    public static ReferenceIntersector CreateRoomReferenceIntersector(this View3D view) => 
+        new ReferenceIntersector((ElementFilter) new LogicalOrFilter((IList<ElementFilter>) new List<ElementFilter>() {
+          (ElementFilter) new ElementClassFilter(typeof (Floor)), 
+          (ElementFilter) new ElementClassFilter(typeof (Autodesk.Revit.DB.Ceiling)), 
+          (ElementFilter) new ElementClassFilter(typeof (RoofBase))
+        }), FindReferenceTarget.Element, view)
+        {
+            FindReferencesInRevitLinks = true
+        };
+
+    public static CatItem GetSelectedCategory(this BaseParameterBridge bridge)
+    {
+        CatItem selectedCategory = (CatItem) null;
+        ParameterBridgeItem parameterBridgeItem = bridge as ParameterBridgeItem;
+        if (parameterBridgeItem != null)
+        {
+            selectedCategory = parameterBridgeItem.SelectedCat;
+        }
+        else
+        {
+            ContainerParameterBridge containerParameterBridge = bridge as ContainerParameterBridge;
+            if (containerParameterBridge != null)
+            {
+                ContainerType containerType = containerParameterBridge.ContainerTypes[containerParameterBridge.SelectedContainerTypeIndex];
+                selectedCategory = containerType.ToCatItem();
+            }
+            else
+            {
+                ExpandingContainerBridge expandingContainerBridge = bridge as ExpandingContainerBridge;
+                if (expandingContainerBridge != null)
+                {
+                    ContainerType containerType = expandingContainerBridge.ContainerTypes[expandingContainerBridge.SelectedContainerTypeIndex];
+                    selectedCategory = containerType.ToCatItem();
+                }
+            }
+        }
+        return selectedCategory;
+    }
+
+    public static CatItem GetSelectedLinkCategory(this BaseLinkBridge bridge)
+    {
+        CatItem selectedCategory = (CatItem) null;
+        ElementLinkBridge elementLinkBridge = bridge as ElementLinkBridge;
+        if (elementLinkBridge != null)
+        {
+            selectedCategory = elementLinkBridge.SelectedCat;
+        }
+        else
+        {
+            BoundingElementBridge boundingElementBridge = bridge as BoundingElementBridge;
+            if (boundingElementBridge != null)
+                selectedCategory = boundingElementBridge.SelectedCat;
+        }
+        return selectedCategory;
+    }
+
+    public static ObservableCollection<CatItem> GetCategoryItems(this Document document)
+    {
+        if (cachedCategoryItems != null)
+            return cachedCategoryItems;
+        ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+        List<CatItem> list = new List<CatItem>()
+        {
+            new CatItem()
+            {
+                IdInt = -1,
+                Name = App.TabTitle
+            },
+            new CatItem()
+            {
+                IdInt = -2,
+                Name = App.RibbonTabName
+            }
+        };
+        foreach (Category category in document.Settings.Categories)
+        {
+            if (category.Id != assemblyCategoryId && !CategoryExtensions.IsBindableCategory(category))
+                continue;
+            list.Add(new CatItem()
+            {
+                IdInt = ElementIdConverter.x6d58bcd61c285530(category.Id),
+                Name = category.Name
+            });
+        }
+        list = list.OrderBy(item => item.Name).ToList();
+        return new ObservableCollection<CatItem>(list);
+    }
+
+    public static CatItem ToCatItem(this ContainerType containerType)
+    {
+        if (containerType == ContainerType.Space)
+        {
+            return new CatItem()
+            {
+                Name = ContainerType.Space.ToString(),
+                IdInt = -2003600
+            };
+        }
+        else if (containerType == ContainerType.Room)
+        {
+            return new CatItem()
+            {
+                Name = ContainerType.Room.ToString(),
+                IdInt = -2000160
+            };
+        }
+        return null;
+    }
+
+    public static List<XYZ> GetCalculationPoints(this Element element, PointPlacement placement, Dictionary<ElementId, double> wallWidths, Dictionary<int, XYZ> locationCache)
+    {
+        XYZ offset = placement.Point;
+        double tolerance = placement.Rotation;
+        bool nudgeUp = placement.IsLocked;
+        bool nudgeBack = placement.IsOptional;
+        bool nudgeDown = placement.IsHidden;
+        bool guessPoints = placement.IsFlipped;
+        bool nudgeLeft = placement.IsSelected;
+        bool nudgeFront = placement.IsRequired;
+        bool nudgeRight = placement.IsReversed;
+        bool usePointOnLevel = placement.IsInverted;
+        List<XYZ> list = new List<XYZ>();
+        XYZ facing = (XYZ) null;
+        XYZ hand = (XYZ) null;
+        Type elementType = element.GetType();
+        XYZ location = element.GetElementAnchorPoint();
+        if (elementType == typeof (FamilyInstance))
+        {
+            FamilyInstance familyInstance = element as FamilyInstance;
+            Element host = familyInstance.Host;
+            double searchRadius = host.GetWallSearchRadius(wallWidths);
+            facing = familyInstance.FacingOrientation;
+            hand = familyInstance.HandOrientation;
+            if (facing.IsAlmostEqualTo(offset.Normalize()))
+            {
+                facing = hand.CrossProduct(offset).Normalize();
+                hand = facing.CrossProduct(offset).Normalize();
+            }
+            IList<XYZ> spatialElementFromPts = (IList<XYZ>) null;
+            if (familyInstance.HasSpatialElementFromToCalculationPoints)
+            {
+                try
+                {
+                    spatialElementFromPts = familyInstance.GetSpatialElementFromToCalculationPoints();
+                }
+                catch (Autodesk.Revit.Exceptions.InvalidOperationException)
+                {
+                }
+            }
+            if (spatialElementFromPts != null)
+            {
+                XYZ fromPoint = spatialElementFromPts[0];
+                XYZ toPoint = spatialElementFromPts[1];
+                if (App.CurrentDoc.OptionsModel.UseFromRoom)
+                {
+                    list.Add(fromPoint);
+                    if (nudgeUp)
+                        list.Add(fromPoint + offset);
+                    if (nudgeDown)
+                        list.Add(fromPoint - offset);
+                    if (App.CurrentDoc.OptionsModel.UseToRoomAsFallBack)
+                    {
+                        list.Add(toPoint);
+                        if (nudgeUp)
+                            list.Add(toPoint + offset);
+                        if (nudgeDown)
+                            list.Add(toPoint - offset);
+                    }
+                }
+                if (App.CurrentDoc.OptionsModel.UseToRoom)
+                {
+                    list.Add(toPoint);
+                    if (nudgeUp)
+                        list.Add(toPoint + offset);
+                    if (nudgeDown)
+                        list.Add(toPoint - offset);
+                    if (App.CurrentDoc.OptionsModel.UseFromRoomAsFallBack)
+                    {
+                        list.Add(fromPoint);
+                        if (nudgeUp)
+                            list.Add(fromPoint + offset);
+                        if (nudgeDown)
+                            list.Add(fromPoint - offset);
+                    }
+                }
+            }
+            else if (familyInstance.HasSpatialElementCalculationPoint)
+            {
+                XYZ diagonal1 = facing + hand;
+                XYZ diagonal2 = facing - hand;
+                XYZ calculationPoint = familyInstance.GetSpatialElementCalculationPoint();
+                list.Add(calculationPoint);
+                if (nudgeUp)
+                    list.Add(calculationPoint + offset);
+                if (nudgeDown)
+                    list.Add(calculationPoint - offset);
+                if (nudgeFront)
+                {
+                    list.Add(calculationPoint + offset + facing * searchRadius);
+                    list.Add(calculationPoint - offset + facing * searchRadius);
+                    list.Add(calculationPoint + offset + facing * searchRadius * 2.0);
+                    list.Add(calculationPoint - offset + facing * searchRadius * 2.0);
+                }
+                if (nudgeBack)
+                {
+                    list.Add(calculationPoint + offset - facing * searchRadius);
+                    list.Add(calculationPoint - offset - facing * searchRadius);
+                    list.Add(calculationPoint + offset - facing * searchRadius * 2.0);
+                    list.Add(calculationPoint - offset - facing * searchRadius * 2.0);
+                }
+                if (nudgeLeft)
+                {
+                    list.Add(calculationPoint + offset - hand * searchRadius);
+                    list.Add(calculationPoint - offset - hand * searchRadius);
+                    list.Add(calculationPoint + offset - hand * searchRadius * 2.0);
+                    list.Add(calculationPoint - offset - hand * searchRadius * 2.0);
+                }
+                if (nudgeRight)
+                {
+                    list.Add(calculationPoint + offset + hand * searchRadius);
+                    list.Add(calculationPoint - offset + hand * searchRadius);
+                    list.Add(calculationPoint + offset + hand * searchRadius * 2.0);
+                    list.Add(calculationPoint - offset + hand * searchRadius * 2.0);
+                }
+                if (nudgeFront & nudgeRight)
+                {
+                    list.Add(calculationPoint + offset + diagonal1 * searchRadius);
+                    list.Add(calculationPoint - offset + diagonal1 * searchRadius);
+                }
+                if (nudgeFront & nudgeLeft)
+                {
+                    list.Add(calculationPoint + offset + diagonal2 * searchRadius);
+                    list.Add(calculationPoint - offset + diagonal2 * searchRadius);
+                }
+                if (nudgeBack & nudgeRight)
+                {
+                    list.Add(calculationPoint + offset - diagonal2 * searchRadius);
+                    list.Add(calculationPoint - offset - diagonal2 * searchRadius);
+                }
+                if (nudgeBack & nudgeLeft)
+                {
+                    list.Add(calculationPoint + offset - diagonal1 * searchRadius);
+                    list.Add(calculationPoint - offset - diagonal1 * searchRadius);
+                }
+            }
+            else
+            {
+                if (host != null & guessPoints)
+                {
+                    if (host.GetType() == typeof (Wall))
+                    {
+                        int idInt = ElementIdConverter.x6d58bcd61c285530(familyInstance.Id);
+                        XYZ center = (XYZ) null;
+                        if (!locationCache.TryGetValue(idInt, out center))
+                        {
+                            center = familyInstance.GetElementCenter();
+                        }
+                        if (center != null)
+                        {
+                            locationCache[idInt] = center;
+                            location = center;
+                            XYZ shift = facing * searchRadius;
+                            XYZ outerPoint = center + shift;
+                            XYZ innerPoint = center - shift;
+                            if (App.CurrentDoc.OptionsModel.UseFromRoom)
+                            {
+                                list.Add(innerPoint);
+                                if (nudgeUp)
+                                    list.Add(innerPoint + offset);
+                                if (App.CurrentDoc.OptionsModel.UseToRoomAsFallBack)
+                                {
+                                    list.Add(outerPoint);
+                                    if (nudgeUp)
+                                        list.Add(outerPoint + offset);
+                                }
+                            }
+                            else
+                            {
+                                list.Add(outerPoint);
+                                if (nudgeUp)
+                                    list.Add(outerPoint + offset);
+                                if (App.CurrentDoc.OptionsModel.UseFromRoomAsFallBack)
+                                {
+                                    list.Add(innerPoint);
+                                    if (nudgeUp)
+                                        list.Add(innerPoint + offset);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        else if (elementType == typeof (Autodesk.Revit.DB.Architecture.Railing))
+        {
+            Autodesk.Revit.DB.Architecture.Railing railing = element as Autodesk.Revit.DB.Architecture.Railing;
+            List<double> heights = new List<double>();
+            foreach (XYZ xyz in railing.GetDependentElementPoints())
+            {
+                list.Add(xyz);
+                heights.Add(xyz.Z);
+            }
+            if (heights.Count > 0)
+            {
+                double averageHeight = heights.Sum() / heights.Count;
+                foreach (Curve curve in railing.GetPath())
+                {
+                    XYZ xyz = curve.Evaluate(0.5, true);
+                    list.Add(new XYZ(xyz.X, xyz.Y, averageHeight));
+                }
+            }
+        }
+        else
+        {
+            Autodesk.Revit.DB.MEPSystem mepSystem = element as Autodesk.Revit.DB.MEPSystem;
+            if (mepSystem != null)
+            {
+                List<Element> elementList1 = new List<Element>()
+                {
+                    (Element) mepSystem.BaseEquipment
+                };
+                foreach (Element member in mepSystem.Elements)
+                    elementList1.Add(member);
+                Autodesk.Revit.DB.Mechanical.MechanicalSystem mechanicalSystem = mepSystem as Autodesk.Revit.DB.Mechanical.MechanicalSystem;
+                if (mechanicalSystem != null)
+                {
+                    foreach (Element member in mechanicalSystem.DuctNetwork)
+                        elementList1.Add(member);
+                }
+                else
+                {
+                    Autodesk.Revit.DB.Plumbing.PipingSystem pipingSystem = mepSystem as Autodesk.Revit.DB.Plumbing.PipingSystem;
+                    if (pipingSystem != null)
+                    {
+                        foreach (Element member in pipingSystem.PipingNetwork)
+                            elementList1.Add(member);
+                    }
+                }
+                List<Element> list1 = elementList1.Where<Element>(elem => elem != null).ToList<Element>();
+                list1.ForEach(elem => list.AddRange(elem.GetCalculationPoints(placement, wallWidths, locationCache)));
+            }
+            else
+            {
+                Autodesk.Revit.DB.Floor floor = element as Autodesk.Revit.DB.Floor;
+                if (floor != null)
+                {
+                    foreach (Reference topFace in HostObjectUtils.GetTopFaces((HostObject) floor))
+                    {
+                        Autodesk.Revit.DB.Face face = floor.GetGeometryObjectFromReference(topFace) as Autodesk.Revit.DB.Face;
+                        XYZ xyz = face.Evaluate(new UV(0.5, 0.5));
+                        list.Add(xyz);
+                        if (nudgeUp)
+                        {
+                            double length = offset.GetLength();
+                            XYZ raised = xyz + offset;
+                            list.Add(raised);
+                            if (nudgeFront)
+                                list.Add(raised + XYZ.BasisX * length);
+                            if (nudgeBack)
+                                list.Add(raised - XYZ.BasisX * length);
+                            if (nudgeLeft)
+                                list.Add(raised + XYZ.BasisY * length);
+                            if (nudgeRight)
+                                list.Add(raised - XYZ.BasisY * length);
+                        }
+                    }
+                }
+            }
+        }
+        if (list.Count == 0)
+        {
+            Location elementLocation = element.Location;
+            double halfWidth = -1.0;
+            XYZ side = (XYZ) null;
+            if (elementLocation != null)
+            {
+                Type locationType = elementLocation.GetType();
+                if (locationType == typeof (LocationPoint))
+                {
+                    XYZ point = (elementLocation as LocationPoint).Point;
+                    list.Add(point);
+                    if (nudgeUp)
+                        list.Add(point + offset);
+                    if (nudgeDown)
+                        list.Add(point - offset);
+                    if (facing != null)
+                    {
+                        XYZ xyz = facing * AppServices.AssemblyHelper.x40c769b614b46c1c(tolerance);
+                        if (nudgeFront)
+                        {
+                            list.Add(point + xyz);
+                            if (nudgeUp)
+                                list.Add(point + xyz + offset);
+                            if (nudgeDown)
+                                list.Add(point + xyz - offset);
+                        }
+                        if (nudgeBack)
+                        {
+                            list.Add(point - xyz);
+                            if (nudgeUp)
+                                list.Add(point - xyz + offset);
+                            if (nudgeDown)
+                                list.Add(point - xyz - offset);
+                        }
+                    }
+                    if (hand != null)
+                    {
+                        XYZ xyz = hand * AppServices.AssemblyHelper.x40c769b614b46c1c(tolerance);
+                        if (nudgeRight)
+                        {
+                            list.Add(point + xyz);
+                            if (nudgeUp)
+                                list.Add(point + xyz + offset);
+                            if (nudgeDown)
+                                list.Add(point + xyz - offset);
+                        }
+                        if (nudgeLeft)
+                        {
+                            list.Add(point - xyz);
+                            if (nudgeUp)
+                                list.Add(point - xyz + offset);
+                            if (nudgeDown)
+                                list.Add(point - xyz - offset);
+                        }
+                    }
+                }
+                else if (locationType == typeof (LocationCurve))
+                {
+                    Curve curve = (elementLocation as LocationCurve).Curve;
+                    foreach (double parameter in new double[] { 0.25, 0.5, 0.75 })
+                    {
+                        XYZ curvePoint = curve.Evaluate(parameter, true);
+                        Transform transform = curve.ComputeDerivatives(0.5, true);
+                        XYZ normalize = transform.BasisX.Normalize();
+                        XYZ normal = XYZ.BasisZ.CrossProduct(normalize).Normalize();
+                        double distance = AppServices.AssemblyHelper.x40c769b614b46c1c(tolerance / 2.0);
+                        Wall wall = element as Wall;
+                        if (wall != null)
+                        {
+                            halfWidth = wall.WallType.Width / 2.0;
+                            distance += halfWidth;
+                            double baseOffset = wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
+                            baseOffset += AppServices.AssemblyHelper.x40c769b614b46c1c(1500.0);
+                            curvePoint = curvePoint + new XYZ(0.0, 0.0, baseOffset);
+                        }
+                        side = normal * distance;
+                        list.Add(curvePoint);
+                        if (nudgeUp)
+                        {
+                            list.Add(curvePoint + side + offset);
+                            list.Add(curvePoint - side + offset);
+                        }
+                        if (nudgeDown)
+                        {
+                            list.Add(curvePoint + side - offset);
+                            list.Add(curvePoint - side - offset);
+                        }
+                    }
+                }
+            }
+            if (list.Count == 0 || halfWidth == -1.0)
+            {
+                int idInt = ElementIdConverter.x6d58bcd61c285530(element.Id);
+                XYZ center = (XYZ) null;
+                if (!locationCache.TryGetValue(idInt, out center))
+                {
+                    center = element.GetElementCenter();
+                }
+                if (center != null)
+                {
+                    locationCache[idInt] = center;
+                    location = center;
+                    list.Add(center);
+                    if (halfWidth != -1.0)
+                    {
+                        if (nudgeUp)
+                        {
+                            list.Add(center + side / 2.0 + offset);
+                            list.Add(center - side / 2.0 + offset);
+                            list.Add(center + side + offset);
+                            list.Add(center - side + offset);
+                            list.Add(center + side * 2.0 + offset);
+                            list.Add(center - side * 2.0 + offset);
+                        }
+                        if (nudgeDown)
+                        {
+                            list.Add(center + side / 2.0 - offset);
+                            list.Add(center - side / 2.0 - offset);
+                            list.Add(center + side - offset);
+                            list.Add(center - side - offset);
+                            list.Add(center + side * 2.0 - offset);
+                            list.Add(center - side * 2.0 - offset);
+                        }
+                    }
+                    else
+                    {
+                        double length = offset.GetLength();
+                        if (nudgeUp)
+                            list.Add(center + offset);
+                        if (nudgeDown)
+                            list.Add(center - offset);
+                        if (nudgeFront)
+                            list.Add(center + XYZ.BasisX * length);
+                        if (nudgeBack)
+                            list.Add(center - XYZ.BasisX * length);
+                        if (nudgeLeft)
+                            list.Add(center + XYZ.BasisY * length);
+                        if (nudgeRight)
+                            list.Add(center - XYZ.BasisY * length);
+                    }
+                }
+                else
+                {
+                    foreach (XYZ xyz in element.GetDependentElementPoints())
+                        list.Add(xyz);
+                }
+            }
+        }
+        if (usePointOnLevel && location != null)
+        {
+            ElementId levelId = element.GetElementLevelId();
+            if (levelId != (ElementId) null)
+            {
+                Element levelElement = element.Document.GetElement(levelId);
+                if (levelElement != null)
+                {
+                    Autodesk.Revit.DB.Level level = levelElement as Autodesk.Revit.DB.Level;
+                    if (level != null)
+                    {
+                        XYZ xyz = new XYZ(location.X, location.Y, level.ProjectElevation) + offset;
+                        list.Add(xyz);
+                        double length = offset.GetLength();
+                        if (nudgeFront)
+                            list.Add(xyz + XYZ.BasisX * length);
+                        if (nudgeBack)
+                            list.Add(xyz - XYZ.BasisX * length);
+                        if (nudgeLeft)
+                            list.Add(xyz + XYZ.BasisY * length);
+                        if (nudgeRight)
+                            list.Add(xyz - XYZ.BasisY * length);
+                    }
+                }
+            }
+        }
+        return list;
+    }
+
+    public static SpatialElement FindSpatialElementForPhase(this Element element, Phase phase,
+      PointPlacement placement,
+      bool useCheckedFamInstPhase,
+      List<LinkTransformContext> selectedLinkBridges,
+      Dictionary<ElementId, double> dictWallPair,
+      Dictionary<int, XYZ> dictLocationRegister)
+    {
+        EnsureOpeningCategoryIds();
+        SpatialElement spatialElementOut = (SpatialElement) null;
+        FamilyInstance familyInstance = null;
+        bool createdInPhase = useCheckedFamInstPhase && (familyInstance = element as FamilyInstance) != null && familyInstance.CreatedPhaseId == phase.Id;
+        if (createdInPhase)
+        {
+            ElementOnPhaseStatus phaseStatus = familyInstance.GetPhaseStatus(phase.Id);
+            if (phaseStatus == ElementOnPhaseStatus.Existing || phaseStatus == ElementOnPhaseStatus.New)
+            {
+                Category category = familyInstance.Category;
+                int? categoryId = category == null ? (int?) null : ElementIdConverter.x6d58bcd61c285530(category.Id);
+                List<ElementId> activeElementIds = selectedLinkBridges.First(source => !source.Document.IsLinked).ElementIds;
+                ContainerType? containerType = selectedLinkBridges.Where(source => source.IsEnabled).FirstOrDefault()?.ContainerType;
+                bool isRoom = containerType == ContainerType.Room;
+                SpatialElement spatialElement = (SpatialElement) null;
+                if (isRoom && (categoryId == doorCategoryId || categoryId == windowCategoryId))
+                {
+                    if (App.CurrentDoc.OptionsModel.UseFromRoom)
+                        spatialElement = familyInstance.get_FromRoom(phase);
+                    else
+                        spatialElement = familyInstance.get_ToRoom(phase);
+                }
+                else
+                {
+                    if (containerType == ContainerType.Room)
+                        spatialElement = familyInstance.get_Room(phase);
+                    else if (containerType == ContainerType.Space)
+                        spatialElement = familyInstance.get_Space(phase);
+                }
+                if (spatialElement != null && activeElementIds.Contains(spatialElement.Id))
+                    spatialElementOut = spatialElement;
+            }
+        }
+        if (spatialElementOut == null)
+        {
+            List<XYZ> point1List = element.GetCalculationPoints(placement, dictWallPair, dictLocationRegister);
+            foreach (LinkTransformContext selectedLinkBridge in selectedLinkBridges)
+            {
+                if (spatialElementOut != null)
+                    break;
+                LinkTransformContext link = selectedLinkBridge;
+                Document document = link.Document;
+                if (document == null || !document.IsValidObject)
+                    continue;
+                Dictionary<int, int> dictionary = new Dictionary<int, int>();
+                foreach (XYZ origPoint in point1List)
+                {
+                    XYZ uvPoint = origPoint;
+                    if (link.Transform != Transform.Identity)
+                        uvPoint = link.Transform.Inverse.OfPoint(origPoint);
+                    SpatialElement spatialElement = (SpatialElement) null;
+                    foreach (Phase linkPhase in link.Phases)
+                    {
+                        if (linkPhase != null && linkPhase.IsValidObject)
+                        {
+                            SpatialElement roomAtPoint = (SpatialElement) null;
+                            if (link.ContainerType == ContainerType.Room)
+                                roomAtPoint = document.GetRoomAtPoint(uvPoint, linkPhase);
+                            else if (link.ContainerType == ContainerType.Space)
+                                roomAtPoint = document.GetSpaceAtPoint(uvPoint, linkPhase);
+                            if (roomAtPoint != null && link.ElementIds.Contains(roomAtPoint.Id))
+                                spatialElement = roomAtPoint;
+                        }
+                    }
+                    if (spatialElement != null)
+                    {
+                        int key = ElementIdConverter.x6d58bcd61c285530(spatialElement.Id);
+                        if (dictionary.ContainsKey(key))
+                            dictionary[key] = dictionary[key] + 1;
+                        else
+                            dictionary[key] = 1;
+                    }
+                }
+                if (dictionary.Count > 0)
+                {
+                    List<KeyValuePair<int, int>> list = dictionary.ToList<KeyValuePair<int, int>>();
+                    list.Sort((first, second) => first.Value.CompareTo(second.Value));
+                    spatialElementOut = document.GetElement(new ElementId((long) list.Last<KeyValuePair<int, int>>().Key)) as SpatialElement;
+                }
+            }
+        }
+        return spatialElementOut;
+    }
+
+    public static SpatialElement FindSpatialElementInContainer(
+     this Element element,
+     ContainerParameterBridge mappingRowMerged,
+     List<Phase> targetPhases,
+     bool useCheckedFamInstPhase,
+     PointPlacement mepCurvePointModel,
+     LinkTransformContext selectedLinkBridge,
+     Dictionary<ElementId, double> dictWallPair,
+     Dictionary<int, XYZ> dictLocationRegister)
+    {
+        EnsureOpeningCategoryIds();
+        Document document = App.Context.L;
+        SpatialElement spatialElement1 = (SpatialElement) null;
+        ContainerType containerType = mappingRowMerged.ContainerTypes[mappingRowMerged.SelectedContainerTypeIndex];
+        FamilyInstance familyInstance1 = null;
+        bool checkFamilyInstance = useCheckedFamInstPhase && !element.Document.IsLinked && (familyInstance1 = element as FamilyInstance) != null;
+        if (checkFamilyInstance)
+        {
+            Category category = familyInstance1.Category;
+            int? categoryId = category == null ? (int?) null : ElementIdConverter.x6d58bcd61c285530(category.Id);
+            foreach (Phase phase in targetPhases)
+            {
+                ElementOnPhaseStatus phaseStatus = familyInstance1.GetPhaseStatus(phase.Id);
+                if (phaseStatus != ElementOnPhaseStatus.Existing && phaseStatus != ElementOnPhaseStatus.New)
+                    continue;
+                bool isOpening = containerType == ContainerType.Room && (categoryId == doorCategoryId || categoryId == windowCategoryId);
+                if (isOpening)
+                {
+                    if (App.CurrentDoc.OptionsModel.UseFromRoom)
+                        spatialElement1 = familyInstance1.get_FromRoom(phase);
+                    else
+                        spatialElement1 = familyInstance1.get_ToRoom(phase);
+                }
+                else
+                {
+                    if (containerType == ContainerType.Room)
+                        spatialElement1 = familyInstance1.get_Room(phase);
+                    else if (containerType == ContainerType.Space)
+                        spatialElement1 = familyInstance1.get_Space(phase);
+                }
+                if (spatialElement1 != null)
+                    return spatialElement1;
+            }
+        }
+        Dictionary<int, int> dictionary = new Dictionary<int, int>();
+        List<XYZ> point1List = element.GetCalculationPoints(mepCurvePointModel, dictWallPair, dictLocationRegister);
+        List<Phase> list = mappingRowMerged.GetTargetPhaseIds().Select(phaseId => document.GetElement(phaseId) as Phase).ToList<Phase>();
+        foreach (XYZ origPoint in point1List)
+        {
+            XYZ uvPoint = origPoint;
+            if (!selectedLinkBridge.Transform.IsIdentity)
+                uvPoint = selectedLinkBridge.Transform.OfPoint(origPoint);
+            SpatialElement spatialElement2 = (SpatialElement) null;
+            foreach (Phase phase in list)
+            {
+                if (phase != null && phase.IsValidObject)
+                {
+                    if (containerType == ContainerType.Room)
+                        spatialElement2 = document.GetRoomAtPoint(uvPoint, phase);
+                    else if (containerType == ContainerType.Space)
+                        spatialElement2 = document.GetSpaceAtPoint(uvPoint, phase);
+                    if (spatialElement2 != null)
+                        break;
+                }
+            }
+            if (spatialElement2 != null)
+            {
+                int key = ElementIdConverter.x6d58bcd61c285530(spatialElement2.Id);
+                if (dictionary.ContainsKey(key))
+                    dictionary[key] = dictionary[key] + 1;
+                else
+                    dictionary[key] = 1;
+            }
+        }
+        if (dictionary.Count > 0)
+        {
+            List<KeyValuePair<int, int>> list1 = dictionary.ToList<KeyValuePair<int, int>>();
+            list1.Sort((first, second) => first.Value.CompareTo(second.Value));
+            spatialElement1 = document.GetElement(new ElementId((long) list1.Last<KeyValuePair<int, int>>().Key)) as SpatialElement;
+        }
+        return spatialElement1;
+    }
+
+    private static void EnsureOpeningCategoryIds()
+    {
+        if (doorCategoryId == 0)
+        {
+            Category category = App.Context.L.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
+            doorCategoryId = ElementIdConverter.x6d58bcd61c285530(category.Id);
+        }
+        if (windowCategoryId == 0)
+        {
+            Category category = App.Context.L.Settings.Categories.get_Item(BuiltInCategory.OST_Windows);
+            windowCategoryId = ElementIdConverter.x6d58bcd61c285530(category.Id);
+        }
+    }
+
+    public static ElementId FindViewFamilyTypeId(this Document document)
+    {
+        foreach (ViewFamilyType viewFamilyType in new FilteredElementCollector(document).OfClass(typeof(ViewFamilyType)))
+        {
+            if (viewFamilyType.ViewFamily == ViewFamily.ThreeDimensional)
+                return viewFamilyType.Id;
+        }
+        return (ElementId)null;
+    }
+
+    public static ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>> SplitElementsByRoom(this BaseParameterBridge bridge, List<ElementId> eIds, List<LinkTransformContext> selectedLinkBridges, bool useCheckedFamInstPhase)
+    {
+        Document document = App.Context.L;
+        Phase phase = document.FindPhaseByName(bridge.SelectedTargetPhase.Name);
+        Dictionary<ElementId, double> dictWallPair = document.GetWallWidthsByInsert();
+        Dictionary<int, XYZ> dictLocationRegister = new Dictionary<int, XYZ>();
+        PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
+        ProgressMonitor progressMonitor = AddinContext.xfaae7cba24429f33();
+        List<Element> elementList = new List<Element>();
+        Dictionary<SpatialElement, List<Element>> dictionary = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
+        foreach (ElementId eidRevit in eIds)
+        {
+            if (progressMonitor.xc7b1c3c93ff8225e(bg.UiText.Bk() + eidRevit) == ProgressStatus.ExecutionResult.Cancelled)
+                return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>((Dictionary<SpatialElement, List<Element>>) null, (List<Element>) null);
+            Element element = document.GetElement(eidRevit);
+            if (element != null && element.IsValidObject)
+            {
+                SpatialElement spatialElementOut = element.FindSpatialElementForPhase(phase, placement, useCheckedFamInstPhase, selectedLinkBridges, dictWallPair, dictLocationRegister);
+                if (spatialElementOut == null)
+                {
+                    elementList.Add(element);
+                }
+                else
+                {
+                    if (dictionary.TryGetValue(spatialElementOut, out List<Element> elementList1))
+                        elementList1.Add(element);
+                    else
+                        dictionary[spatialElementOut] = new List<Element>()
+                        {
+                            element
+                        };
+                }
+            }
+        }
+        return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>(dictionary, elementList);
+    }
+
+    public static Dictionary<SpatialElement, List<Element>> SplitLinkElementsByRoom(
+     this BaseLinkBridge linkBridge,
+     ContainerParameterBridge mappingRowMerged,
+     LinkTransformContext selectedLinkBridge)
+    {
+        Document linkDocument = selectedLinkBridge.Document;
+        List<ElementId> elementIdList = selectedLinkBridge.ElementIds;
+        PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
+        Dictionary<ElementId, double> dictionary1 = linkDocument.GetWallWidthsByInsert();
+        Dictionary<int, XYZ> dictionary2 = new Dictionary<int, XYZ>();
+        ProgressMonitor progressMonitor = AddinContext.xfaae7cba24429f33();
+        bool useCheckedFamInstPhase = linkBridge.SelectedLink.IdInt == App.InitialIndex;
+        List<Phase> list = linkBridge.GetLinkPhaseIds().Select(phaseId => linkDocument.GetElement(phaseId) as Phase).ToList<Phase>();
+        Dictionary<SpatialElement, List<Element>> dictLinkHostByContainerOut = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
+        foreach (ElementId element1 in elementIdList)
+        {
+            if (progressMonitor.xc7b1c3c93ff8225e(bg.UiText.Bk() + element1) == ProgressStatus.ExecutionResult.Cancelled)
+                return (Dictionary<SpatialElement, List<Element>>) null;
+            Element element2 = linkDocument.GetElement(element1);
+            if (element2 != null)
+            {
+                SpatialElement spatialElementOut = element2.FindSpatialElementInContainer(mappingRowMerged, list, useCheckedFamInstPhase, placement, selectedLinkBridge, dictionary1, dictionary2);
+                if (spatialElementOut == null)
+                    continue;
+                if (dictLinkHostByContainerOut.TryGetValue(spatialElementOut, out List<Element> elementList))
+                    elementList.Add(element2);
+                else
+                    dictLinkHostByContainerOut[spatialElementOut] = new List<Element>()
+                    {
+                        element2
+                    };
+            }
+        }
+        return dictLinkHostByContainerOut;
+    }
+
+    public static List<ElementId> CollectElementIds(this BaseParameterBridge bridge)
+    {
+        Document ljhBridgeDoc = App.Context.L;
+        List<ElementId> list1 = App.Context.M.Selection.GetElementIds().ToList<ElementId>();
+        CatItem catItem = bridge.GetSelectedCategory();
+        if (catItem == null)
+            return new List<ElementId>();
+        string name = catItem.Name;
+        if (name == App.RibbonTabName || App.CurrentDoc.OptionsModel.UseSelection)
+            return list1;
+        ElementFilter elementFilter = (ElementFilter)null;
+        if (bridge.UseFilters)
+        {
+            FilterItem selectedFilter = bridge.SelectedFilter;
+            if (selectedFilter != null && !selectedFilter.IsPlaceholder)
+            {
+                Element element = ljhBridgeDoc.GetElement(new ElementId((long)selectedFilter.Id));
+                ParameterFilterElement filterElement;
+                if (element != null && (filterElement = element as ParameterFilterElement) != null)
+                    elementFilter = filterElement.GetElementFilter();
+            }
+        }
+        ElementId elementId = new ElementId((long)bridge.SelectedTargetPhase.IdInt);
+        List<ElementId> elementIdList = new List<ElementId>();
+        FilteredElementCollector elementCollector = new FilteredElementCollector(ljhBridgeDoc).WhereElementIsNotElementType();
+        if (name != App.TabTitle)
+            elementCollector.OfCategoryId(new ElementId((long)catItem.IdInt));
+        if (spatialCategoryIds.Contains(catItem.IdInt))
+        {
+            List<ElementId> eidListPhaseReference = bridge.GetTargetPhaseIds();
+            foreach (Element element in elementCollector)
+            {
+                Parameter parameter1 = element.get_Parameter((BuiltInParameter)(-1012112));
+                if (parameter1 == null)
+                    continue;
+                if (!eidListPhaseReference.Contains(parameter1.AsElementId()))
+                    continue;
+                if (elementFilter != null && !elementFilter.PassesFilter(element))
+                    continue;
+                elementIdList.Add(element.Id);
+            }
+        }
+        else
+        {
+            List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
+            if (bridge.IncludePreviousPhases)
+                onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
+            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            foreach (Element element in elementCollector)
+            {
+                bool isEligible;
+                if (element.Category?.Id == builtInCategoryId)
+                    isEligible = true;
+                else
+                    isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
+                if (!isEligible)
+                    continue;
+                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                {
+                    if (elementFilter == null || elementFilter.PassesFilter(element))
+                        elementIdList.Add(element.Id);
+                }
+            }
+        }
+        return elementIdList;
+    }
+
+    public static List<ElementId> CollectElementLinkIds(
+     this ElementLinkBridge bridge,
+     Document linkDoc)
+    {
+        if (linkDoc == null)
+            return new List<ElementId>();
+        CatItem selectedCat = bridge.SelectedCat;
+        if (selectedCat == null)
+            return new List<ElementId>();
+        string name = selectedCat.Name;
+        ElementFilter elementFilter = (ElementFilter)null;
+        if (bridge.UseFilters)
+        {
+            FilterItem selectedFilter = bridge.SelectedFilter;
+            if (selectedFilter != null && !selectedFilter.IsPlaceholder)
+            {
+                Element element = linkDoc.GetElement(new ElementId((long)selectedFilter.Id));
+                ParameterFilterElement filterElement;
+                if (element != null && (filterElement = element as ParameterFilterElement) != null)
+                    elementFilter = filterElement.GetElementFilter();
+            }
+        }
+        ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
+        List<ElementId> elementIdList = new List<ElementId>();
+        FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
+        if (name != App.TabTitle)
+            elementCollector.OfCategoryId(new ElementId((long)selectedCat.IdInt));
+        if (spatialCategoryIds.Contains(selectedCat.IdInt))
+        {
+            List<ElementId> eidListPhaseReference = bridge.GetLinkPhaseIds();
+            foreach (Element element in elementCollector)
+            {
+                Parameter parameter1 = element.get_Parameter((BuiltInParameter)(-1012112));
+                if (parameter1 == null)
+                    continue;
+                if (!eidListPhaseReference.Contains(parameter1.AsElementId()))
+                    continue;
+                if (elementFilter != null && !elementFilter.PassesFilter(element))
+                    continue;
+                elementIdList.Add(element.Id);
+            }
+        }
+        else
+        {
+            List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
+            if (bridge.IncludePreviousPhases)
+                onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
+            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            foreach (Element element in elementCollector)
+            {
+                bool isEligible;
+                if (element.Category?.Id == builtInCategoryId)
+                    isEligible = true;
+                else
+                    isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
+                if (!isEligible)
+                    continue;
+                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                {
+                    if (elementFilter == null || elementFilter.PassesFilter(element))
+                        elementIdList.Add(element.Id);
+                }
+            }
+        }
+        return elementIdList;
+    }
+
+    public static List<ElementId> CollectBoundingElementIds(
+     this BoundingElementBridge bridge,
+     Document linkDoc)
+    {
+        if (linkDoc == null)
+            return new List<ElementId>();
+        CatItem selectedCat = bridge.SelectedCat;
+        string name = selectedCat.Name;
+        ElementFilter elementFilter = (ElementFilter)null;
+        if (bridge.UseFilters)
+        {
+            FilterItem selectedFilter = bridge.SelectedFilter;
+            if (selectedFilter != null && !selectedFilter.IsPlaceholder)
+            {
+                Element element = linkDoc.GetElement(new ElementId((long)selectedFilter.Id));
+                ParameterFilterElement filterElement;
+                if (element != null && (filterElement = element as ParameterFilterElement) != null)
+                    elementFilter = filterElement.GetElementFilter();
+            }
+        }
+        ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
+        List<ElementId> elementIdList = new List<ElementId>();
+        FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
+        if (name != App.TabTitle)
+            elementCollector.OfCategoryId(new ElementId((long)selectedCat.IdInt));
+        if (spatialCategoryIds.Contains(selectedCat.IdInt))
+        {
+            List<ElementId> eidListPhaseReference = bridge.GetLinkPhaseIds();
+            foreach (Element element in elementCollector)
+            {
+                ElementId elementId1 = element.get_Parameter((BuiltInParameter)(-1012112)).AsElementId();
+                if (eidListPhaseReference.Contains(elementId1))
+                {
+                    if (elementFilter != null && !elementFilter.PassesFilter(element))
+                        continue;
+                    elementIdList.Add(element.Id);
+                }
+            }
+        }
+        else
+        {
+            List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
+            if (bridge.IncludePreviousPhases)
+                onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
+            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            foreach (Element element in elementCollector)
+            {
+                bool isEligible;
+                if (element.Category?.Id == builtInCategoryId)
+                    isEligible = true;
+                else
+                    isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
+                if (!isEligible)
+                    continue;
+                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                {
+                    if (elementFilter == null || elementFilter.PassesFilter(element))
+                        elementIdList.Add(element.Id);
+                }
+            }
+        }
+        return elementIdList;
+    }
+
+    public static List<ElementId> CollectLinkBridgeIds(
+     this LinkBridgeItem bridge,
+     Document linkDoc)
+    {
+        if (linkDoc == null)
+            return new List<ElementId>();
+        CatItem catItem = ContainerTypeExtensions.GetCategoryItem(bridge.ContainerTypes[bridge.SelectedContainerTypeIndex]);
+        if (catItem == null)
+            return new List<ElementId>();
+        string name = catItem.Name;
+        ElementFilter elementFilter = (ElementFilter)null;
+        if (bridge.UseFilters)
+        {
+            FilterItem selectedFilter = bridge.SelectedFilter;
+            if (selectedFilter != null && !selectedFilter.IsPlaceholder)
+            {
+                Element element = linkDoc.GetElement(new ElementId((long)selectedFilter.Id));
+                ParameterFilterElement filterElement;
+                if (element != null && (filterElement = element as ParameterFilterElement) != null)
+                    elementFilter = filterElement.GetElementFilter();
+            }
+        }
+        ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
+        List<ElementId> elementIdList = new List<ElementId>();
+        FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
+        if (name != App.TabTitle)
+            elementCollector.OfCategoryId(new ElementId((long)catItem.IdInt));
+        if (spatialCategoryIds.Contains(catItem.IdInt))
+        {
+            List<ElementId> eidListPhaseReference = bridge.GetLinkPhaseIds();
+            foreach (Element element in elementCollector)
+            {
+                Parameter parameter1 = element.get_Parameter((BuiltInParameter)(-1012112));
+                if (parameter1 == null)
+                    continue;
+                if (!eidListPhaseReference.Contains(parameter1.AsElementId()))
+                    continue;
+                if (elementFilter != null && !elementFilter.PassesFilter(element))
+                    continue;
+                elementIdList.Add(element.Id);
+            }
+        }
+        else
+        {
+            List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
+            if (bridge.IncludePreviousPhases)
+                onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
+            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            foreach (Element element in elementCollector)
+            {
+                bool isEligible;
+                if (element.Category?.Id == builtInCategoryId)
+                    isEligible = true;
+                else
+                    isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
+                if (!isEligible)
+                    continue;
+                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                {
+                    if (elementFilter == null || elementFilter.PassesFilter(element))
+                        elementIdList.Add(element.Id);
+                }
+            }
+        }
+        return elementIdList;
+    }
+
+    public static List<XYZ> GetSolidOrMeshVertices(this Element element)
+    {
+        List<Solid> solidList = new List<Solid>();
+        List<Mesh> meshList = new List<Mesh>();
+        GeometryElement geometryElement = element.get_Geometry(new Options());
+        if (geometryElement == null)
+            return new List<XYZ>();
+        foreach (GeometryObject geometryObject in geometryElement)
+        {
+            Solid solid;
+            if ((solid = geometryObject as Solid) != null && solid.GetSafeVolume() > 0.0)
+            {
+                solidList.Add(solid);
+            }
+            else
+            {
+                Mesh mesh;
+                if ((mesh = geometryObject as Mesh) != null)
+                {
+                    meshList.Add(mesh);
+                }
+                else
+                {
+                    GeometryInstance instance;
+                    if ((instance = geometryObject as GeometryInstance) != null)
+                        BridgeExtensions.CollectSolids(instance, solidList, meshList);
+                }
+            }
+        }
+        Transform boundsTransform = (Transform) null;
+        List<XYZ> list1 = new List<XYZ>();
+        foreach (Solid solid in solidList)
+        {
+            if (solid.GetSafeVolume() == 0.0)
+                continue;
+            BoundingBoxXYZ boundingBox = solid.GetBoundingBox();
+            if (boundingBox == null)
+                continue;
+            list1.Add(boundingBox.Min);
+            list1.Add(boundingBox.Max);
+            if (boundsTransform == null)
+                boundsTransform = boundingBox.Transform;
+        }
+        foreach (Mesh mesh in meshList)
+            list1.AddRange((IEnumerable<XYZ>) mesh.Vertices);
+        if (boundsTransform != null)
+            list1.Select<XYZ, XYZ>(point => boundsTransform.OfPoint(point)).ToList<XYZ>();
+        return list1;
+    }
+
+    public static PointPlacement CreateOptionSettings(this OptionViewModel options)
+    {
+        bool guessPoints = App.CurrentDoc.OptionsModel.UseGuessPoints;
+        double result;
+        double.TryParse(App.CurrentDoc.OptionsModel.GuessTolerance, out result);
+        XYZ offset = new XYZ(0.0, 0.0, AppServices.AssemblyHelper.x40c769b614b46c1c(result));
+        return new PointPlacement()
+        {
+            Rotation = result,
+            Point = offset,
+            IsFlipped = guessPoints,
+            IsLocked = options.NudgeUp,
+            IsHidden = options.NudgeDown,
+            IsRequired = options.NudgeFront,
+            IsOptional = options.NudgeBack,
+            IsSelected = options.NudgeLeft,
+            IsReversed = options.NudgeRight,
+            IsInverted = options.UsePointOnLevel
+        };
+    }
+
+    public static bool HasStorageValue(this Parameter parameter)
+    {
+        switch (parameter.StorageType)
+        {
+            case StorageType.None:
+                return false;
+            case StorageType.Integer:
+            case StorageType.Double:
+                return parameter.HasValue;
+            case StorageType.String:
+                string str = parameter.AsString();
+                return str != null && str.Length > 0;
+            case StorageType.ElementId:
+                ElementId elementId = parameter.AsElementId();
+                return elementId != ElementId.InvalidElementId;
+            default:
+                return false;
+        }
+    }
+
+    public static double GetWallSearchRadius(this Element host, Dictionary<ElementId, double> dictWallPair)
+    {
+        Document document = App.Context.L;
+        double offsetFromWall = AppServices.AssemblyHelper.x40c769b614b46c1c(50.0);
+        if (host?.GetType() == typeof(Wall))
+        {
+            Wall wall1 = host as Wall;
+            if (wall1.WallType.Kind != WallKind.Curtain)
+            {
+                offsetFromWall = wall1.Width * 1.5;
+            }
+            else
+            {
+                foreach (ElementId mullionId in wall1.CurtainGrid.GetMullionIds())
+                {
+                    Element element = document.GetElement(mullionId);
+                    List<double> first = element != null ? element.GetBoundingDimensions() : (List<double>)null;
+                    if (first != null && first[0] > offsetFromWall)
+                        offsetFromWall = first[0];
+                }
+                double result;
+                if (dictWallPair.TryGetValue(wall1.Id, out result) && offsetFromWall < result * 1.5)
+                    offsetFromWall = result * 1.5;
+            }
+        }
+        return offsetFromWall;
+    }
+
+    public static ElementId GetElementLevelId(this Element element)
+    {
+        ElementId levelId = element.LevelId;
+        if (levelId.IsValidId())
+            return levelId;
+        MEPCurve mepCurve1 = element as MEPCurve;
+        if (mepCurve1 != null)
+        {
+            levelId = mepCurve1.ReferenceLevel?.Id;
+            if (levelId.IsValidId())
+                return levelId;
+        }
+        foreach (BuiltInParameter builtInParameter in new List<BuiltInParameter>()
+        {
+            (BuiltInParameter)(-1002062),
+            (BuiltInParameter)(-1001365),
+            (BuiltInParameter)(-1002063),
+            (BuiltInParameter)(-1140916),
+            (BuiltInParameter)(-1140709),
+            (BuiltInParameter)(-1114817),
+            (BuiltInParameter)(-1012801),
+            (BuiltInParameter)(-1007200),
+            (BuiltInParameter)(-1008620),
+            (BuiltInParameter)(-1001952),
+            (BuiltInParameter)(-1001715),
+            (BuiltInParameter)(-1001708),
+            (BuiltInParameter)(-1001383),
+            (BuiltInParameter)(-1001352),
+            (BuiltInParameter)(-1001350)
+        })
+        {
+            Parameter parameter = element.get_Parameter(builtInParameter);
+            if (parameter != null && parameter.StorageType == StorageType.ElementId)
+            {
+                levelId = parameter.AsElementId();
+                if (levelId.IsValidId())
+                    return levelId;
+            }
+        }
+        return (ElementId)null;
+    }
+
+    private static bool IsValidId(this ElementId elementId) => elementId != (ElementId)null && elementId != ElementId.InvalidElementId;
+
+    public static Document FindDocumentByTitle(this string title)
+    {
+        if (title == null)
+            return (Document)null;
+        foreach (Document document in App.Context.l.Documents)
+        {
+            if (document.Title.Contains(title))
+                return document;
+        }
+        return (Document)null;
+    }
+
+    public static List<LinkTransformContext> BuildLinkSources(
+  this Document ljhBridgeDoc,
+  List<BaseLinkBridge> taskRowMergedList)
+    {
+        List<LinkTransformContext> linkSourceList = new List<LinkTransformContext>();
+        foreach (BaseLinkBridge taskRowMerged in taskRowMergedList)
+        {
+            Document document = ljhBridgeDoc;
+            Transform identity = Transform.Identity;
+            bool isActiveDoc = taskRowMerged.SelectedLink.IdInt == App.InitialIndex;
+            if (!isActiveDoc)
+            {
+                RevitLinkInstance revitLinkInstance = ljhBridgeDoc.GetElement(new ElementId((long) taskRowMerged.SelectedLink.IdInt)) as RevitLinkInstance;
+                if (revitLinkInstance == null)
+                    continue;
+                document = revitLinkInstance.GetLinkDocument();
+                if (document == null)
+                    continue;
+                identity = revitLinkInstance.GetTotalTransform();
+            }
+            string phaseName = taskRowMerged.SelectedPhase.Name;
+            List<Phase> phaseList = new List<Phase>();
+            foreach (Phase phase in document.Phases)
+            {
+                if (phase.Name != phaseName)
+                {
+                    if (taskRowMerged.IncludePreviousPhases)
+                        phaseList.Add(phase);
+                }
+                else
+                {
+                    phaseList.Add(phase);
+                    break;
+                }
+            }
+            Phase checkPhase = document.FindPhaseByName(phaseName);
+            if (checkPhase != null)
+            {
+                LinkTransformContext linkSource = new LinkTransformContext()
+                {
+                    Document = document,
+                    IsEnabled = isActiveDoc,
+                    Phases = phaseList,
+                    Transform = identity,
+                    ElementId = new ElementId((long)taskRowMerged.SelectedLink.IdInt)
+                };
+                if (taskRowMerged is LinkBridgeItem linkBridgeItem)
+                    linkSource.ContainerType = linkBridgeItem.ContainerTypes[linkBridgeItem.SelectedContainerTypeIndex];
+                List<ElementId> eidsTarget = new List<ElementId>();
+                switch (taskRowMerged)
+                {
+                    case LinkBridgeItem item:
+                        eidsTarget = item.CollectLinkBridgeIds(document);
+                        break;
+                    case ElementLinkBridge item:
+                        eidsTarget = item.CollectElementLinkIds(document);
+                        break;
+                    case BoundingElementBridge item:
+                        eidsTarget = item.CollectBoundingElementIds(document);
+                        linkSource.TargetElementId = new ElementId((long)item.SelectedCat.IdInt);
+                        break;
+                }
+                linkSource.ElementIds = eidsTarget;
+                linkSourceList.Add(linkSource);
+            }
+        }
+        return linkSourceList;
+    }
+
+    public static List<LinkItem> GetLinkItems(this Document ljhBridgeDoc)
+    {
+        List<LinkItem> list1 = new List<LinkItem>();
+        foreach (RevitLinkInstance revitLinkInstance in new FilteredElementCollector(ljhBridgeDoc)
+        .OfClass(typeof (RevitLinkInstance)))
+        {
+            if (RevitLinkType.IsLoaded(ljhBridgeDoc, revitLinkInstance.GetTypeId()))
+            {
+                List<PhaseItem> list2 = new List<PhaseItem>();
+                foreach (Phase phase in revitLinkInstance.GetLinkDocument().Phases)
+                    list2.Add(new PhaseItem()
+                    {
+                        IdInt = ElementIdConverter.x6d58bcd61c285530(phase.Id),
+                        Name = phase.Name
+                    });
+                list1.Add(new LinkItem()
+                {
+                    Name = AppServices.AssemblyHelper.x02ed0b6531746051(revitLinkInstance),
+                    IdInt = ElementIdConverter.x6d58bcd61c285530(revitLinkInstance.Id),
+                    Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) list2)
+                });
+            }
+        }
+        List<PhaseItem> list3 = new List<PhaseItem>();
+        foreach (Phase phase in ljhBridgeDoc.Phases)
+            list3.Add(new PhaseItem()
+            {
+                IdInt = ElementIdConverter.x6d58bcd61c285530(phase.Id),
+                Name = phase.Name
+            });
+        list1.Insert(0, new LinkItem()
+        {
+            Name = ljhBridgeDoc.Title,
+            IsActiveDoc = true,
+            IdInt = App.InitialIndex,
+            Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) list3)
+        });
+        return list1;
+    }
+
+    public static XYZ GetElementAnchorPoint(this Element element)
+    {
+        XYZ xyz;
+        switch (element.Location)
+        {
+            case LocationPoint locationPoint:
+                xyz = locationPoint.Point;
+                break;
+            case LocationCurve locationCurve:
+                Curve curve = locationCurve.Curve;
+                xyz = !curve.IsBound ? (XYZ) null : curve.Evaluate(0.5, true);
+                break;
+            default:
+                xyz = (XYZ) null;
+                break;
+        }
+        return xyz;
+    }
+
+    public static List<TargetParamItem> GetTargetParamItems(this ContainerType containerType)
+    {
+        Document document = App.Context.L;
+        BuiltInCategory builtInCategory = containerType == ContainerType.Room ? BuiltInCategory.OST_Rooms : BuiltInCategory.OST_MEPSpaces;
+        ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
+        Element element = new FilteredElementCollector(document)
+            .WherePasses((ElementFilter) elementCategoryFilter)
+            .FirstOrDefault<Element>();
+        if (element == null)
+            return new List<TargetParamItem>()
+            {
+                new TargetParamItem()
+                {
+                    IsPlaceholder = true,
+                    Name = bg.UiText.BL()
+                }
+            };
+        List<TargetParamItem> list1 = new List<TargetParamItem>();
+        foreach (Parameter parameter in element.Parameters)
+        {
+            StorageType storageType = parameter.StorageType;
+            if (App.AllowedStorageTypes.Contains(storageType))
+                list1.Add(new TargetParamItem()
+                {
+                    Type = (int)storageType,
+                    Name = parameter.Definition.Name,
+                    IsDouble = storageType == StorageType.Double
+                });
+        }
+        return list1;
+    }
+
+    public static List<TargetParamItem> GetCategoryParamItems(this CatItem catItem)
+    {
+        if (catItem == null)
+            return (List<TargetParamItem>) null;
+        int idInt = catItem.IdInt;
+        Document document = App.Context.L;
+        List<Element> list2;
+        if (catItem.Name == App.RibbonTabName)
+        {
+            list2 = App.Context.M.Selection.GetElementIds().Select<ElementId, Element>(elementId => document.GetElement(elementId)).ToList<Element>();
+        }
+        else
+        {
+            FilteredElementCollector elementCollector = new FilteredElementCollector(App.Context.L).WhereElementIsNotElementType();
+            if (catItem.Name != App.TabTitle)
+            {
+                list2 = elementCollector.OfCategoryId(new ElementId((long)idInt))
+                    .GroupBy<Element, ElementId>(element => element.GetTypeId())
+                    .Where<IGrouping<ElementId, Element>>(group => group.Key != (ElementId) null)
+                    .Select<IGrouping<ElementId, Element>, Element>(group => group.FirstOrDefault<Element>())
+                    .ToList<Element>();
+            }
+            else
+            {
+                list2 = elementCollector.ToElements()
+                    .Where<Element>(element => element.Category != null && element.Category.IsVisibleInUI)
+                    .GroupBy<Element, int>(element => ElementIdConverter.x6d58bcd61c285530(element.Category.Id))
+                    .SelectMany<IGrouping<int, Element>, IGrouping<ElementId, Element>>(categoryGroup => categoryGroup.GroupBy<Element, ElementId>(element => element.GetTypeId()))
+                    .Where<IGrouping<ElementId, Element>>(group => group.Key != (ElementId) null)
+                    .Select<IGrouping<ElementId, Element>, Element>(group => group.FirstOrDefault<Element>())
+                    .ToList<Element>();
+            }
+        }
+        List<TargetParamItem> targetParamItemList = new List<TargetParamItem>();
+        foreach (Element element in list2)
+        {
+            if (element != null)
+            {
+                foreach (Parameter parameter in element.Parameters)
+                {
+                    bool flag = false;
+                    try
+                    {
+                        flag = !parameter.IsReadOnly && App.AllowedStorageTypes.Contains(parameter.StorageType);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    if (flag)
+                    {
+                        StorageType storageType = parameter.StorageType;
+                        TargetParamItem targetParamItem = new TargetParamItem()
+                        {
+                            Type = (int) storageType,
+                            Name = parameter.Definition.Name,
+                            IsDouble = storageType == StorageType.Double
+                        };
+                        targetParamItemList.Add(targetParamItem);
+                    }
+                }
+            }
+        }
+        return targetParamItemList;
+    }
+
+    public static List<SourceParamItem> GetLinkSourceParams(this List<LinkBridgeItem> linkBridges)
+    {
+        List<SpatialElement> spatialElementList = new List<SpatialElement>();
+        List<SourceParamItem> sourceParamItemList = new List<SourceParamItem>();
+        foreach (LinkBridgeItem linkBridgeItem in linkBridges)
+        {
+            if (linkBridgeItem.SelectedLink != null)
+            {
+                ElementId elementId = new ElementId((long)linkBridgeItem.SelectedLink.IdInt);
+                Document document = App.Context.L;
+                if (ElementIdConverter.x6d58bcd61c285530(elementId) != App.InitialIndex)
+                {
+                    if (App.Context.L.GetElement(elementId) is RevitLinkInstance revitLinkInstance)
+                        document = revitLinkInstance.GetLinkDocument();
+                    else
+                        continue;
+                }
+                if (document == null)
+                    return sourceParamItemList;
+                ContainerType containerType = linkBridgeItem.ContainerTypes[linkBridgeItem.SelectedContainerTypeIndex];
+                BuiltInCategory builtInCategory = containerType == ContainerType.Room ? BuiltInCategory.OST_Rooms : BuiltInCategory.OST_MEPSpaces;
+                ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
+                Element element = new FilteredElementCollector(document).WherePasses((ElementFilter)elementCategoryFilter).FirstOrDefault<Element>();
+                if (element != null)
+                    spatialElementList.Add(element as SpatialElement);
+            }
+        }
+        foreach (SpatialElement spatialElement in spatialElementList)
+        {
+            foreach (Parameter parameter in spatialElement.Parameters)
+            {
+                StorageType storageType = parameter.StorageType;
+                if (App.AllowedStorageTypes.Contains(storageType))
+                    sourceParamItemList.Add(new SourceParamItem()
+                    {
+                        Type = (int)storageType,
+                        Name = parameter.Definition.Name,
+                        IsDouble = storageType == StorageType.Double
+                    });
+            }
+        }
+        return sourceParamItemList;
+    }
+
+    public static List<SourceParamItem> GetElementLinkSourceParams(this List<ElementLinkBridge> linkBridges)
+    {
+        List<Element> elementList1 = new List<Element>();
+        List<SourceParamItem> sourceParamItemList = new List<SourceParamItem>();
+        foreach (ElementLinkBridge elementLinkBridge in linkBridges)
+        {
+            LinkItem selectedLink = elementLinkBridge.SelectedLink;
+            if (selectedLink != null)
+            {
+                Document document = (Document)null;
+                if (selectedLink.IdInt == App.InitialIndex)
+                    document = App.Context.L;
+                else
+                {
+                    Element linkElement = App.Context.L.GetElement(new ElementId((long)selectedLink.IdInt));
+                    if (linkElement == null)
+                        continue;
+                    if (linkElement is RevitLinkInstance revitLinkInstance)
+                        document = revitLinkInstance.GetLinkDocument();
+                }
+                if (document == null)
+                    continue;
+                CatItem selectedCat = elementLinkBridge.SelectedCat;
+                if (selectedCat == null)
+                    continue;
+                BuiltInCategory builtInCategory = (BuiltInCategory)(long)selectedCat.IdInt;
+                ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
+                Element element = new FilteredElementCollector(document).WherePasses((ElementFilter)elementCategoryFilter).WhereElementIsNotElementType().FirstOrDefault<Element>();
+                if (element != null)
+                {
+                    elementList1.Add(element);
+                    Element elementType = document.GetElement(element.GetTypeId());
+                    if (elementType != null)
+                        elementList1.Add(elementType);
+                }
+            }
+        }
+        foreach (Element elementList2 in elementList1)
+        {
+            foreach (Parameter parameter in elementList2.Parameters)
+            {
+                StorageType storageType = parameter.StorageType;
+                if (App.AllowedStorageTypes.Contains(storageType))
+                {
+                    string name = parameter.Definition?.Name;
+                    if (name != null)
+                        sourceParamItemList.Add(new SourceParamItem()
+                        {
+                            Name = name,
+                            Type = (int)storageType,
+                            IsDouble = storageType == StorageType.Double
+                        });
+                }
+            }
+        }
+        return sourceParamItemList;
+    }
+
+    public static Phase FindPhaseByName(this Document document, string phaseName)
+    {
+        Phase phase = (Phase)null;
+        foreach (Phase phase1 in document.Phases)
+        {
+            if (phase1.Name == phaseName)
+            {
+                phase = phase1;
+                break;
+            }
+        }
+        return phase;
+    }
+
+    public static EditRowViewModel CreateEditRow(
+     this ParameterBridgeItem bridge)
+    {
+        EditRowViewModel editRow = new EditRowViewModel()
+        {
+            UseFilters = bridge.UseFilters,
+            Filters = bridge.Filters,
+            RecordElementCount = bridge.RecordElementCount,
+            SourceParams = bridge.SourceParams
+        };
+        editRow.ElemCountVisibility = System.Windows.Visibility.Visible;
+        editRow.SelectedFilter = editRow.Filters.FirstOrDefault<FilterItem>(filter => filter.Name == bridge.SelectedFilter?.Name);
+        editRow.SelectedElemCountParam = editRow.SourceParams.FirstOrDefault<SourceParamItem>(param => param.Name == bridge.SelectedElemCountParam?.Name);
+        return editRow;
+    }
+
+    public static EditRowViewModel CreateContainerEditRow(
+     this ContainerParameterBridge bridge)
+    {
+        EditRowViewModel editRow = new EditRowViewModel()
+        {
+            UseFilters = bridge.UseFilters,
+            Filters = bridge.Filters,
+            SourceParams = bridge.SourceParams,
+            CombineElementValues = bridge.CombineVals
+        };
+        editRow.CombineValuesVisibility = System.Windows.Visibility.Visible;
+        editRow.SelectedFilter = editRow.Filters.FirstOrDefault<FilterItem>(filter => filter.Name == bridge.SelectedFilter?.Name);
+        return editRow;
+    }
+
+    public static EditRowViewModel CreateExpandingEditRow(
+     this ExpandingContainerBridge bridge)
+    {
+        EditRowViewModel editRow = new EditRowViewModel()
+        {
+            Filters = bridge.Filters,
+            UseFilters = bridge.UseFilters
+        };
+        editRow.SelectedFilter = editRow.Filters.FirstOrDefault<FilterItem>(filter => filter.Name == bridge.SelectedFilter?.Name);
+        return editRow;
+    }
+
+    public static EditRowViewModel CreateElementLinkEditRow(this ElementLinkBridge bridge)
+    {
+        EditRowViewModel editRow = new EditRowViewModel()
+        {
+            UseFilters = bridge.UseFilters,
+            Filters = bridge.Filters
+        };
+        editRow.SelectedFilter = editRow.Filters.FirstOrDefault<FilterItem>(filter => filter.Name == bridge.SelectedFilter?.Name);
+        return editRow;
+    }
+
+    public static EditRowViewModel CreateBoundingEditRow(
+     this BoundingElementBridge bridge)
+    {
+        EditRowViewModel editRow = new EditRowViewModel()
+        {
+            UseFilters = bridge.UseFilters,
+            Filters = bridge.Filters
+        };
+        editRow.SelectedFilter = editRow.Filters.FirstOrDefault<FilterItem>(filter => filter.Name == bridge.SelectedFilter?.Name);
+        return editRow;
+    }
+
+    public static EditRowViewModel CreateLinkEditRow(this LinkBridgeItem bridge)
+    {
+        EditRowViewModel editRow = new EditRowViewModel()
+        {
+            UseFilters = bridge.UseFilters,
+            Filters = bridge.Filters
+        };
+        editRow.SelectedFilter = editRow.Filters.FirstOrDefault<FilterItem>(filter => filter.Name == bridge.SelectedFilter?.Name);
+        return editRow;
+    }
+
+    public static XYZ GetElementCenter(this Element element)
+    {
+        GeometryElement geometryElement = element?.get_Geometry(new Options());
+        if (geometryElement == null)
+            return (XYZ)null;
+        BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;
+        foreach (GeometryObject geometryObject1 in geometryElement)
+        {
+            List<Mesh> meshList = new List<Mesh>();
+            List<Solid> solidList = new List<Solid>();
+            GeometryObject geometryObject2 = geometryObject1;
+            Solid solid;
+            if ((solid = geometryObject2 as Solid) != null && solid.GetSafeVolume() > 0.0)
+            {
+                solidList.Add(solid);
+            }
+            else
+            {
+                Mesh mesh;
+                if ((mesh = geometryObject2 as Mesh) != null)
+                {
+                    meshList.Add(mesh);
+                }
+                else
+                {
+                    GeometryInstance geometryInstance;
+                    if ((geometryInstance = geometryObject2 as GeometryInstance) != null)
+                    {
+                        GeometryElement instanceGeometry1 = (GeometryElement)null;
+                        try
+                        {
+                            instanceGeometry1 = geometryInstance.GetInstanceGeometry();
+                        }
+                        catch (Autodesk.Revit.Exceptions.InternalException)
+                        {
+                            continue;
+                        }
+                        foreach (GeometryObject geometryObject3 in instanceGeometry1)
+                        {
+                            Solid solid2;
+                            if ((solid2 = geometryObject3 as Solid) != null && solid2.GetSafeVolume() > 0.0)
+                            {
+                                solidList.Add(solid2);
+                            }
+                            else
+                            {
+                                Mesh mesh1;
+                                if ((mesh1 = geometryObject3 as Mesh) != null)
+                                    meshList.Add(mesh1);
+                            }
+                        }
+                    }
+                }
+            }
+            foreach (Solid solid2 in solidList)
+            {
+                BoundingBoxXYZ boundingBox = solid2.GetBoundingBox();
+                if (boundingBox == null)
+                    continue;
+
+                Transform transform = boundingBox.Transform;
+                if (transform == null)
+                    continue;
+                XYZ xyz1 = transform.OfPoint(boundingBox.Min);
+                XYZ point = transform.OfPoint(boundingBox.Max);
+                if (boundingBoxXyz == null)
+                {
+                    boundingBoxXyz = new BoundingBoxXYZ();
+                    boundingBoxXyz.Min = xyz1;
+                    boundingBoxXyz.Max = xyz1;
+                }
+                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, xyz1);
+                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, point);
+            }
+            foreach (Mesh mesh in meshList)
+            {
+                IList<XYZ> vertices = mesh.Vertices;
+                if (boundingBoxXyz == null)
+                {
+                    boundingBoxXyz = new BoundingBoxXYZ();
+                    boundingBoxXyz.Min = vertices[0];
+                    boundingBoxXyz.Max = vertices[0];
+                }
+                foreach (XYZ point in (IEnumerable<XYZ>)vertices)
+                    boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, point);
+            }
+        }
+        FamilyInstance familyInstance;
+        if (boundingBoxXyz == null && (familyInstance = element as FamilyInstance) != null)
+        {
+            foreach (ElementId subComponentId in familyInstance.GetSubComponentIds())
+            {
+                BoundingBoxXYZ boundingBox = element.Document.GetElement(subComponentId)?.get_BoundingBox((View)null);
+                if (boundingBox != null)
+                {
+                    if (boundingBoxXyz == null)
+                        boundingBoxXyz = boundingBox;
+                    else
+                    {
+                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, boundingBox.Min);
+                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, boundingBox.Max);
+                    }
+                }
+            }
+        }
+        return boundingBoxXyz == null ? (XYZ)null : (boundingBoxXyz.Min + boundingBoxXyz.Max) / 2.0;
+    }
+
+    public static string FormatParameterValue(
+     this Parameter parameter,
+     Parameter pReference,
+     bool divideCheck,
+     int divideVal = 1)
+    {
+        if (parameter == null)
+            return (string)null;
+        if (pReference == null)
+            pReference = parameter;
+        string str = (string)null;
+        switch (parameter.StorageType)
+        {
+            case StorageType.Integer:
+                str = parameter.AsInteger().ToString();
+                break;
+            case StorageType.Double:
+                if (AppServices.AssemblyHelper.xec8a1c293ab96ef2(parameter))
+                {
+                    if (AppServices.AssemblyHelper.xec8a1c293ab96ef2(pReference))
+                    {
+                        double num = UnitUtils.ConvertFromInternalUnits(parameter.AsDouble(), pReference.GetUnitTypeId());
+                        if (divideCheck)
+                            num /= (double)divideVal;
+                        str = Math.Round(num, 2).ToString();
+                        break;
+                    }
+                    str = parameter.AsValueString();
+                    break;
+                }
+                str = parameter.AsDouble().ToString();
+                break;
+            case StorageType.String:
+            case StorageType.ElementId:
+                str = parameter.AsString();
+                if (str == null)
+                    str = parameter.AsValueString();
+                break;
+        }
+        return str;
+    }
+
+    public static List<XYZ> GetDependentElementPoints(this Element element)
+    {
+        Document document = App.Context.L;
+        List<XYZ> xyzList = new List<XYZ>();
+        IList<ElementId> dependentElements = element.GetDependentElements((ElementFilter)null);
+        foreach (ElementId id in dependentElements)
+        {
+            Element element1 = document.GetElement(id);
+            if (element1 == null)
+                continue;
+            Category category = element1.Category;
+            if (category == null)
+                continue;
+            if (category.Name.Contains(bg.UiText.Bl()))
+                continue;
+            if (category.CategoryType != CategoryType.Model)
+                continue;
+            XYZ xyz = element1.GetElementCenter();
+            if (xyz != null)
+                xyzList.Add(xyz);
+        }
+        return xyzList;
+    }
+
+    public static BoundingBoxXYZ GetElementBoundingBox(this Element element)
+    {
+        Document document = App.Context.L;
+        if (element == null)
+            return (BoundingBoxXYZ)null;
+        BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;
+        foreach (XYZ point in element.GetSolidOrMeshVertices())
+        {
+            if (boundingBoxXyz == null)
+            {
+                boundingBoxXyz = new BoundingBoxXYZ();
+                boundingBoxXyz.Min = point;
+                boundingBoxXyz.Max = point;
+            }
+            else
+                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, point);
+        }
+        Type type = element.GetType();
+        Type typeFromHandle = typeof(FamilyInstance);
+        if (boundingBoxXyz == null && type == typeFromHandle)
+        {
+            FamilyInstance familyInstance = element as FamilyInstance;
+            foreach (ElementId subComponentId in familyInstance.GetSubComponentIds())
+            {
+                BoundingBoxXYZ boundingBoxXyz1 = document.GetElement(subComponentId).GetElementBoundingBox();
+                if (boundingBoxXyz1 != null)
+                {
+                    if (boundingBoxXyz == null)
+                    {
+                        boundingBoxXyz = boundingBoxXyz1;
+                    }
+                    else
+                    {
+                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, boundingBoxXyz1.Min);
+                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, boundingBoxXyz1.Max);
+                    }
+                }
+            }
+        }
+        return boundingBoxXyz;
+    }
+
+
+    public static ObservableCollection<PhaseItem> GetPhaseItems(this Document document)
+    {
+        List<PhaseItem> list1 = new List<PhaseItem>();
+        foreach (Phase phase in document.Phases)
+        {
+            string name = phase.Name;
+            PhaseItem phaseItem = new PhaseItem()
+            {
+                IdInt = ElementIdConverter.x6d58bcd61c285530(phase.Id),
+                Name = name
+            };
+            list1.Add(phaseItem);
+        }
+        return new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>)list1);
+    }
+
+    public static List<ElementId> GetTargetPhaseIds(this BaseParameterBridge bridge)
+    {
+        List<ElementId> elementIdList = new List<ElementId>();
+        if (bridge.IncludePreviousPhases)
+        {
+            elementIdList = (
+                from item in bridge.TargetPhases.Take<PhaseItem>(bridge.TargetPhases.IndexOf(bridge.SelectedTargetPhase) + 1)
+                select new ElementId((long)item.IdInt)).ToList<ElementId>();
+
+        }
+        else
+            elementIdList.Add(new ElementId((long)bridge.SelectedTargetPhase.IdInt));
+        return elementIdList;
+    }
+
+    public static List<ElementId> GetLinkPhaseIds(this BaseLinkBridge bridge)
+    {
+        List<ElementId> elementIdList = new List<ElementId>();
+        if (bridge.IncludePreviousPhases)
+        {
+            elementIdList = (
+                from item in bridge.Phases.Take<PhaseItem>(bridge.Phases.IndexOf(bridge.SelectedPhase) + 1)
+                select new ElementId((long)item.IdInt)).ToList<ElementId>();
+
+        }
+        else
+            elementIdList.Add(new ElementId((long)bridge.SelectedPhase.IdInt));
+        return elementIdList;
+    }
+
+    public static double GetSafeVolume(this Solid solid)
+    {
+        try
+        {
+            return solid.Volume;
+        }
+        catch (Exception)
+        {
+            return 0.0;
+        }
+    }
+
+
+    public static Dictionary<ElementId, double> GetWallWidthsByInsert(this Document document)
+    {
+        Dictionary<ElementId, double> dictionary = new Dictionary<ElementId, double>();
+        foreach (Wall element1 in new FilteredElementCollector(document).OfClass(typeof(Wall)))
+        {
+            foreach (ElementId insertId in element1.FindInserts(false, false, true, true))
+            {
+                if (document.GetElement(insertId) is Wall element2)
+                    dictionary[element2.Id] = element1.Width;
+            }
+        }
+        return dictionary;
+    }
+
+    public static List<double> GetBoundingDimensions(this Element element)
+    {
+        Document document = App.Context.L;
+        BoundingBoxXYZ boundingBox = element != null ? element.GetElementBoundingBox() : (BoundingBoxXYZ)null;
+        if (boundingBox == null)
+            return (List<double>)null;
+        XYZ min = boundingBox.Min;
+        XYZ max = boundingBox.Max;
+        XYZ point1 = new XYZ(max.X, max.Y, min.Z);
+        XYZ point2 = new XYZ(min.X, max.Y, min.Z);
+        double x = point2.DistanceTo(min);
+        double y = point2.DistanceTo(point1);
+        return !(x > y) ? new List<double>()
+    {
+      y,
+      x
+    } : new List<double>()
+    {
+      x,
+      y
+    };
+    }
+}

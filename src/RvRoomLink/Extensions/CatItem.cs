@@ -1,0 +1,32 @@
+using Autodesk.Revit.DB;
+using Converters;
+using RvRoomLink.DataModels;
+
+namespace DataFactory;
+
+public static class ContainerTypeExtensions
+{
+    extension(ContainerType containerType)
+    {
+        public CatItem GetCategoryItem()
+        {
+            if (containerType == ContainerType.Room)
+            {
+                return new CatItem
+                {
+                    Name = UiText.BJ(),
+                    IdInt = ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_Rooms))
+                };
+            }
+            if (containerType == ContainerType.Space)
+            {
+                return new CatItem
+                {
+                    Name = UiText.Bj(),
+                    IdInt = ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_MEPSpaces))
+                };
+            }
+            return null;
+        }
+    }
+}

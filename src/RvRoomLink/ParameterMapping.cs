@@ -1,0 +1,8 @@
+namespace RevitLinkModels
+{
+    public class ValuePair<TFirst, TSecond>
+    {
+        public virtual TFirst First { get; set; }
+        public virtual TSecond Second { get; set; }
+    }
+}

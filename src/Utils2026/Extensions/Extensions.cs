@@ -1,0 +1,934 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.UI;
+using RevitLinkModels;
+using RvRoomLink;
+using RvRoomLink.DataModels;
+using RvRoomLink.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using ResultItem = RvUtils.DataModels.ResultItem;
+using Color = System.Windows.Media.Color;
+using ExpandDirection = RvRoomLink.DataModels.ExpandDirection;
+
+namespace DataFactory
+{
+   public static class BridgeExtensions
+    {
+        public static void ApplyEditRowToItem(this ParameterBridgeItem paramBridge, EditRowViewModel editRow)
+        {
+            paramBridge.UseFilters = editRow.UseFilters;
+            paramBridge.SelectedFilter = paramBridge.Filters.FirstOrDefault(f => f.Name == editRow.SelectedFilter?.Name);
+            paramBridge.RecordElementCount = editRow.RecordElementCount;
+            paramBridge.SelectedElemCountParam = paramBridge.SourceParams.FirstOrDefault(p => p.Name == editRow.SelectedElemCountParam?.Name);
+        }
+
+        public static void ApplyEditRowToContainer(this ContainerParameterBridge paramBridge, EditRowViewModel editRow)
+        {
+            paramBridge.UseFilters = editRow.UseFilters;
+            paramBridge.CombineVals = editRow.CombineElementValues;
+            paramBridge.SelectedFilter = paramBridge.Filters.FirstOrDefault(f => f.Name == editRow.SelectedFilter?.Name);
+        }
+
+        public static void ApplyEditRowToExpanding(this ExpandingContainerBridge paramBridge, EditRowViewModel editRow)
+        {
+            paramBridge.UseFilters = editRow.UseFilters;
+            paramBridge.SelectedFilter = paramBridge.Filters.FirstOrDefault(f => f.Name == editRow.SelectedFilter?.Name);
+        }
+
+        public static void ApplyEditRowToElementLink(this ElementLinkBridge linkBridge, EditRowViewModel editRow)
+        {
+            linkBridge.UseFilters = editRow.UseFilters;
+            linkBridge.SelectedFilter = linkBridge.Filters.FirstOrDefault(f => f.Name == editRow.SelectedFilter?.Name);
+        }
+
+        public static void ApplyEditRowToBounding(this BoundingElementBridge linkBridge, EditRowViewModel editRow)
+        {
+            linkBridge.UseFilters = editRow.UseFilters;
+            linkBridge.SelectedFilter = linkBridge.Filters.FirstOrDefault(f => f.Name == editRow.SelectedFilter?.Name);
+        }
+
+        public static void ApplyEditRowToLink(this LinkBridgeItem linkBridge, EditRowViewModel editRow)
+        {
+            linkBridge.UseFilters = editRow.UseFilters;
+            linkBridge.SelectedFilter = linkBridge.Filters.FirstOrDefault(f => f.Name == editRow.SelectedFilter?.Name);
+        }
+
+        public static void WarnUnusedFilters(this List<BaseParameterBridge> paramBridgeCollection)
+        {
+            var filtersInDoc = new FilteredElementCollector(App.Context.ActiveDoc)
+                .OfClass(typeof(ParameterFilterElement))
+                .Cast<Element>()
+                .Select(f => f.Name)
+                .ToList();
+
+            var missingFilters = new HashSet<string>();
+
+            foreach (var paramBridge in paramBridgeCollection)
+            {
+                bool hasFilter = paramBridge.UseFilters && paramBridge.SelectedFilter != null;
+
+                if (!hasFilter) continue;
+                if (filtersInDoc.Contains(paramBridge.SelectedFilter.Name)) continue;
+                missingFilters.Add(paramBridge.SelectedFilter.Name);
+            }
+
+            if (!missingFilters.Any()) return;
+            var sb = new StringBuilder();
+            sb.AppendLine(UiText.aP());
+            foreach (var missingFilter in missingFilters.Distinct())
+            {
+                sb.AppendLine($"\t- {missingFilter}");
+            }
+            sb.AppendLine(UiText.aQ());
+
+            TaskDialog.Show(UiText.aq(), sb.ToString());
+        }
+
+        public static void RunParameterBridgeUpdate(this UIApplication uiApp)
+        {
+            var doc = App.Context.ActiveDoc;
+            var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc,
+                App.CurrentDoc.LinkModel.LinkBridgeCollection.ToList<BaseLinkBridge>());
+
+            if (tgtElemBridges.Count == 0)
+            {
+                string message = UiText.aR();
+                MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            var parameterBridgeList = App.CurrentDoc.ParamModel.ParamBridgeCollection
+                .Cast<ParameterBridgeItem>()
+                .Where(x => !x.SelectedSourceParam.IsPlaceholder)
+                .ToList();
+
+            var groupedElementIdList = parameterBridgeList
+                .Select(x => RoomLinkExtensions.CollectElementIds(x))
+                .ToList();
+
+            var elementCount = groupedElementIdList.Sum(x => x.Count);
+
+            if (elementCount == 0)
+            {
+                string message = UiText.aS();
+                var result = MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            var loadingWindow = AddinContext.GetOrCreate();
+            loadingWindow.Setup(App.Context, UiText.@as(),
+                2 * elementCount, UiText.aT(), null, null);
+
+            var resultsItemList = new List<ResultItem>();
+
+            var hasElementLinkBridgeFilters = App.CurrentDoc.LinkModel.LinkBridgeCollection
+                .Any(x => x.SelectedLink.IdInt == App.InitialIndex);
+
+            using (var tg = new TransactionGroup(doc, UiText.at()))
+            {
+                tg.Start();
+
+                for (int i = 0; i < parameterBridgeList.Count; i++)
+                {
+                    if (loadingWindow.HasCancelled())
+                    {
+                        break;
+                    }
+
+                    var paramBridge = parameterBridgeList[i];
+                    var uniqueElemList = groupedElementIdList[i];
+                    resultsItemList.AddRange(
+                        paramBridge.RunSingleRenumberer(uniqueElemList, hasElementLinkBridgeFilters, tgtElemBridges));
+
+                }
+
+                if (loadingWindow.HasCancelled()) //rollback if get cancelled
+                {
+                    resultsItemList.Clear();
+                    tg.RollBack();
+                }
+                else
+                {
+                    if (tg.GetStatus() == TransactionStatus.Started) tg.Assimilate();
+                }
+
+            }
+
+            loadingWindow.ResetWindow();
+
+            App.Context.ResultsItems = resultsItemList;
+
+            var sortingOption = new List<SortDescription> { new SortDescription(UiText.aU(), ListSortDirection.Ascending) };
+            App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
+        }
+
+        private static List<ResultItem> RunSingleRenumberer(
+            this BaseParameterBridge paramBridge, 
+            List<ElementId> uniqueElementIds, 
+            bool hasElementLinkBridgeFilters, 
+            List<LinkTransformContext> tgtDocList)
+        {
+            var (filteredDocElemDict, filteredLinkElemList) = RoomLinkExtensions.SplitElementsByRoom(paramBridge, uniqueElementIds, tgtDocList, hasElementLinkBridgeFilters);
+            if (filteredDocElemDict == null || filteredLinkElemList == null) return new List<ResultItem>();
+
+            var doc = App.Context.ActiveDoc;
+            string sourceParam = paramBridge.SelectedSourceParam.Name;
+            string targetParam = paramBridge.SelectedTargetParam.Name;
+            bool copyValues = !paramBridge.OverwriteVals;
+            var loadingWindow = AddinContext.GetOrCreate();
+
+            var distributeVals = false;
+            string selectedElemCountParamName = null;
+            if (paramBridge is ParameterBridgeItem paramBridgeItem)
+            {
+                distributeVals = paramBridgeItem.DistributeValue;
+                if (paramBridgeItem.RecordElementCount && paramBridgeItem.SelectedElemCountParam != null)
+                    selectedElemCountParamName = paramBridgeItem.SelectedElemCountParam.Name;
+            }
+
+            var currentResultList = new List<ResultItem>();
+
+            using (var t = new Transaction(doc, UiText.au()))
+            {
+                t.Start();
+
+                var errorLogList = doc.EnumerateElements(filteredLinkElemList, targetParam, copyValues);
+
+                if (loadingWindow.HasCancelled())
+                {
+                    t.RollBack();
+                    return currentResultList;
+                }
+
+                currentResultList.AddRange(errorLogList);
+
+                foreach (var kv in filteredDocElemDict)
+                {
+                    var elementCount = kv.Value.Count;
+
+                    var documentElement = kv.Key;
+
+                    var sourceParamObj = documentElement.LookupParameter(sourceParam);
+
+                    if (selectedElemCountParamName != null && !documentElement.Document.IsLinked)
+                    {
+                        var elemCountParam = documentElement.LookupParameter(selectedElemCountParamName);
+                        if (elemCountParam != null)
+                        {
+                            var recorded = AssemblyHelper.TrySetParamValue(elemCountParam, elementCount.ToString());
+                            if (recorded) currentResultList.AddResultItem(documentElement, UiText.aV() + selectedElemCountParamName + UiText.av());
+                        }
+                    }
+
+                    foreach (var element in kv.Value)
+                    {
+                        if (element == null || !element.IsValidObject)
+                        {
+                            currentResultList.AddResultItem(element, UiText.aW());
+                            continue;
+                        }
+
+                        if (loadingWindow.UpdateStatus($"{UiText.aw()}{element.Id}") == ExecutionResult.Cancelled)
+                        {
+                            t.RollBack();
+                            return new List<ResultItem>();
+                        }
+
+                        if (sourceParamObj == null)
+                        {
+                            currentResultList.AddResultItem(element, UiText.aX() + sourceParam + UiText.ax());
+                            continue;
+                        }
+
+                        var targetParamObj = element.VerifyParameter(targetParam, copyValues, currentResultList);
+                        if (targetParamObj == null)
+                        {
+                            currentResultList.AddResultItem(element, UiText.aY() + targetParam + UiText.ax());
+                            continue;
+                        }
+
+                        var recordedVal = ParameterExtensions.SetValueFromParameter(targetParamObj, sourceParamObj, distributeVals, elementCount);
+
+                        if (recordedVal)
+                        {
+                            currentResultList.AddResultItem(element, UiText.ay() + targetParam + UiText.aZ());
+                            continue;
+                        }
+
+                        currentResultList.AddResultItem(element, UiText.az() + targetParam + UiText.BA());
+                    }
+                }
+
+                t.Commit();
+            }
+
+            return currentResultList;
+        }
+
+        private static List<ResultItem> EnumerateElements(this Document doc, List<Element> uniqueElementList, string targetParam, bool copyValues)
+        {
+            List<ResultItem> currentResultList = new List<ResultItem>();
+            var defaultVal = App.CurrentDoc.OptionsModel.DefaultVal;
+            var loadingWindow = AddinContext.GetOrCreate();
+
+            foreach (var element in uniqueElementList)
+            {
+                if (element.Document.PathName != doc.PathName) continue;
+
+                if (loadingWindow.UpdateStatus($"{UiText.aw()}{element.Id}") == ExecutionResult.Cancelled) return null;
+
+                var targetParamObj = element.VerifyParameter(targetParam, copyValues, currentResultList);
+
+                if (targetParamObj == null)
+                {
+                    continue;
+                }
+
+                if (defaultVal != null && targetParamObj.StorageType == StorageType.String)
+                {
+                    targetParamObj.Set(defaultVal);
+                    continue;
+                }
+
+                currentResultList.AddResultItem(element, UiText.Ba() + element.Name + UiText.BB());
+            }
+
+            return currentResultList;
+        }
+
+        //verify the parameter exists, is writable, and if editing an empty val
+        private static Parameter VerifyParameter(this Element element, string paramName, bool copyValues, List<ResultItem> currentResultList)
+        {
+            var param = element.LookupParameter(paramName);
+
+            if (param == null)
+            {
+                currentResultList.AddResultItem(element, UiText.Bb() + paramName + UiText.av());
+                return null;
+            }
+
+            if (param.IsReadOnly)
+            {
+                currentResultList.AddResultItem(element, UiText.BC() + paramName + UiText.av());
+                return null;
+            }
+
+            if (copyValues && RoomLinkExtensions.HasStorageValue(param))
+            {
+                currentResultList.AddResultItem(element, UiText.Bc() + paramName + UiText.BD());
+                return null;
+            }
+
+            return param;
+        }
+
+        public static void RunContainerParameterUpdate(this UIApplication uiApp)
+        {
+            var doc = App.Context.ActiveDoc;
+            var linkBridges = App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.ToList<BaseLinkBridge>();
+            var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
+
+            if (tgtElemBridges.Count == 0)
+            {
+                string message = UiText.Bd();
+                MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            var parameterBridgeList = App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection
+                .Cast<ContainerParameterBridge>()
+                .Where(x => !x.SelectedSourceParam.IsPlaceholder)
+                .ToList();
+
+            var groupedElementIdList = parameterBridgeList
+                .Select(x => RoomLinkExtensions.CollectElementIds(x))
+                .ToList();
+
+            var elementCount = groupedElementIdList.Sum(x => x.Count);
+
+            if (elementCount == 0)
+            {
+                string message = UiText.BE();
+                var result = MessageBox.Show(message, UiText.Be(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            var linkedElemCount = tgtElemBridges.Sum(x => x.ElementIds.Count);
+
+            var resultsItemList = new List<ResultItem>();
+
+            var loadingWindow = AddinContext.GetOrCreate();
+            loadingWindow.Setup(App.Context, UiText.BF(),
+                parameterBridgeList.Count * linkedElemCount, UiText.aT(), null, null);
+
+            using (var tg = new TransactionGroup(doc, UiText.Bf()))
+            {
+                tg.Start();
+
+                for (int i = 0; i < parameterBridgeList.Count; i++)
+                {
+                    if (loadingWindow.HasCancelled())
+                    {
+                        break;
+                    }
+
+                    var paramBridge = parameterBridgeList[i];
+                    var uniqueElemList = groupedElementIdList[i];
+
+                    var filteredDocElemDict = paramBridge.GetFilteredElementByDoc(linkBridges, tgtElemBridges);
+
+                    resultsItemList.AddRange(
+                        paramBridge.RunSingleRenumberer(uniqueElemList, filteredDocElemDict, tgtElemBridges));
+
+                }
+
+                if (loadingWindow.HasCancelled()) //rollback if get cancelled
+                {
+                    resultsItemList.Clear();
+                    tg.RollBack();
+                }
+                else
+                {
+                    if (tg.GetStatus() == TransactionStatus.Started) tg.Assimilate();
+                }
+
+            }
+
+            loadingWindow.ResetWindow();
+
+            App.Context.ResultsItems = resultsItemList;
+
+            var sortingOption = new List<SortDescription> { new SortDescription(UiText.aU(), ListSortDirection.Ascending) };
+            App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
+        }
+
+        private static Dictionary<SpatialElement, List<Element>> GetFilteredElementByDoc(this ContainerParameterBridge paramBridge, List<BaseLinkBridge> linkBridges, List<LinkTransformContext> tgtElemBridges)
+        {
+            var loadingWindow = AddinContext.GetOrCreate();
+            var filteredDocElemDict = new Dictionary<SpatialElement, List<Element>>();
+   
+            //get filtered doc element ids
+            for (int i = 0; i < linkBridges.Count; i++)
+            {
+                var linkDoc = tgtElemBridges[i];
+                var linkBridge = linkBridges[i];
+
+                var filteredElemDict = RoomLinkExtensions.SplitLinkElementsByRoom(linkBridge, paramBridge, linkDoc);
+
+                if (loadingWindow.HasCancelled())
+                {
+                    break;
+                }
+
+                foreach (var kv in filteredElemDict)
+                {
+                    if (!filteredDocElemDict.ContainsKey(kv.Key))
+                        filteredDocElemDict[kv.Key] = new List<Element>();
+                    filteredDocElemDict[kv.Key].AddRange(kv.Value);
+                }
+            }
+
+            return filteredDocElemDict;
+        }
+
+        private static List<ResultItem> RunSingleRenumberer(
+            this BaseParameterBridge paramBridge, 
+            List<ElementId> uniqueElementIds,
+            Dictionary<SpatialElement, List<Element>> filteredDocElemDict,
+            List<LinkTransformContext> tgtDocList)
+        {
+            var doc = App.Context.ActiveDoc;
+            var sourceParam = paramBridge.SelectedSourceParam.Name;
+            var targetParam = paramBridge.SelectedTargetParam.Name;
+            var copyValues = !paramBridge.OverwriteVals;
+
+            var loadingWindow = AddinContext.GetOrCreate();
+
+            var eleIdList = filteredDocElemDict.Keys.Select(k => k.Id).ToList();
+            var filteredLinkElemList = uniqueElementIds.Except(eleIdList).Select(id => doc.GetElement(id)).ToList();
+
+            var currentResultList = new List<ResultItem>();
+
+            using (var t = new Transaction(doc, UiText.BG()))
+            {
+                t.Start();
+
+                var errorLogList = doc.EnumerateElements(filteredLinkElemList, targetParam, copyValues);
+
+                if (loadingWindow.HasCancelled())
+                {
+                    t.RollBack();
+                    return currentResultList;
+                }
+
+                currentResultList.AddRange(errorLogList);
+
+                foreach (var kv in filteredDocElemDict)
+                {
+                    var documentElement = kv.Key;
+
+                    if (!uniqueElementIds.Contains(documentElement.Id)) continue;
+
+                    var targetParamObj = documentElement.VerifyParameter(targetParam, copyValues, currentResultList);
+                    if (targetParamObj == null) continue;
+
+                    for (var i = 0; i < kv.Value.Count; i++)
+                    {
+                        var element = kv.Value[i];
+
+                        var sourceParamObj = element.LookupParameter(sourceParam);
+                        if (sourceParamObj == null) continue;
+
+                        if (i == 0)
+                        {
+                            if (ParameterExtensions.SetValueFromParameter(targetParamObj, sourceParamObj, false, 1))
+                            {
+                                currentResultList.AddResultItem(documentElement, UiText.Bg() + targetParam + UiText.aZ());
+                                continue;
+                            }
+
+                            currentResultList.AddResultItem(documentElement, UiText.BH() + targetParam + UiText.BA());
+                            continue;
+                        }
+
+                        if (paramBridge.CombineVals)
+                        {
+                            ParameterExtensions.AddParameterValue(targetParamObj, sourceParamObj);
+                            continue;
+                        }
+
+                        break;
+
+                    }
+
+                }
+
+                t.Commit();
+            }
+
+            return currentResultList;
+        }
+
+        public static void RunExpandingContainerUpdate(this UIApplication uiApp)
+        {
+            var doc = App.Context.ActiveDoc;
+            var linkBridges = App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.ToList<BaseLinkBridge>();
+            var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
+
+            if (tgtElemBridges.Count == 0)
+            {
+                string message = UiText.Bd();
+                MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            var parameterBridgeList = App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection
+                .Cast<ExpandingContainerBridge>()
+                .ToList();
+
+            var groupedElementIdList = parameterBridgeList
+                .Select(x => RoomLinkExtensions.CollectElementIds(x))
+                .ToList();
+
+            var elementCount = groupedElementIdList.Sum(x => x.Count);
+
+            if (elementCount == 0)
+            {
+                string message = UiText.BE();
+                var result = MessageBox.Show(message, UiText.Be(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            var resultsItemList = new List<ResultItem>();
+
+            var loadingWindow = AddinContext.GetOrCreate();
+            loadingWindow.Setup(App.Context, UiText.Bh(),
+                elementCount, UiText.aT(), null, null);
+
+            using (var tg = new TransactionGroup(doc, UiText.BI()))
+            {
+                tg.Start();
+
+                for (int i = 0; i < parameterBridgeList.Count; i++)
+                {
+                    if (loadingWindow.HasCancelled())
+                    {
+                        break;
+                    }
+
+                    var paramBridge = parameterBridgeList[i];
+                    var uniqueElemList = groupedElementIdList[i];
+
+                    resultsItemList.AddRange(
+                        paramBridge.RunBoundingSingleRenumberer(uniqueElemList,tgtElemBridges));
+
+                }
+
+                if (loadingWindow.HasCancelled()) //rollback if get cancelled
+                {
+                    resultsItemList.Clear();
+                    tg.RollBack();
+                }
+                else tg.Assimilate();
+            }
+
+            loadingWindow.ResetWindow();
+
+            App.Context.ResultsItems = resultsItemList;
+
+            var sortingOption = new List<SortDescription> { new SortDescription(UiText.aU(), ListSortDirection.Ascending) };
+            App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
+        }
+
+
+        private static List<ResultItem> RunBoundingSingleRenumberer(
+            this ExpandingContainerBridge paramBridge,
+            List<ElementId> uniqueElementIds,
+            List<LinkTransformContext> tgtDocList)
+        {
+            var doc = App.Context.ActiveDoc;
+
+            var currentResultList = new List<ResultItem>();
+
+            var updatedIds = new List<ElementId>();
+
+            var loadingWindow = AddinContext.GetOrCreate();
+
+            var expansionType = paramBridge.ExpansionTypes[paramBridge.SelectedExpansionTypeIndex];
+
+            var (filteredDocElemDict, 
+                excludeFilteredElementIdDict) 
+                = tgtDocList.GroupLinkedElements();
+
+            using (var t = new Transaction(doc, UiText.BI()))
+            {
+                t.Start();
+
+                foreach (var phaseId in RoomLinkExtensions.GetTargetPhaseIds(paramBridge))
+                {
+                    var autoView3DTrial = PhaseViewExtensions.CreatePhasedView3D(doc, phaseId, out PhaseFilter phase);
+
+                    var deleteId = new List<ElementId>
+                    {
+                        autoView3DTrial.Id,
+                        phase.Id
+                    };
+
+                    var refIntersector = RoomLinkExtensions.CreateRoomReferenceIntersector(autoView3DTrial);
+
+                    foreach (var id in uniqueElementIds)
+                    {
+                        if (loadingWindow.UpdateStatus($"{UiText.aw()}{id}") == ExecutionResult.Cancelled)
+                        {
+                            t.RollBack();
+                            return new List<ResultItem>();
+                        }
+
+                        if (updatedIds.Contains(id))
+                        {
+                            continue;
+                        }
+
+                        var documentElement = doc.GetElement(id) as SpatialElement;
+
+                        var successUpdateIntercepts = false;
+
+                        if (expansionType == ExpandDirection.Up)
+                        {
+                            successUpdateIntercepts = documentElement.UpdateUpwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                                excludeFilteredElementIdDict);
+                        }
+                        else if (expansionType == ExpandDirection.Down)
+                        {
+                            successUpdateIntercepts = documentElement.UpdateDownwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                                excludeFilteredElementIdDict);
+                        }
+                        else if (expansionType == ExpandDirection.UpAndDown)
+                        {
+                            var success1 = documentElement.UpdateUpwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                                excludeFilteredElementIdDict);
+                            var success2 = documentElement.UpdateDownwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                                excludeFilteredElementIdDict);
+                            successUpdateIntercepts = success1 || success2;
+                        }
+
+                        if (successUpdateIntercepts)
+                        {
+                            currentResultList.AddResultItem(documentElement, UiText.Bi());
+                            updatedIds.Add(id);
+                        }
+                    }
+
+                    doc.Delete(deleteId);
+                }
+
+                t.Commit();
+            }
+
+            return currentResultList;
+        }
+
+        /// <summary>
+        /// adjust space limit offset based on reference intercepts
+        /// </summary>
+        private static bool UpdateUpwardSpaceIntercept(
+            this SpatialElement element, 
+            ReferenceIntersector refIntersector, 
+            List<LinkTransformContext> tgtDocList,
+            Dictionary<ElementId, List<LinkTransformContext>> filteredDocElementDict,
+            Dictionary<ElementId, List<ElementId>> excludeFilteredIdDict)
+        {
+            var interceptData = RoomLinkExtensions.FindNearestRoomCandidate(element, refIntersector, tgtDocList, ExpandDirection.Up, filteredDocElementDict, excludeFilteredIdDict);
+            if (interceptData == null) return false;
+
+            //get some element offset variables
+            var currentLevelElevation = element.Level.ProjectElevation;
+            var minForParameter = currentLevelElevation;
+
+            var upperLimit = element.GetUpperLimit();
+            if (upperLimit != null) minForParameter = upperLimit.ProjectElevation;
+
+            var offset = element.GetUpperOffset();
+
+            var baseOffset = RoomLinkExtensions.GetBaseOffset(element);
+            var offsetAdjustment = minForParameter - currentLevelElevation - baseOffset + offset;
+
+            var offsetValue = interceptData.Offset - offsetAdjustment;
+
+            if (element is Autodesk.Revit.DB.Architecture.Room room)
+            {
+                room.LimitOffset += offsetValue;
+            }
+            else if (element is Space space)
+            {
+                space.LimitOffset += offsetValue;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// adjust space base offset based on reference intercepts
+        /// </summary>
+        private static bool UpdateDownwardSpaceIntercept(this SpatialElement element,
+            ReferenceIntersector refIntersector,
+            List<LinkTransformContext> tgtDocList,
+            Dictionary<ElementId, List<LinkTransformContext>> filteredDocElementDict,
+            Dictionary<ElementId, List<ElementId>> excludeFilteredIdDict)
+        {
+            var interceptData = RoomLinkExtensions.FindNearestRoomCandidate(element, refIntersector, tgtDocList, ExpandDirection.Down, filteredDocElementDict, excludeFilteredIdDict);
+            if (interceptData == null) return false;
+
+            if (element is Autodesk.Revit.DB.Architecture.Room room)
+            {
+                room.BaseOffset -= interceptData.Offset;
+            }
+            else if (element is Space space)
+            {
+                space.BaseOffset -= interceptData.Offset;
+            }
+
+            return true;
+        }
+
+        private static Level GetUpperLimit(this SpatialElement element)
+        {
+            if (element is Autodesk.Revit.DB.Architecture.Room spaceFormr)
+            {
+                return spaceFormr.UpperLimit;
+            }
+            if (element is Space boundingBox)
+            {
+                return boundingBox.UpperLimit;
+            }
+
+            return null;
+        }
+
+        private static double GetUpperOffset(this SpatialElement element)
+        {
+            if (element is Autodesk.Revit.DB.Architecture.Room spaceFormr)
+            {
+                return spaceFormr.LimitOffset;
+            }
+            if (element is Space boundingBox)
+            {
+                return boundingBox.LimitOffset;
+            }
+
+            return 0;
+        }
+
+        public static (Dictionary<ElementId, List<LinkTransformContext>>, Dictionary<ElementId, List<ElementId>>)
+            GroupLinkedElements(this List<LinkTransformContext> tgtDocsList)
+        {
+            var filteredElementIdDict = tgtDocsList
+                .GroupBy(x => x.ElementId)
+                .ToDictionary(x => x.Key, x => x.ToList());
+
+            var excludeFilteredElementIdDict = tgtDocsList
+                .GroupBy(x => x.ElementId)
+                .ToDictionary(x => x.Key, x => x.Select(y => y.TargetElementId).ToList());
+
+            return (filteredElementIdDict, excludeFilteredElementIdDict);
+        }
+
+        public static void CollectSolids(this GeometryInstance geoInst, List<Solid> emptySolidList, List<Mesh> emptyMeshList)
+
+        {
+            foreach (GeometryObject geoObject in geoInst.GetSymbolGeometry())
+            {
+                if (geoObject is Solid solid && RoomLinkExtensions.GetSafeVolume(solid) > 0)
+                {
+                    emptySolidList.Add(solid);
+                    continue;
+                }
+
+                if (geoObject is Mesh mesh)
+                {
+                    emptyMeshList.Add(mesh);
+                    continue;
+                }
+
+                if (geoObject is GeometryInstance geoObjectInstance)
+                {
+                    geoObjectInstance.CollectSolids(emptySolidList, emptyMeshList);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Pulsate animation.
+        /// Sets/creates a mini brush for pulsating. The color should match the control background.
+        /// We set/create one since app should not assume all controls will have some default background
+        /// </summary>
+        public static void AnimateBackgroundFlash(this ItemsControl lstView, Color animateColor, Color toColor, double duration, int repeatTime)
+        {
+            var brush = lstView.Background as SolidColorBrush;
+
+            if (brush == null || brush.IsFrozen)
+            {
+                brush = new SolidColorBrush(toColor);
+                lstView.Background = brush;
+            }
+
+            if (brush.IsFrozen) brush = brush.Clone();
+
+            lstView.Background = brush;
+
+            var colorAnim = new ColorAnimation
+            {
+                From = brush.Color,
+                To = animateColor,
+                Duration = new Duration(TimeSpan.FromSeconds(duration / (2 * repeatTime))),
+                AutoReverse = true,
+                RepeatBehavior = new RepeatBehavior(repeatTime)
+            };
+
+            brush.BeginAnimation(SolidColorBrush.ColorProperty, colorAnim);
+        }
+
+        /// <summary>
+        /// Gets the brush color of a item control (list view/ list box/ combo box)
+        /// </summary>
+        public static Color GetBackgroundColor(this ItemsControl lstView)
+        {
+            var background = lstView.Background;
+            if (background is SolidColorBrush brush)
+            {
+                return brush.Color;
+            }
+            return Color.FromRgb(255, 255, 255);
+        }
+
+        /// <summary>
+        /// Scrolls a particular item in the list into view and pulsates it.
+        /// This assumes a virtualized ListView
+        /// </summary>
+        public static void FlashListViewItem(this ListView lstView, int idx, Color animateColor, double duration, int repeatTime)
+        {
+            if (idx < 0 || idx >= lstView.Items.Count) return;
+
+            //auto scroll to element if it is outside the displayed bounds.
+            if (lstView.ItemContainerGenerator.ContainerFromIndex(idx) is not ListViewItem listItem)
+            {
+                // Scroll to the item to ensure the container is generated
+                lstView.ScrollIntoView(lstView.Items[idx]);
+
+                // Give the UI a chance to load container
+                lstView.Dispatcher.InvokeAsync(() =>
+                {
+                    if (lstView.ItemContainerGenerator.ContainerFromIndex(idx) is ListViewItem loadedItem)
+                    {
+                        loadedItem.Pulsate(animateColor, duration, repeatTime);
+                    }
+                }, DispatcherPriority.Background);
+
+                return;
+            }
+
+            listItem.Pulsate(animateColor, duration, repeatTime);
+        }
+
+        private static void Pulsate(this ListViewItem listItem, Color animateColor, double duration, int repeatTime)
+        {
+            var brush = listItem.Background as SolidColorBrush;
+
+            if (brush == null || brush.IsFrozen)
+            {
+                brush = new SolidColorBrush(Colors.Transparent);
+                listItem.Background = brush;
+            }
+
+            if (brush.IsFrozen)
+            {
+                brush = brush.Clone();
+                listItem.Background = brush;
+            }
+
+            var colorAnim = new ColorAnimation
+            {
+                From = brush.Color,
+                To = animateColor,
+                Duration = new Duration(TimeSpan.FromSeconds(duration / (2 * repeatTime))),
+                AutoReverse = true,
+                RepeatBehavior = new RepeatBehavior(repeatTime)
+            };
+
+            brush.BeginAnimation(SolidColorBrush.ColorProperty, colorAnim);
+        }
+
+        //log error to be shown at end of process
+        public static void AddResultItem(this List<ResultItem> errorList, Element element, string error)
+        {
+            errorList.Add(new ResultItem
+            {
+                Id = ElementIdConverter.GetIdVal(element.Id),
+                Category = AssemblyHelper.FormatCategory(element.Category?.Name),
+                Name = element.Name,
+                Result = error
+            });
+        }
+
+        //log fatal error
+        public static void ReportException(this Exception ex)
+        {
+            var versionNum = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            App.Context.TelemeTryClient.TrackException(ex, versionNum, true);
+
+            var loadingWindow = AddinContext.GetOrCreate();
+            loadingWindow.ResetWindow();
+        }
+
+    }
+}

@@ -1,0 +1,248 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Serialization;
+using RvRoomLink.ViewModels;
+using System.IO;
+using System;
+using System.Collections.Generic;
+using DataFactory;
+
+namespace RvRoomLink.DataModels
+{
+    [System.Reflection.Obfuscation(Exclude = true)]
+    public class DocData
+    {
+        public string AppName { get; set; }
+
+        public bool Executed { get; set; }
+
+        public LinkViewModel LinkModel { get; set; }
+        public ParamViewModel ParamModel { get; set; }
+        public OptionViewModel OptionsModel { get; set; }
+        public ElementLinkViewModel LinkedElementsViewModel { get; set; }
+        public ContainerParamViewModel ContainerParamViewModel { get; set; }
+        public BoundingElementViewModel BoundingElementsViewModel { get; set; }
+        public ExpandingContainerViewModel ExpandingContainerViewModel { get; set; }
+
+        [XmlIgnore]
+        public x693e9b746503e337.AddinContext RvbUtils { get; set; } = App.Context;
+
+        public DocData(ObservableCollection<CatItem> catData)
+        {
+            AppName = App.Context.AppNameTitl;
+            OptionsModel = new OptionViewModel();
+            LinkModel = new LinkViewModel(new ObservableCollection<BaseLinkBridge>());
+
+            ObservableCollection<PhaseItem> bp_phases = RoomLinkExtensions.GetPhaseItems(App.Context.linkedRvtList);
+
+            ParameterBridgeItem bp = new ParameterBridgeItem(catData){ TargetPhases = bp_phases };
+            ParamModel = new ParamViewModel(new ObservableCollection<BaseParameterBridge>() { bp });
+
+            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.linkedRvtList);
+            
+            InitLinkedElements(catData, bp_phases, allLinks);
+            InitBoundingElements(catData, bp_phases, allLinks);
+        }
+
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public void InitLinkedElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> bp_phases, List<LinkItem> allLinks)
+        {
+            ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.Clone(allLinks));
+            ElementLinkBridge bp01 = new ElementLinkBridge(catData, deepCopyLinks);
+            LinkedElementsViewModel = new ElementLinkViewModel(new ObservableCollection<BaseLinkBridge>() { bp01 });
+
+            //ContainerParameterModel
+            ContainerParameterBridge bp02 = new ContainerParameterBridge() { TargetPhases = bp_phases };
+            ContainerParamViewModel = new ContainerParamViewModel(new ObservableCollection<BaseParameterBridge>() { bp02 });
+        }
+
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public void InitBoundingElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> bp_phases, List<LinkItem> allLinks)
+        {
+            ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.Clone(allLinks));
+            BoundingElementBridge bp03 = new BoundingElementBridge(catData, deepCopyLinks);
+            BoundingElementsViewModel = new BoundingElementViewModel(new ObservableCollection<BaseLinkBridge>() { bp03 });
+
+            // BoundingParameterModel
+            ExpandingContainerBridge bp04 = new ExpandingContainerBridge() { TargetPhases = bp_phases };
+            ExpandingContainerViewModel = new ExpandingContainerViewModel(new ObservableCollection<BaseParameterBridge>() { bp04 });
+        }
+
+        public DocData()
+        {}
+
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public void Save(string file)
+        {
+            using (StreamWriter sw = new StreamWriter(file))
+            {
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(DocData));
+                xmlSerializer.Serialize(sw, this);
+            }
+        }
+
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public static DocData Load(string file)
+        {
+            string content = File.ReadAllText(file);
+
+            System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+            xmlDoc.LoadXml(content);
+
+            System.Xml.XmlNode appNode = xmlDoc.SelectSingleNode(bg.UiText.BM());
+            if (appNode == null) return null;
+
+            System.Xml.XmlNode appNameNode = appNode.FirstChild;
+            if (appNameNode == null) return null;
+            if (appNameNode.InnerText != App.CurrentDoc.AppName) return null;
+
+            // ersetzten alter Namen
+            if (content.Contains(bg.UiText.Bm()))
+            {
+                content = content.Replace(bg.UiText.Bm(), bg.UiText.BN())
+                    .Replace(bg.UiText.Bn(), bg.UiText.BO())
+                    .Replace(bg.UiText.Bo(), bg.UiText.BP())
+                    .Replace(bg.UiText.Bp(), bg.UiText.BQ())
+                    .Replace(bg.UiText.Bq(), bg.UiText.BR());
+            }
+
+            // Eingelesene doc ggf. ergänzen
+            DocData doc = null;
+            using (StringReader sr = new StringReader(content))
+            {
+                try
+                {
+                    XmlSerializer xmlS = new XmlSerializer(typeof(DocData));
+
+                    doc = xmlS.Deserialize(sr) as DocData;
+
+                    if (doc?.LinkModel?.LinkBridgeCollection?.Count > 0)
+                    {
+                        if (doc.LinkedElementsViewModel == null || doc.ContainerParamViewModel == null)
+                        {
+                            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.linkedRvtList);
+                            ObservableCollection<CatItem> catData = RoomLinkExtensions.GetCategoryItems(App.Context.linkedRvtList);
+                            ObservableCollection<PhaseItem> allPhase = RoomLinkExtensions.GetPhaseItems(App.Context.linkedRvtList);
+
+                            doc.InitLinkedElements(catData, allPhase, allLinks);
+                        }
+
+                        if (doc.BoundingElementsViewModel == null || doc.ExpandingContainerViewModel == null)
+                        {
+                            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.linkedRvtList);
+                            ObservableCollection<CatItem> catData = RoomLinkExtensions.GetCategoryItems(App.Context.linkedRvtList);
+                            ObservableCollection<PhaseItem> allPhase = RoomLinkExtensions.GetPhaseItems(App.Context.linkedRvtList);
+
+                            doc.InitBoundingElements(catData, allPhase, allLinks);
+                        }
+                    }
+
+                    return doc;
+                }
+                catch (Exception) { }
+            }
+
+
+            return null;
+        }
+
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public void RefreshLinkBridges()
+        {
+            List<LinkBridgeItem> bpItems = App.CurrentDoc.LinkModel.LinkBridgeCollection.Cast<LinkBridgeItem>().ToList();
+            App.CurrentDoc.LinkModel.RefreshLinks();
+
+            foreach (LinkBridgeItem item in bpItems)
+            {
+                item.DeleteCommand = new AppServices.RelayCommand(item.DeleteBridge, o => true);
+                item.DuplicateCommand = new AppServices.RelayCommand(item.DuplicateBridge, o => true);
+            }
+
+            List<ParameterBridgeItem> elbItems = App.CurrentDoc.ParamModel.ParamBridgeCollection.Cast<ParameterBridgeItem>().ToList();
+            foreach (ParameterBridgeItem elb in elbItems)
+            {
+                elb.DeleteCommand = new AppServices.RelayCommand(elb.DeleteParameterBridge, o => true);
+                elb.DuplicateCommand = new AppServices.RelayCommand(elb.DuplicateParameterBridge, o => true);
+
+                var catName = elb.SelectedCat?.Name;
+                elb.SelectedCat = elb.CatCollection.FirstOrDefault(x => x.Name == catName);
+
+                var pName = elb.SelectedSourceParam?.Name;
+                elb.SelectedSourceParam = elb.SourceParams.FirstOrDefault(x => x.Name == pName);
+
+                var elName = elb.SelectedElemCountParam?.Name;
+                elb.SelectedElemCountParam = elb.SourceParams.FirstOrDefault(x => x.Name == elName);
+
+                var tName = elb.SelectedTargetParam?.Name;
+                elb.SelectedTargetParam = elb.TargetParams.FirstOrDefault(x => x.Name == tName);
+
+                var pdName = elb.SelectedTargetPhase?.Name;
+                elb.SelectedTargetPhase = elb.TargetPhases.FirstOrDefault(x => x.Name == pdName);
+            }
+
+            BridgeExtensions.WarnUnusedFilters(App.CurrentDoc.ParamModel.ParamBridgeCollection.ToList());
+        }
+
+
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public void RefreshElementLinks()
+        {
+            List<ElementLinkBridge> bpItems = App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.Cast<ElementLinkBridge>().ToList();
+            App.CurrentDoc.LinkedElementsViewModel.RefreshLinks();
+
+            foreach (ElementLinkBridge item in bpItems)
+            {
+                var catName = item.SelectedCat?.Name;
+                item.SelectedCat = item.CatCollection.FirstOrDefault(x => x.Name == catName);
+
+                item.DeleteCommand = new AppServices.RelayCommand(item.DeleteBridge, o => true);
+                item.DuplicateCommand = new AppServices.RelayCommand(item.DuplicateBridge, o => true);
+            }
+
+            List<ContainerParameterBridge> elbItems = App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Cast<ContainerParameterBridge>().ToList();
+            foreach (ContainerParameterBridge elb in elbItems)
+            {
+                elb.DeleteCommand = new AppServices.RelayCommand(elb.ExecuteDelete, o => true);
+                elb.DuplicateCommand = new AppServices.RelayCommand(elb.ExecuteDuplicate, o => true);
+
+                var pName = elb.SelectedSourceParam?.Name;
+                elb.SelectedSourceParam = elb.SourceParams.FirstOrDefault(x => x.Name == pName);
+
+                var tName = elb.SelectedTargetParam?.Name;
+                elb.SelectedTargetParam = elb.TargetParams.FirstOrDefault(x => x.Name == tName);
+
+                var pdName = elb.SelectedTargetPhase?.Name;
+                elb.SelectedTargetPhase = elb.TargetPhases.FirstOrDefault(x => x.Name == pdName);
+            }
+
+            BridgeExtensions.WarnUnusedFilters(App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.ToList());
+        }
+        [System.Reflection.Obfuscation(Exclude = false)]
+        public void RefreshBoundingElements()
+        {
+            List<BoundingElementBridge> bpItems = App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.Cast<BoundingElementBridge>().ToList();
+            App.CurrentDoc.BoundingElementsViewModel.RefreshLinks();
+
+            foreach (BoundingElementBridge item in bpItems)
+            {
+                var catName = item.SelectedCat?.Name;
+                item.SelectedCat = item.CatCollection.FirstOrDefault(x => x.Name == catName);
+
+                item.DeleteCommand = new AppServices.RelayCommand(item.DeleteBridge, o => true);
+                item.DuplicateCommand = new AppServices.RelayCommand(item.DuplicateBridge, o => true);
+            }
+
+            List<ExpandingContainerBridge> elbItems = App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Cast<ExpandingContainerBridge>().ToList();
+            foreach (ExpandingContainerBridge elb in elbItems)
+            {
+                elb.DeleteCommand = new AppServices.RelayCommand(elb.ExecuteDelete, o => true);
+                elb.DuplicateCommand = new AppServices.RelayCommand(elb.ExecuteDuplicate, o => true);
+
+                var pdName = elb.SelectedTargetPhase?.Name;
+                elb.SelectedTargetPhase = elb.TargetPhases.FirstOrDefault(x => x.Name == pdName);
+            }
+
+            BridgeExtensions.WarnUnusedFilters(App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.ToList());
+        }
+    }
+}

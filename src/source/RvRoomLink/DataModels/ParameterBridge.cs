@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Input;
+using System.Xml.Serialization;
+using Autodesk.Revit.DB;
+using AppServices;
+using DataFactory;
+using RvRoomLink.Utils;
+using RvRoomLink.ViewModels;
+using RvUtils;
+
+namespace RvRoomLink.DataModels
+{
+    [Obfuscation(Exclude = true)]
+    [XmlInclude(typeof(ParameterBridgeItem))]
+    [XmlInclude(typeof(ContainerParameterBridge))]
+    [XmlInclude(typeof(ExpandingContainerBridge))]
+    public class BaseParameterBridge : ObservableBase
+    {
+        private ObservableCollection<PhaseItem> _targetPhases;
+        public ObservableCollection<PhaseItem> TargetPhases
+        {
+            get { return _targetPhases; }
+            set
+            {
+                _targetPhases = value;
+                NotifyPropertyChanged(UiText.BV());
+            }
+        }
+        private PhaseItem _selectedTargetPhase;
+        public PhaseItem SelectedTargetPhase
+        {
+            get { return _selectedTargetPhase; }
+            set
+            {
+                _selectedTargetPhase = value;
+                NotifyPropertyChanged(UiText.Bv());
+            }
+        }
+        private ObservableCollection<SourceParamItem> _sourceParams;
+        public ObservableCollection<SourceParamItem> SourceParams
+        {
+            get { return _sourceParams; }
+            set
+            {
+                _sourceParams = value;
+                NotifyPropertyChanged(UiText.x());
+            }
+        }
+        private SourceParamItem _selectedSourceParam;
+        public SourceParamItem SelectedSourceParam
+        {
+            get { return _selectedSourceParam; }
+            set
+            {
+                _selectedSourceParam = value;
+                NotifyPropertyChanged(UiText.Y());
+            }
+        }
+        private ObservableCollection<TargetParamItem> _targetParams;
+        public ObservableCollection<TargetParamItem> TargetParams
+        {
+            get { return _targetParams; }
+            set
+            {
+                _targetParams = value;
+                NotifyPropertyChanged(UiText.BW());
+            }
+        }
+        private TargetParamItem _selectedTargetParam;
+        public TargetParamItem SelectedTargetParam
+        {
+            get { return _selectedTargetParam; }
+            set
+            {
+                _selectedTargetParam = value;
+                NotifyPropertyChanged(UiText.Bw());
+            }
+        }
+        private bool _includePreviousPhases;
+        public bool IncludePreviousPhases
+        {
+            get { return _includePreviousPhases; }
+            set
+            {
+                _includePreviousPhases = value;
+                NotifyPropertyChanged(UiText.Bt());
+            }
+        }
+        private bool _overwriteVals;
+        public bool OverwriteVals
+        {
+            get { return _overwriteVals; }
+            set
+            {
+                _overwriteVals = value;
+                NotifyPropertyChanged(UiText.ae());
+            }
+        }
+        private bool _combineVals;
+        public bool CombineVals
+        {
+            get { return _combineVals; }
+            set
+            {
+                _combineVals = value;
+                NotifyPropertyChanged(UiText.BX());
+            }
+        }
+
+        private bool _useFilters;
+        public bool UseFilters
+        {
+            get { return _useFilters; }
+            set
+            {
+                _useFilters = value;
+                NotifyPropertyChanged(UiText.y());
+            }
+        }
+
+        private ObservableCollection<FilterItem> _filters;
+        public ObservableCollection<FilterItem> Filters
+        {
+            get { return _filters; }
+            set
+            {
+                _filters = value;
+                NotifyPropertyChanged(UiText.Z());
+            }
+        }
+
+        private FilterItem _selectedFilter;
+        public FilterItem SelectedFilter
+        {
+            get { return _selectedFilter; }
+            set
+            {
+                _selectedFilter = value;
+                NotifyPropertyChanged(UiText.z());
+            }
+        }
+
+        public BaseParameterBridge()
+        {
+            SourceParams = new ObservableCollection<SourceParamItem>();
+            TargetParams = new ObservableCollection<TargetParamItem>();
+            TargetPhases = new ObservableCollection<PhaseItem>();
+            UseFilters = false;
+            Filters = new ObservableCollection<FilterItem>();
+            LoadFilters();
+            CombineVals = true;
+            OverwriteVals = true;
+        }
+
+        [Obfuscation(Exclude = false)]
+        public void RefreshSourceParams(List<SourceParamItem> list)
+        {
+            string selectedParamName = SelectedSourceParam?.Name;
+
+            SourceParams.Clear();
+
+            var distinctList = list.DeepClone();
+            if (distinctList.Count == 0)
+            {
+                var i = new SourceParamItem()
+                {
+                    IsPlaceholder = true,
+                    Name = UiText.Bx(),
+                };
+
+                SourceParams.Add(i);
+                SelectedSourceParam = i;
+            }
+            else
+            {
+                SourceParams = new ObservableCollection<SourceParamItem>(distinctList.GroupBy(x => x.Name).Select(x => x.First()).OrderBy(i => i.Name));
+
+                var source = new SourceParamItem()
+                {
+                    Name = UiText.Bu(),
+                    IsPlaceholder = true,
+                };
+                SourceParams.Insert(0, source);
+
+                if (selectedParamName == null)
+                    SelectedSourceParam = source;
+                else
+                {
+                    var match = SourceParams.Where(x => x.Name == selectedParamName).FirstOrDefault();
+                    if (match != null)
+                    {
+                        SelectedSourceParam = match;
+                    }
+                }
+
+            }
+
+        }
+
+        [Obfuscation(Exclude = false)]
+        public void RefreshTargetParams(List<TargetParamItem> list)
+        {
+            if (list == null)
+                return;
+
+            string currentParamName = SelectedTargetParam?.Name;
+
+            TargetParams.Clear();
+
+            if (list.Count == 0)
+            {
+                var i = new TargetParamItem()
+                {
+                    Name = UiText.BY(),
+                };
+
+                TargetParams = new ObservableCollection<TargetParamItem> { (i) };
+                SelectedTargetParam = i;
+            }
+            else
+            {
+                // select the previously selected item
+                if (currentParamName != null)
+                {
+                    var specificParam = list.Where(x => x.Name == currentParamName).FirstOrDefault();
+                    if (specificParam != null)
+                    {
+                        SelectedTargetParam = specificParam;
+                    }
+                }
+
+                TargetParams = new ObservableCollection<TargetParamItem>(list.GroupBy(x => x.Name).Select(x => x.First()).OrderBy(i => i.Name));
+            }
+        }
+
+        [Obfuscation(Exclude = false)]
+        public void LoadFilters()
+        {
+            var filterElements = new List<FilterItem>(new FilteredElementCollector(App.Context.Doc)
+                .OfClass(typeof(ParameterFilterElement))
+                .Select(x => new FilterItem()
+                {
+                    Name = x.Name,
+                    Id = x.Id.GetLongValue()
+                })
+                .OrderBy(x => x.Name));
+
+            string currentFilterName = SelectedFilter?.Name;
+
+            Filters.Clear();
+            filterElements.ForEach(x => Filters.Add(x));
+
+            var placeholder = new FilterItem() { IsPlaceholder = true };
+
+            if (!filterElements.Any())
+                placeholder.Name = UiText.BU();
+            else
+                placeholder.Name = UiText.Bu();
+
+            Filters.Insert(0, placeholder);
+
+            if (currentFilterName != null)
+                SelectedFilter = Filters.FirstOrDefault(x => x.Name == currentFilterName);
+            else
+                SelectedFilter = placeholder;
+
+        }
+
+        [Obfuscation(Exclude = false)]
+        public void LoadTargetPhases()
+        {
+            Document doc = App.Context.Doc;
+
+            string currentPhaseName = SelectedTargetPhase?.Name;
+
+            TargetPhases = doc.GetPhaseItems();
+            if (!string.IsNullOrEmpty(currentPhaseName))
+            {
+                foreach (var item in TargetPhases)
+                {
+                    if (item.Name == currentPhaseName)
+                    {
+                        SelectedTargetPhase = item;
+                        break;
+                    }
+                }
+            }
+        }
+    }
+
+    [Obfuscation(Exclude = true)]
+    public class ContainerParameterBridge : BaseParameterBridge
+    {
+        private ObservableCollection<ContainerType> _containerTypes;
+        [XmlIgnore]
+        public ObservableCollection<ContainerType> ContainerTypes
+        {
+            get { return _containerTypes; }
+            set
+            {
+                if (value != _containerTypes)
+                {
+                    _containerTypes = value;
+                    NotifyPropertyChanged(UiText.bd());
+                }
+            }
+        }
+
+        private int _selectedContainerTypeIndex;
+        public int SelectedContainerTypeIndex
+        {
+            get { return _selectedContainerTypeIndex; }
+            set
+            {
+                if (_selectedContainerTypeIndex != value)
+                {
+                    _selectedContainerTypeIndex = value;
+                    if (!App.IsRefreshing)
+                        App.CurrentDoc.ContainerParamViewModel.RefreshContainers();
+                    NotifyPropertyChanged(UiText.bE());
+                }
+            }
+        }
+
+        [XmlIgnore]
+        public ICommand DuplicateCommand  { get; set; }
+
+        [XmlIgnore]
+        public ICommand DeleteCommand { get; set; }
+
+        // standard constructor
+        public ContainerParameterBridge() : base()
+        {
+            ContainerTypes = new ObservableCollection<ContainerType>(Enum.GetValues(typeof(ContainerType)).Cast<ContainerType>());
+            SelectedContainerTypeIndex = ContainerTypes.IndexOf(ContainerType.Space);
+            DuplicateCommand = new RelayCommand(ExecuteDuplicate, (o) => { return true; });
+            DeleteCommand = new RelayCommand(ExecuteDelete, (o) => { return true; });
+        }
+
+        [Obfuscation(Exclude = false)]
+        public void ExecuteDelete(object param)
+        {
+            if (App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Count == 1)
+            {
+                string msg = UiText.bc();
+                MessageBox.Show(msg, UiText.bD(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            var item = param as ContainerParameterBridge;
+            App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Remove(item);
+        }
+
+        // duplicate item
+        [Obfuscation(Exclude = false)]
+        public void ExecuteDuplicate(object param)
+        {
+            ContainerParamViewModel vm = App.CurrentDoc.ContainerParamViewModel;
+            ContainerParameterBridge item = param as ContainerParameterBridge;
+            int index = vm.ParamBridgeCollection.IndexOf(item) + 1;
+            
+            vm.ParamBridgeCollection.Insert(index, item.GetDuplicatedParamItem());
+            vm.IndexChanged?.Invoke(index);
+        }
+
+        [Obfuscation(Exclude = false)]
+        private ContainerParameterBridge GetDuplicatedParamItem()
+        {
+            App.IsRefreshing = true;
+
+            var newItem = new ContainerParameterBridge()
+            {
+                SourceParams = new ObservableCollection<SourceParamItem>(SourceParams.ToList().DeepClone()),
+                TargetParams = new ObservableCollection<TargetParamItem>(TargetParams.ToList().DeepClone()),
+                TargetPhases = new ObservableCollection<PhaseItem>(TargetPhases.ToList().DeepClone()),
+                SelectedContainerTypeIndex = SelectedContainerTypeIndex,
+                IncludePreviousPhases = IncludePreviousPhases,
+                OverwriteVals = OverwriteVals,
+                UseFilters = UseFilters,
+                Filters = new ObservableCollection<FilterItem>(Filters.ToList().DeepClone()),
+            };
+
+            string phaseName = SelectedTargetPhase?.Name;
+            newItem.SelectedTargetPhase = newItem.TargetPhases.FirstOrDefault(x => x.Name == phaseName);
+
+            string sourceParamName = SelectedSourceParam?.Name;
+            newItem.SelectedSourceParam = newItem.SourceParams.FirstOrDefault(x => x.Name == sourceParamName);
+
+            string targetParamName = SelectedTargetParam?.Name;
+            newItem.SelectedTargetParam = newItem.TargetParams.FirstOrDefault(x => x.Name == targetParamName);
+
+            string filterName = SelectedFilter?.Name;
+            newItem.SelectedFilter =  newItem.Filters.FirstOrDefault(x => x.Name == filterName);
+
+            App.IsRefreshing = false;
+
+            return newItem;
+        }
+
+    }
+
+    [Obfuscation(Exclude = true)]
+    public class ExpandingContainerBridge : BaseParameterBridge
+    {
+        private ObservableCollection<ContainerType> _containerTypes;
+        [XmlIgnore]
+        public ObservableCollection<ContainerType> ContainerTypes
+        {
+            get { return _containerTypes; }
+            set
+            {
+                if (value != _containerTypes)
+                {
+                    _containerTypes = value;
+                    NotifyPropertyChanged(UiText.bd());
+                }
+            }
+        }
+
+        private int _selectedContainerTypeIndex;
+        public int SelectedContainerTypeIndex
+        {
+            get { return _selectedContainerTypeIndex; }
+            set
+            {
+                if (_selectedContainerTypeIndex != value)
+                {
+                    _selectedContainerTypeIndex = value;
+                    NotifyPropertyChanged(UiText.bE());
+                }
+            }
+        }
+
+        private ObservableCollection<ExpandDirection> _expansionTypes;
+        [XmlIgnore]
+        public ObservableCollection<ExpandDirection> ExpansionTypes
+        {
+            get { return _expansionTypes; }
+            set
+            {
+                if (value != _expansionTypes)
+                {
+                    _expansionTypes = value;
+                    NotifyPropertyChanged(UiText.be());
+                }
+            }
+        }
+
+        private int _selectedExpansionTypeIndex;
+        public int SelectedExpansionTypeIndex
+        {
+            get { return _selectedExpansionTypeIndex; }
+            set
+            {
+                if (_selectedExpansionTypeIndex != value)
+                {
+                    _selectedExpansionTypeIndex = value;
+                    NotifyPropertyChanged(UiText.bF());
+                }
+            }
+        }
+
+        [XmlIgnore]
+        public ICommand DuplicateCommand { get; set; }
+
+        [XmlIgnore]
+        public ICommand DeleteCommand { get; set; }
+
+        public ExpandingContainerBridge() : base()
+        {
+            ContainerTypes = new ObservableCollection<ContainerType>(Enum.GetValues(typeof(ContainerType)).Cast<ContainerType>());
+            SelectedContainerTypeIndex = ContainerTypes.IndexOf(ContainerType.Space);
+            ExpansionTypes = new ObservableCollection<ExpandDirection>(Enum.GetValues(typeof(ExpandDirection)).Cast<ExpandDirection>());
+            SelectedExpansionTypeIndex = ExpansionTypes.IndexOf(ExpandDirection.Up);
+            DuplicateCommand = new RelayCommand(ExecuteDuplicate, (o) => true);
+            DeleteCommand = new RelayCommand(ExecuteDelete, (o) => true);
+        }
+
+        [Obfuscation(Exclude = false)]
+        public void ExecuteDelete(object param)
+        {
+            if (App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Count == 1)
+            {
+                string msg = UiText.bc();
+                MessageBox.Show(msg, UiText.bD(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            var item = param as ExpandingContainerBridge;
+            App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Remove(item);
+        }
+
+        // duplicate item
+        [Obfuscation(Exclude = false)]
+        public void ExecuteDuplicate(object param)
+        {
+            ExpandingContainerViewModel vm = App.CurrentDoc.ExpandingContainerViewModel;
+
+            ExpandingContainerBridge item = param as ExpandingContainerBridge;
+            int index = vm.ParamBridgeCollection.IndexOf(item) + 1;
+
+            vm.ParamBridgeCollection.Insert(index, item.GetDuplicatedParamItem());
+            vm.IndexChanged?.Invoke(index);
+        }
+
+        [Obfuscation(Exclude = false)]
+        ExpandingContainerBridge GetDuplicatedParamItem()
+        {
+            App.IsRefreshing = true;
+
+            var newItem = new ExpandingContainerBridge()
+            {
+                UseFilters = UseFilters,
+                IncludePreviousPhases = IncludePreviousPhases,
+                SelectedContainerTypeIndex = SelectedContainerTypeIndex,
+                SelectedExpansionTypeIndex = SelectedExpansionTypeIndex,
+                TargetPhases = new ObservableCollection<PhaseItem>(TargetPhases.ToList().DeepClone()),
+                Filters = new ObservableCollection<FilterItem>(Filters.ToList().DeepClone()),
+            };
+
+            string phaseName = SelectedTargetPhase?.Name;
+            newItem.SelectedTargetPhase = newItem.TargetPhases.FirstOrDefault(x => x.Name == phaseName);
+
+            string filterName = SelectedFilter?.Name;
+            newItem.SelectedFilter = newItem.Filters.FirstOrDefault(x => x.Name == filterName);
+            App.IsRefreshing = false;
+
+            return newItem;
+        }
+    }
+}
