@@ -47,6 +47,7 @@ namespace RvRoomLink
                 Context = new AddinCore.AddinContext(aid, assemblyName, ver, productName, companyName, productHelpUrl);
                 Context.UiControlledApp = application;
                 Context.ControlledApp = application.ControlledApplication;
+                Context.ControlledApp.DocumentClosing += OnDocumentClosing;
                 Context.Settings = Context.Manager.LoadSettings();
                 Context.Manager.Initialize();
 
@@ -160,31 +161,31 @@ namespace RvRoomLink
 
             if (mode == ModeKind.First)
             {
-                CurrentDoc.LinkModel.Refresh();
-                CurrentDoc.ParamModel.Refresh();
+                CurrentDoc.LinkModel.RefreshLinks();
+                CurrentDoc.ParamModel.RefreshParams();
             }
             else if (mode == ModeKind.Second)
             {
                 if (CurrentDoc.LinkedElementsViewModel != null)
                 {
-                    CurrentDoc.LinkedElementsViewModel.Refresh();
+                    CurrentDoc.LinkedElementsViewModel.RefreshLinks();
                 }
 
                 if (CurrentDoc.ContainerParamViewModel != null)
                 {
-                    CurrentDoc.ContainerParamViewModel.Refresh();
+                    CurrentDoc.ContainerParamViewModel.RefreshContainers();
                 }
             }
             else if (mode == ModeKind.Third)
             {
                 if (CurrentDoc.BoundingElementsViewModel != null)
                 {
-                    CurrentDoc.BoundingElementsViewModel.Refresh();
+                    CurrentDoc.BoundingElementsViewModel.RefreshLinks();
                 }
 
                 if (CurrentDoc.ExpandingContainerViewModel != null)
                 {
-                    CurrentDoc.ExpandingContainerViewModel.Refresh();
+                    CurrentDoc.ExpandingContainerViewModel.RefreshExpandingContainers();
                 }
             }
 

@@ -35,7 +35,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 			if (value != _catCollection)
 			{
 				_catCollection = value;
-				NotifyOfPropertyChange("CatCollection");
+				OnPropertyChanged("CatCollection");
 			}
 		}
 	}
@@ -56,7 +56,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 					List<TargetParamItem> list = RoomLinkExtensions.GetCategoryParamItems(_selectedCat);
 					RefreshTargetParams(list);
 				}
-				NotifyOfPropertyChange("SelectedCat");
+				OnPropertyChanged("SelectedCat");
 			}
 		}
 	}
@@ -70,7 +70,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 		set
 		{
 			_distributeValue = value;
-			NotifyOfPropertyChange("DistributeValue");
+			OnPropertyChanged("DistributeValue");
 		}
 	}
 
@@ -83,7 +83,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 		set
 		{
 			_recordElementCount = value;
-			NotifyOfPropertyChange("RecordElementCount");
+			OnPropertyChanged("RecordElementCount");
 		}
 	}
 
@@ -96,7 +96,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 		set
 		{
 			_selectedElemCountParam = value;
-			NotifyOfPropertyChange("SelectedElemCountParam");
+			OnPropertyChanged("SelectedElemCountParam");
 		}
 	}
 
@@ -170,17 +170,17 @@ public class ParameterBridgeItem : BaseParameterBridge
 	private ParameterBridgeItem CloneParameterBridge(ParameterBridgeItem a)
 	{
 		App.IsRefreshing = true;
-		ParameterBridgeItem parameterBridgeItem = new ParameterBridgeItem(new ObservableCollection<CatItem>(ListCopier.GetClone(a.CatCollection.ToList())))
+		ParameterBridgeItem parameterBridgeItem = new ParameterBridgeItem(new ObservableCollection<CatItem>(ListCopier.DeepCopy(a.CatCollection.ToList())))
 		{
-			SourceParams = new ObservableCollection<SourceParamItem>(ListCopier.GetClone(a.SourceParams.ToList())),
-			TargetParams = new ObservableCollection<TargetParamItem>(ListCopier.GetClone(a.TargetParams.ToList())),
-			TargetPhases = new ObservableCollection<PhaseItem>(ListCopier.GetClone(a.TargetPhases.ToList())),
+			SourceParams = new ObservableCollection<SourceParamItem>(ListCopier.DeepCopy(a.SourceParams.ToList())),
+			TargetParams = new ObservableCollection<TargetParamItem>(ListCopier.DeepCopy(a.TargetParams.ToList())),
+			TargetPhases = new ObservableCollection<PhaseItem>(ListCopier.DeepCopy(a.TargetPhases.ToList())),
 			IncludePreviousPhases = a.IncludePreviousPhases,
 			DistributeValue = a.DistributeValue,
 			OverwriteVals = a.OverwriteVals,
 			UseFilters = a.UseFilters,
 			RecordElementCount = a.RecordElementCount,
-			Filters = new ObservableCollection<FilterItem>(ListCopier.GetClone(a.Filters.ToList()))
+			Filters = new ObservableCollection<FilterItem>(ListCopier.DeepCopy(a.Filters.ToList()))
 		};
 		string catName = a.SelectedCat?.Name;
 		parameterBridgeItem.SelectedCat = parameterBridgeItem.CatCollection.FirstOrDefault((CatItem x) => x.Name == catName);

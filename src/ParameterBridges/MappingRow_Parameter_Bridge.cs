@@ -8,9 +8,8 @@ using RvRoomLink.DataModels;
 using RvRoomLink.ViewModels;
 using RevitHelpers;
 using RevitLinkModels;
-using x318f93524337b7dc;
-using x48f48d1623759550;
-using x693e9b746503e337;
+using AddinCore;
+using RvUtils.Components;
 #nullable disable
 
 namespace DataFactory;
@@ -23,9 +22,9 @@ public static class RoomLinkExtensions
     private static int windowCategoryId = 0;
     private static List<int> spatialCategoryIds = new List<int>()
     {
-        ElementIdConverter.x6d58bcd61c285530(new ElementId(BuiltInCategory.OST_Rooms)),
-        ElementIdConverter.x6d58bcd61c285530(new ElementId(BuiltInCategory.OST_Areas)),
-        ElementIdConverter.x6d58bcd61c285530(new ElementId(BuiltInCategory.OST_MEPSpaces))
+        ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_Rooms)),
+        ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_Areas)),
+        ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_MEPSpaces))
     };
 
     public static ElementOffset FindNearestRoomCandidate(this SpatialElement spatialElement, ReferenceIntersector intersector, List<LinkTransformContext> linkSources, ExpandDirection direction, Dictionary<ElementId, List<LinkTransformContext>> sourcesByHitId, Dictionary<ElementId, List<ElementId>> categoryIdsBySource)
@@ -58,7 +57,7 @@ public static class RoomLinkExtensions
                     if (source.Document.IsLinked)
                         found = source.Document.GetElement(reference.LinkedElementId);
                     else
-                        found = App.Context.L.GetElement(reference.ElementId);
+                        found = App.Context.ActiveDocument.GetElement(reference.ElementId);
                     if (found == null || !categoryIds.Contains(found.Category.Id))
                         continue;
                     candidates.Add(new ElementOffset
@@ -73,7 +72,7 @@ public static class RoomLinkExtensions
                 ElementId activeDocumentId = new ElementId((long)App.InitialIndex);
                 if (!categoryIdsBySource.TryGetValue(activeDocumentId, out List<ElementId> activeCategoryIds))
                     continue;
-                found = App.Context.L.GetElement(reference.ElementId);
+                found = App.Context.ActiveDocument.GetElement(reference.ElementId);
                 if (found != null && activeCategoryIds.Contains(found.Category.Id))
                 {
                     candidates.Add(new ElementOffset
@@ -201,7 +200,7 @@ public static class RoomLinkExtensions
                 continue;
             list.Add(new CatItem()
             {
-                IdInt = ElementIdConverter.x6d58bcd61c285530(category.Id),
+                IdInt = ElementIdConverter.ToInt(category.Id),
                 Name = category.Name
             });
         }
@@ -372,7 +371,7 @@ public static class RoomLinkExtensions
                 {
                     if (host.GetType() == typeof (Wall))
                     {
-                        int idInt = ElementIdConverter.x6d58bcd61c285530(familyInstance.Id);
+                        int idInt = ElementIdConverter.ToInt(familyInstance.Id);
                         XYZ center = (XYZ) null;
                         if (!locationCache.TryGetValue(idInt, out center))
                         {
@@ -508,7 +507,7 @@ public static class RoomLinkExtensions
                         list.Add(point - offset);
                     if (facing != null)
                     {
-                        XYZ xyz = facing * AppServices.AssemblyHelper.x40c769b614b46c1c(tolerance);
+                        XYZ xyz = facing * AppServices.AssemblyHelper.MillimetersToFeet(tolerance);
                         if (nudgeFront)
                         {
                             list.Add(point + xyz);
@@ -528,7 +527,7 @@ public static class RoomLinkExtensions
                     }
                     if (hand != null)
                     {
-                        XYZ xyz = hand * AppServices.AssemblyHelper.x40c769b614b46c1c(tolerance);
+                        XYZ xyz = hand * AppServices.AssemblyHelper.MillimetersToFeet(tolerance);
                         if (nudgeRight)
                         {
                             list.Add(point + xyz);
@@ -556,14 +555,14 @@ public static class RoomLinkExtensions
                         Transform transform = curve.ComputeDerivatives(0.5, true);
                         XYZ normalize = transform.BasisX.Normalize();
                         XYZ normal = XYZ.BasisZ.CrossProduct(normalize).Normalize();
-                        double distance = AppServices.AssemblyHelper.x40c769b614b46c1c(tolerance / 2.0);
+                        double distance = AppServices.AssemblyHelper.MillimetersToFeet(tolerance / 2.0);
                         Wall wall = element as Wall;
                         if (wall != null)
                         {
                             halfWidth = wall.WallType.Width / 2.0;
                             distance += halfWidth;
                             double baseOffset = wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
-                            baseOffset += AppServices.AssemblyHelper.x40c769b614b46c1c(1500.0);
+                            baseOffset += AppServices.AssemblyHelper.MillimetersToFeet(1500.0);
                             curvePoint = curvePoint + new XYZ(0.0, 0.0, baseOffset);
                         }
                         side = normal * distance;
@@ -583,7 +582,7 @@ public static class RoomLinkExtensions
             }
             if (list.Count == 0 || halfWidth == -1.0)
             {
-                int idInt = ElementIdConverter.x6d58bcd61c285530(element.Id);
+                int idInt = ElementIdConverter.ToInt(element.Id);
                 XYZ center = (XYZ) null;
                 if (!locationCache.TryGetValue(idInt, out center))
                 {
@@ -685,7 +684,7 @@ public static class RoomLinkExtensions
             if (phaseStatus == ElementOnPhaseStatus.Existing || phaseStatus == ElementOnPhaseStatus.New)
             {
                 Category category = familyInstance.Category;
-                int? categoryId = category == null ? (int?) null : ElementIdConverter.x6d58bcd61c285530(category.Id);
+                int? categoryId = category == null ? (int?) null : ElementIdConverter.ToInt(category.Id);
                 List<ElementId> activeElementIds = selectedLinkBridges.First(source => !source.Document.IsLinked).ElementIds;
                 ContainerType? containerType = selectedLinkBridges.Where(source => source.IsEnabled).FirstOrDefault()?.ContainerType;
                 bool isRoom = containerType == ContainerType.Room;
@@ -741,7 +740,7 @@ public static class RoomLinkExtensions
                     }
                     if (spatialElement != null)
                     {
-                        int key = ElementIdConverter.x6d58bcd61c285530(spatialElement.Id);
+                        int key = ElementIdConverter.ToInt(spatialElement.Id);
                         if (dictionary.ContainsKey(key))
                             dictionary[key] = dictionary[key] + 1;
                         else
@@ -770,7 +769,7 @@ public static class RoomLinkExtensions
      Dictionary<int, XYZ> dictLocationRegister)
     {
         EnsureOpeningCategoryIds();
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         SpatialElement spatialElement1 = (SpatialElement) null;
         ContainerType containerType = mappingRowMerged.ContainerTypes[mappingRowMerged.SelectedContainerTypeIndex];
         FamilyInstance familyInstance1 = null;
@@ -778,7 +777,7 @@ public static class RoomLinkExtensions
         if (checkFamilyInstance)
         {
             Category category = familyInstance1.Category;
-            int? categoryId = category == null ? (int?) null : ElementIdConverter.x6d58bcd61c285530(category.Id);
+            int? categoryId = category == null ? (int?) null : ElementIdConverter.ToInt(category.Id);
             foreach (Phase phase in targetPhases)
             {
                 ElementOnPhaseStatus phaseStatus = familyInstance1.GetPhaseStatus(phase.Id);
@@ -826,7 +825,7 @@ public static class RoomLinkExtensions
             }
             if (spatialElement2 != null)
             {
-                int key = ElementIdConverter.x6d58bcd61c285530(spatialElement2.Id);
+                int key = ElementIdConverter.ToInt(spatialElement2.Id);
                 if (dictionary.ContainsKey(key))
                     dictionary[key] = dictionary[key] + 1;
                 else
@@ -846,13 +845,13 @@ public static class RoomLinkExtensions
     {
         if (doorCategoryId == 0)
         {
-            Category category = App.Context.L.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
-            doorCategoryId = ElementIdConverter.x6d58bcd61c285530(category.Id);
+            Category category = App.Context.ActiveDocument.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
+            doorCategoryId = ElementIdConverter.ToInt(category.Id);
         }
         if (windowCategoryId == 0)
         {
-            Category category = App.Context.L.Settings.Categories.get_Item(BuiltInCategory.OST_Windows);
-            windowCategoryId = ElementIdConverter.x6d58bcd61c285530(category.Id);
+            Category category = App.Context.ActiveDocument.Settings.Categories.get_Item(BuiltInCategory.OST_Windows);
+            windowCategoryId = ElementIdConverter.ToInt(category.Id);
         }
     }
 
@@ -868,17 +867,17 @@ public static class RoomLinkExtensions
 
     public static ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>> SplitElementsByRoom(this BaseParameterBridge bridge, List<ElementId> eIds, List<LinkTransformContext> selectedLinkBridges, bool useCheckedFamInstPhase)
     {
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         Phase phase = document.FindPhaseByName(bridge.SelectedTargetPhase.Name);
         Dictionary<ElementId, double> dictWallPair = document.GetWallWidthsByInsert();
         Dictionary<int, XYZ> dictLocationRegister = new Dictionary<int, XYZ>();
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
-        ProgressMonitor progressMonitor = AddinContext.xfaae7cba24429f33();
+        ProgressMonitor progressMonitor = AddinContext.GetOrCreate();
         List<Element> elementList = new List<Element>();
         Dictionary<SpatialElement, List<Element>> dictionary = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
         foreach (ElementId eidRevit in eIds)
         {
-            if (progressMonitor.xc7b1c3c93ff8225e(bg.UiText.Bk() + eidRevit) == ProgressStatus.ExecutionResult.Cancelled)
+            if (progressMonitor.UpdateStatus(bg.UiText.Bk() + eidRevit) == ExecutionResult.Cancelled)
                 return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>((Dictionary<SpatialElement, List<Element>>) null, (List<Element>) null);
             Element element = document.GetElement(eidRevit);
             if (element != null && element.IsValidObject)
@@ -913,13 +912,13 @@ public static class RoomLinkExtensions
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
         Dictionary<ElementId, double> dictionary1 = linkDocument.GetWallWidthsByInsert();
         Dictionary<int, XYZ> dictionary2 = new Dictionary<int, XYZ>();
-        ProgressMonitor progressMonitor = AddinContext.xfaae7cba24429f33();
+        ProgressMonitor progressMonitor = AddinContext.GetOrCreate();
         bool useCheckedFamInstPhase = linkBridge.SelectedLink.IdInt == App.InitialIndex;
         List<Phase> list = linkBridge.GetLinkPhaseIds().Select(phaseId => linkDocument.GetElement(phaseId) as Phase).ToList<Phase>();
         Dictionary<SpatialElement, List<Element>> dictLinkHostByContainerOut = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
         foreach (ElementId element1 in elementIdList)
         {
-            if (progressMonitor.xc7b1c3c93ff8225e(bg.UiText.Bk() + element1) == ProgressStatus.ExecutionResult.Cancelled)
+            if (progressMonitor.UpdateStatus(bg.UiText.Bk() + element1) == ExecutionResult.Cancelled)
                 return (Dictionary<SpatialElement, List<Element>>) null;
             Element element2 = linkDocument.GetElement(element1);
             if (element2 != null)
@@ -941,8 +940,8 @@ public static class RoomLinkExtensions
 
     public static List<ElementId> CollectElementIds(this BaseParameterBridge bridge)
     {
-        Document ljhBridgeDoc = App.Context.L;
-        List<ElementId> list1 = App.Context.M.Selection.GetElementIds().ToList<ElementId>();
+        Document ljhBridgeDoc = App.Context.ActiveDocument;
+        List<ElementId> list1 = App.Context.UiDocument.Selection.GetElementIds().ToList<ElementId>();
         CatItem catItem = bridge.GetSelectedCategory();
         if (catItem == null)
             return new List<ElementId>();
@@ -997,7 +996,7 @@ public static class RoomLinkExtensions
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
                 if (!isEligible)
                     continue;
-                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                if (ElementIdConverter.ToInt(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
                 {
                     if (elementFilter == null || elementFilter.PassesFilter(element))
                         elementIdList.Add(element.Id);
@@ -1065,7 +1064,7 @@ public static class RoomLinkExtensions
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
                 if (!isEligible)
                     continue;
-                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                if (ElementIdConverter.ToInt(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
                 {
                     if (elementFilter == null || elementFilter.PassesFilter(element))
                         elementIdList.Add(element.Id);
@@ -1130,7 +1129,7 @@ public static class RoomLinkExtensions
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
                 if (!isEligible)
                     continue;
-                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                if (ElementIdConverter.ToInt(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
                 {
                     if (elementFilter == null || elementFilter.PassesFilter(element))
                         elementIdList.Add(element.Id);
@@ -1198,7 +1197,7 @@ public static class RoomLinkExtensions
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
                 if (!isEligible)
                     continue;
-                if (ElementIdConverter.x6d58bcd61c285530(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
+                if (ElementIdConverter.ToInt(element.CreatedPhaseId) == -1 || phaseStatusFilter.PassesFilter(element))
                 {
                     if (elementFilter == null || elementFilter.PassesFilter(element))
                         elementIdList.Add(element.Id);
@@ -1254,7 +1253,7 @@ public static class RoomLinkExtensions
         foreach (Mesh mesh in meshList)
             list1.AddRange((IEnumerable<XYZ>) mesh.Vertices);
         if (boundsTransform != null)
-            list1.Select<XYZ, XYZ>(point => boundsTransform.OfPoint(point)).ToList<XYZ>();
+            list1 = list1.Select<XYZ, XYZ>(point => boundsTransform.OfPoint(point)).ToList<XYZ>();
         return list1;
     }
 
@@ -1263,7 +1262,7 @@ public static class RoomLinkExtensions
         bool guessPoints = App.CurrentDoc.OptionsModel.UseGuessPoints;
         double result;
         double.TryParse(App.CurrentDoc.OptionsModel.GuessTolerance, out result);
-        XYZ offset = new XYZ(0.0, 0.0, AppServices.AssemblyHelper.x40c769b614b46c1c(result));
+        XYZ offset = new XYZ(0.0, 0.0, AppServices.AssemblyHelper.MillimetersToFeet(result));
         return new PointPlacement()
         {
             Rotation = result,
@@ -1301,8 +1300,8 @@ public static class RoomLinkExtensions
 
     public static double GetWallSearchRadius(this Element host, Dictionary<ElementId, double> dictWallPair)
     {
-        Document document = App.Context.L;
-        double offsetFromWall = AppServices.AssemblyHelper.x40c769b614b46c1c(50.0);
+        Document document = App.Context.ActiveDocument;
+        double offsetFromWall = AppServices.AssemblyHelper.MillimetersToFeet(50.0);
         if (host?.GetType() == typeof(Wall))
         {
             Wall wall1 = host as Wall;
@@ -1375,7 +1374,7 @@ public static class RoomLinkExtensions
     {
         if (title == null)
             return (Document)null;
-        foreach (Document document in App.Context.l.Documents)
+        foreach (Document document in App.Context.Application.Documents)
         {
             if (document.Title.Contains(title))
                 return document;
@@ -1464,13 +1463,13 @@ public static class RoomLinkExtensions
                 foreach (Phase phase in revitLinkInstance.GetLinkDocument().Phases)
                     list2.Add(new PhaseItem()
                     {
-                        IdInt = ElementIdConverter.x6d58bcd61c285530(phase.Id),
+                        IdInt = ElementIdConverter.ToInt(phase.Id),
                         Name = phase.Name
                     });
                 list1.Add(new LinkItem()
                 {
-                    Name = AppServices.AssemblyHelper.x02ed0b6531746051(revitLinkInstance),
-                    IdInt = ElementIdConverter.x6d58bcd61c285530(revitLinkInstance.Id),
+                    Name = AppServices.AssemblyHelper.GetLinkName(revitLinkInstance),
+                    IdInt = ElementIdConverter.ToInt(revitLinkInstance.Id),
                     Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) list2)
                 });
             }
@@ -1479,7 +1478,7 @@ public static class RoomLinkExtensions
         foreach (Phase phase in ljhBridgeDoc.Phases)
             list3.Add(new PhaseItem()
             {
-                IdInt = ElementIdConverter.x6d58bcd61c285530(phase.Id),
+                IdInt = ElementIdConverter.ToInt(phase.Id),
                 Name = phase.Name
             });
         list1.Insert(0, new LinkItem()
@@ -1513,7 +1512,7 @@ public static class RoomLinkExtensions
 
     public static List<TargetParamItem> GetTargetParamItems(this ContainerType containerType)
     {
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         BuiltInCategory builtInCategory = containerType == ContainerType.Room ? BuiltInCategory.OST_Rooms : BuiltInCategory.OST_MEPSpaces;
         ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
         Element element = new FilteredElementCollector(document)
@@ -1548,15 +1547,15 @@ public static class RoomLinkExtensions
         if (catItem == null)
             return (List<TargetParamItem>) null;
         int idInt = catItem.IdInt;
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         List<Element> list2;
         if (catItem.Name == App.RibbonTabName)
         {
-            list2 = App.Context.M.Selection.GetElementIds().Select<ElementId, Element>(elementId => document.GetElement(elementId)).ToList<Element>();
+            list2 = App.Context.UiDocument.Selection.GetElementIds().Select<ElementId, Element>(elementId => document.GetElement(elementId)).ToList<Element>();
         }
         else
         {
-            FilteredElementCollector elementCollector = new FilteredElementCollector(App.Context.L).WhereElementIsNotElementType();
+            FilteredElementCollector elementCollector = new FilteredElementCollector(App.Context.ActiveDocument).WhereElementIsNotElementType();
             if (catItem.Name != App.TabTitle)
             {
                 list2 = elementCollector.OfCategoryId(new ElementId((long)idInt))
@@ -1569,7 +1568,7 @@ public static class RoomLinkExtensions
             {
                 list2 = elementCollector.ToElements()
                     .Where<Element>(element => element.Category != null && element.Category.IsVisibleInUI)
-                    .GroupBy<Element, int>(element => ElementIdConverter.x6d58bcd61c285530(element.Category.Id))
+                    .GroupBy<Element, int>(element => ElementIdConverter.ToInt(element.Category.Id))
                     .SelectMany<IGrouping<int, Element>, IGrouping<ElementId, Element>>(categoryGroup => categoryGroup.GroupBy<Element, ElementId>(element => element.GetTypeId()))
                     .Where<IGrouping<ElementId, Element>>(group => group.Key != (ElementId) null)
                     .Select<IGrouping<ElementId, Element>, Element>(group => group.FirstOrDefault<Element>())
@@ -1617,10 +1616,10 @@ public static class RoomLinkExtensions
             if (linkBridgeItem.SelectedLink != null)
             {
                 ElementId elementId = new ElementId((long)linkBridgeItem.SelectedLink.IdInt);
-                Document document = App.Context.L;
-                if (ElementIdConverter.x6d58bcd61c285530(elementId) != App.InitialIndex)
+                Document document = App.Context.ActiveDocument;
+                if (ElementIdConverter.ToInt(elementId) != App.InitialIndex)
                 {
-                    if (App.Context.L.GetElement(elementId) is RevitLinkInstance revitLinkInstance)
+                    if (App.Context.ActiveDocument.GetElement(elementId) is RevitLinkInstance revitLinkInstance)
                         document = revitLinkInstance.GetLinkDocument();
                     else
                         continue;
@@ -1663,10 +1662,10 @@ public static class RoomLinkExtensions
             {
                 Document document = (Document)null;
                 if (selectedLink.IdInt == App.InitialIndex)
-                    document = App.Context.L;
+                    document = App.Context.ActiveDocument;
                 else
                 {
-                    Element linkElement = App.Context.L.GetElement(new ElementId((long)selectedLink.IdInt));
+                    Element linkElement = App.Context.ActiveDocument.GetElement(new ElementId((long)selectedLink.IdInt));
                     if (linkElement == null)
                         continue;
                     if (linkElement is RevitLinkInstance revitLinkInstance)
@@ -1926,9 +1925,9 @@ public static class RoomLinkExtensions
                 str = parameter.AsInteger().ToString();
                 break;
             case StorageType.Double:
-                if (AppServices.AssemblyHelper.xec8a1c293ab96ef2(parameter))
+                if (AppServices.AssemblyHelper.HasUnitType(parameter))
                 {
-                    if (AppServices.AssemblyHelper.xec8a1c293ab96ef2(pReference))
+                    if (AppServices.AssemblyHelper.HasUnitType(pReference))
                     {
                         double num = UnitUtils.ConvertFromInternalUnits(parameter.AsDouble(), pReference.GetUnitTypeId());
                         if (divideCheck)
@@ -1953,7 +1952,7 @@ public static class RoomLinkExtensions
 
     public static List<XYZ> GetDependentElementPoints(this Element element)
     {
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         List<XYZ> xyzList = new List<XYZ>();
         IList<ElementId> dependentElements = element.GetDependentElements((ElementFilter)null);
         foreach (ElementId id in dependentElements)
@@ -1977,7 +1976,7 @@ public static class RoomLinkExtensions
 
     public static BoundingBoxXYZ GetElementBoundingBox(this Element element)
     {
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         if (element == null)
             return (BoundingBoxXYZ)null;
         BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;
@@ -2026,7 +2025,7 @@ public static class RoomLinkExtensions
             string name = phase.Name;
             PhaseItem phaseItem = new PhaseItem()
             {
-                IdInt = ElementIdConverter.x6d58bcd61c285530(phase.Id),
+                IdInt = ElementIdConverter.ToInt(phase.Id),
                 Name = name
             };
             list1.Add(phaseItem);
@@ -2093,7 +2092,7 @@ public static class RoomLinkExtensions
 
     public static List<double> GetBoundingDimensions(this Element element)
     {
-        Document document = App.Context.L;
+        Document document = App.Context.ActiveDocument;
         BoundingBoxXYZ boundingBox = element != null ? element.GetElementBoundingBox() : (BoundingBoxXYZ)null;
         if (boundingBox == null)
             return (List<double>)null;

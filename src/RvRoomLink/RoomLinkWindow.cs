@@ -25,16 +25,16 @@ public partial class RoomLinkWindow : Window {
         }
 [System.Reflection.Obfuscation(Exclude=false)]
         private void AttachCallbacks() {
-            if ((RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.FlashRowAction == null)) {
-                RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.FlashRowAction = FlashExpandingContainerRow;
+            if ((RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.IndexChanged == null)) {
+                RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.IndexChanged = FlashExpandingContainerRow;
             }
-            if ((RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.FlashRowAction == null)) {
-                RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.FlashRowAction = FlashBoundingElementRow;
+            if ((RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.IndexChanged == null)) {
+                RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.IndexChanged = FlashBoundingElementRow;
             }
             foreach (BaseLinkBridge key in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
                 if ((key.SelectionChangedAction == null)) {
                     key.SelectionChangedAction = delegate()  {
-                        RvRoomLink.App.CurrentDoc.ContainerParamViewModel.Refresh();
+                        RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.RefreshExpandingContainers();
                     };
                 }
             }
@@ -142,7 +142,7 @@ public partial class RoomLinkWindow : Window {
                 } else {
                     RvRoomLink.App.CurrentDoc = e;
                     this.RebindData();
-                    RvRoomLink.App.DocCache[RvRoomLink.App.Context.Document.PathName] = RvRoomLink.App.CurrentDoc;
+                    RvRoomLink.App.DocCache[RvRoomLink.App.Context.ActiveDocument.PathName] = RvRoomLink.App.CurrentDoc;
                 }
             }
             RvRoomLink.App.IsRefreshing = false;

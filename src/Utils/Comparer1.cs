@@ -16,6 +16,6 @@ public class CategoryEqualityComparer : IEqualityComparer<Category>
 
 	public int GetHashCode(Category obj)
 	{
-		return ElementIdConverter.IntegerValue(obj.Id);
+		return ElementIdConverter.ToInt(obj.Id);
 	}
 }

@@ -54,7 +54,7 @@ namespace RvRoomLink.ViewModels
         public void RefreshLinkBridges()
         {
             // Create a new ObservableCollection from the document's links
-            var newLinks = new ObservableCollection<LinkItem>(RoomLinkExtensions.GetLinkItems(App.Context.Doc));
+            var newLinks = new ObservableCollection<LinkItem>(RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument));
 
             if (LinkBridgeCollection.Count == 0)
             {
@@ -77,7 +77,7 @@ namespace RvRoomLink.ViewModels
 
                     // Update the Links collection
                     linkBridge.Links = new ObservableCollection<LinkItem>(
-                        AppServices.ListCopier.Copy(newLinks.ToList()));
+                        AppServices.ListCopier.DeepCopy(newLinks.ToList()));
 
                     // Restore the selections
                     linkBridge.SelectedLink = linkBridge.Links.FirstOrDefault(x => x.Name == selectedLinkName);

@@ -20,8 +20,8 @@ namespace RvRoomLink.ViewModels
         [Obfuscation(Exclude = false)]
         public void AddBoundingElement()
         {
-            var links = new ObservableCollection<LinkItem>(RoomLinkExtensions.GetLinkItems(App.Context.Doc));
-            var categories = RoomLinkExtensions.GetCategoryItems(App.Context.Doc);
+            var links = new ObservableCollection<LinkItem>(RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument));
+            var categories = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
 
             var boundingElemBridge = new BoundingElementBridge(categories, links);
             LinkBridgeCollection.Add(boundingElemBridge);

@@ -21,8 +21,8 @@ namespace RvRoomLink.ViewModels
         [Obfuscation(Exclude = false)]
         public void AddElementLink()
         {
-            var links = new ObservableCollection<LinkItem>(RoomLinkExtensions.GetLinkItems(App.Context.Doc));
-            var categories = RoomLinkExtensions.GetCategoryItems(App.Context.Doc);
+            var links = new ObservableCollection<LinkItem>(RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument));
+            var categories = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
 
             var elemLinkBridge = new ElementLinkBridge(categories, links)
             { SelectionChangedAction = () => App.CurrentDoc.ContainerParamViewModel.RefreshContainers() };

@@ -39,7 +39,7 @@ namespace RvRoomLink.ViewModels
         [Obfuscation(Exclude = false)]
         public void AddParam()
         {
-            var links = RoomLinkExtensions.GetCategoryItems(App.Context.Doc);
+            var links = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
             var paramBridgeItem = new ParameterBridgeItem(links);
 
             ParamBridgeCollection.Add(paramBridgeItem);

@@ -101,7 +101,7 @@ namespace RvRoomLink.DataModels
                 IncludePreviousPhases = source.IncludePreviousPhases,
                 Phases = new ObservableCollection<PhaseItem>(AppServices.ListCopier.DeepCopy(source.Phases.ToList())),
                 Filters = new ObservableCollection<FilterItem>(AppServices.ListCopier.DeepCopy(source.Filters.ToList())),
-                SelectionChangedAction = () => App.CurrentDoc.ExpandingContainerViewModel.RefreshLinks()
+                SelectionChangedAction = () => App.CurrentDoc.ExpandingContainerViewModel.RefreshExpandingContainers()
             };
         
             String catName = source.SelectedCat?.Name;

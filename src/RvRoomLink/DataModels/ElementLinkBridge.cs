@@ -75,7 +75,7 @@ namespace RvRoomLink.DataModels
             {
                 var userControl = obj as ElementLinkBridge;
                 App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.Remove(userControl);
-                App.CurrentDoc.ContainerParamViewModel.RefreshLinks();
+                App.CurrentDoc.ContainerParamViewModel.RefreshContainers();
             }
         }
         [System.Reflection.Obfuscation(Exclude = false)]
@@ -102,7 +102,7 @@ namespace RvRoomLink.DataModels
                 IncludePreviousPhases = source.IncludePreviousPhases,
                 Phases = new ObservableCollection<PhaseItem>(AppServices.ListCopier.DeepCopy(source.Phases.ToList())),
                 Filters = new ObservableCollection<FilterItem>(AppServices.ListCopier.DeepCopy(source.Filters.ToList())),
-                SelectionChangedAction = () => App.CurrentDoc.ContainerParamViewModel.RefreshLinks()
+                SelectionChangedAction = () => App.CurrentDoc.ContainerParamViewModel.RefreshContainers()
             };
         
             String catName = source.SelectedCat?.Name;

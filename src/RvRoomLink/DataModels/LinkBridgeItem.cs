@@ -72,7 +72,7 @@ namespace RvRoomLink.DataModels
             {
                 var userControl = obj as LinkBridgeItem;
                 App.CurrentDoc.LinkModel.LinkBridgeCollection.Remove(userControl);
-                App.CurrentDoc.ParamModel.RefreshLinks();
+                App.CurrentDoc.ParamModel.RefreshParams();
             }
         }
         [System.Reflection.Obfuscation(Exclude = false)]
@@ -98,7 +98,7 @@ namespace RvRoomLink.DataModels
                 Links = new ObservableCollection<LinkItem>(AppServices.ListCopier.DeepCopy(source.Links.ToList())),
                 Phases = new ObservableCollection<PhaseItem>(AppServices.ListCopier.DeepCopy(source.Phases.ToList())),
                 Filters = new ObservableCollection<FilterItem>(AppServices.ListCopier.DeepCopy(source.Filters.ToList())),
-                SelectionChangedAction = () => App.CurrentDoc.ParamModel.RefreshLinks()
+                SelectionChangedAction = () => App.CurrentDoc.ParamModel.RefreshParams()
             };
 
             clone.SelectedContainerTypeIndex = source.SelectedContainerTypeIndex;

@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using Converters;
+using RevitHelpers;
 using RvRoomLink.DataModels;
 
 namespace DataFactory;

@@ -2,6 +2,11 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
+using AddinCore;
+using AppServices;
+using RevitHelpers;
+using RvUtils;
+using RvUtils.Components;
 using RevitLinkModels;
 using RvRoomLink;
 using RvRoomLink.DataModels;
@@ -65,7 +70,7 @@ namespace DataFactory
 
         public static void WarnUnusedFilters(this List<BaseParameterBridge> paramBridgeCollection)
         {
-            var filtersInDoc = new FilteredElementCollector(App.Context.ActiveDoc)
+            var filtersInDoc = new FilteredElementCollector(App.Context.ActiveDocument)
                 .OfClass(typeof(ParameterFilterElement))
                 .Cast<Element>()
                 .Select(f => f.Name)
@@ -96,7 +101,7 @@ namespace DataFactory
 
         public static void RunParameterBridgeUpdate(this UIApplication uiApp)
         {
-            var doc = App.Context.ActiveDoc;
+            var doc = App.Context.ActiveDocument;
             var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc,
                 App.CurrentDoc.LinkModel.LinkBridgeCollection.ToList<BaseLinkBridge>());
 
@@ -181,7 +186,7 @@ namespace DataFactory
             var (filteredDocElemDict, filteredLinkElemList) = RoomLinkExtensions.SplitElementsByRoom(paramBridge, uniqueElementIds, tgtDocList, hasElementLinkBridgeFilters);
             if (filteredDocElemDict == null || filteredLinkElemList == null) return new List<ResultItem>();
 
-            var doc = App.Context.ActiveDoc;
+            var doc = App.Context.ActiveDocument;
             string sourceParam = paramBridge.SelectedSourceParam.Name;
             string targetParam = paramBridge.SelectedTargetParam.Name;
             bool copyValues = !paramBridge.OverwriteVals;
@@ -225,7 +230,7 @@ namespace DataFactory
                         var elemCountParam = documentElement.LookupParameter(selectedElemCountParamName);
                         if (elemCountParam != null)
                         {
-                            var recorded = AssemblyHelper.TrySetParamValue(elemCountParam, elementCount.ToString());
+                            var recorded = AssemblyHelper.SetFromString(elemCountParam, elementCount.ToString());
                             if (recorded) currentResultList.AddResultItem(documentElement, UiText.aV() + selectedElemCountParamName + UiText.av());
                         }
                     }
@@ -334,7 +339,7 @@ namespace DataFactory
 
         public static void RunContainerParameterUpdate(this UIApplication uiApp)
         {
-            var doc = App.Context.ActiveDoc;
+            var doc = App.Context.ActiveDocument;
             var linkBridges = App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.ToList<BaseLinkBridge>();
             var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
 
@@ -447,7 +452,7 @@ namespace DataFactory
             Dictionary<SpatialElement, List<Element>> filteredDocElemDict,
             List<LinkTransformContext> tgtDocList)
         {
-            var doc = App.Context.ActiveDoc;
+            var doc = App.Context.ActiveDocument;
             var sourceParam = paramBridge.SelectedSourceParam.Name;
             var targetParam = paramBridge.SelectedTargetParam.Name;
             var copyValues = !paramBridge.OverwriteVals;
@@ -521,7 +526,7 @@ namespace DataFactory
 
         public static void RunExpandingContainerUpdate(this UIApplication uiApp)
         {
-            var doc = App.Context.ActiveDoc;
+            var doc = App.Context.ActiveDocument;
             var linkBridges = App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.ToList<BaseLinkBridge>();
             var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
 
@@ -596,7 +601,7 @@ namespace DataFactory
             List<ElementId> uniqueElementIds,
             List<LinkTransformContext> tgtDocList)
         {
-            var doc = App.Context.ActiveDoc;
+            var doc = App.Context.ActiveDocument;
 
             var currentResultList = new List<ResultItem>();
 
@@ -913,7 +918,7 @@ namespace DataFactory
         {
             errorList.Add(new ResultItem
             {
-                Id = ElementIdConverter.GetIdVal(element.Id),
+                Id = ElementIdConverter.ToInt(element.Id),
                 Category = AssemblyHelper.FormatCategory(element.Category?.Name),
                 Name = element.Name,
                 Result = error

@@ -25,7 +25,7 @@ namespace RvRoomLink.DataModels
         public ExpandingContainerViewModel ExpandingContainerViewModel { get; set; }
 
         [XmlIgnore]
-        public x693e9b746503e337.AddinContext RvbUtils { get; set; } = App.Context;
+        public AddinCore.AddinContext RvbUtils { get; set; } = App.Context;
 
         public DocData(ObservableCollection<CatItem> catData)
         {
@@ -33,12 +33,12 @@ namespace RvRoomLink.DataModels
             OptionsModel = new OptionViewModel();
             LinkModel = new LinkViewModel(new ObservableCollection<BaseLinkBridge>());
 
-            ObservableCollection<PhaseItem> bp_phases = RoomLinkExtensions.GetPhaseItems(App.Context.linkedRvtList);
+            ObservableCollection<PhaseItem> bp_phases = RoomLinkExtensions.GetPhaseItems(App.Context.ActiveDocument);
 
             ParameterBridgeItem bp = new ParameterBridgeItem(catData){ TargetPhases = bp_phases };
             ParamModel = new ParamViewModel(new ObservableCollection<BaseParameterBridge>() { bp });
 
-            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.linkedRvtList);
+            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument);
             
             InitLinkedElements(catData, bp_phases, allLinks);
             InitBoundingElements(catData, bp_phases, allLinks);
@@ -47,7 +47,7 @@ namespace RvRoomLink.DataModels
         [System.Reflection.Obfuscation(Exclude = false)]
         public void InitLinkedElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> bp_phases, List<LinkItem> allLinks)
         {
-            ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.Clone(allLinks));
+            ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.DeepCopy(allLinks));
             ElementLinkBridge bp01 = new ElementLinkBridge(catData, deepCopyLinks);
             LinkedElementsViewModel = new ElementLinkViewModel(new ObservableCollection<BaseLinkBridge>() { bp01 });
 
@@ -59,7 +59,7 @@ namespace RvRoomLink.DataModels
         [System.Reflection.Obfuscation(Exclude = false)]
         public void InitBoundingElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> bp_phases, List<LinkItem> allLinks)
         {
-            ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.Clone(allLinks));
+            ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.DeepCopy(allLinks));
             BoundingElementBridge bp03 = new BoundingElementBridge(catData, deepCopyLinks);
             BoundingElementsViewModel = new BoundingElementViewModel(new ObservableCollection<BaseLinkBridge>() { bp03 });
 
@@ -120,18 +120,18 @@ namespace RvRoomLink.DataModels
                     {
                         if (doc.LinkedElementsViewModel == null || doc.ContainerParamViewModel == null)
                         {
-                            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.linkedRvtList);
-                            ObservableCollection<CatItem> catData = RoomLinkExtensions.GetCategoryItems(App.Context.linkedRvtList);
-                            ObservableCollection<PhaseItem> allPhase = RoomLinkExtensions.GetPhaseItems(App.Context.linkedRvtList);
+                            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument);
+                            ObservableCollection<CatItem> catData = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
+                            ObservableCollection<PhaseItem> allPhase = RoomLinkExtensions.GetPhaseItems(App.Context.ActiveDocument);
 
                             doc.InitLinkedElements(catData, allPhase, allLinks);
                         }
 
                         if (doc.BoundingElementsViewModel == null || doc.ExpandingContainerViewModel == null)
                         {
-                            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.linkedRvtList);
-                            ObservableCollection<CatItem> catData = RoomLinkExtensions.GetCategoryItems(App.Context.linkedRvtList);
-                            ObservableCollection<PhaseItem> allPhase = RoomLinkExtensions.GetPhaseItems(App.Context.linkedRvtList);
+                            List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument);
+                            ObservableCollection<CatItem> catData = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
+                            ObservableCollection<PhaseItem> allPhase = RoomLinkExtensions.GetPhaseItems(App.Context.ActiveDocument);
 
                             doc.InitBoundingElements(catData, allPhase, allLinks);
                         }

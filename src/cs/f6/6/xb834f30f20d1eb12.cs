@@ -15,7 +15,7 @@ namespace RvRoomLink.DataModels
     [XmlInclude(typeof(LinkBridgeItem))]
     [XmlInclude(typeof(ElementLinkBridge))]
     [XmlInclude(typeof(BoundingElementBridge))]
-    public class BaseLinkBridge : x413990df07749ba2.ObservableBase
+    public class BaseLinkBridge : RvRoomLink.ViewModels.ObservableBase
     {
         private LinkItem _selectedLink;
         private PhaseItem _selectedPhase;
@@ -50,7 +50,7 @@ namespace RvRoomLink.DataModels
                         }
                     }
 
-                    RaisePropertyChanged(bg.UiText.Br());
+                    OnPropertyChanged(bg.UiText.Br());
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedPhase = value; 
-                RaisePropertyChanged(bg.UiText.BS());
+                OnPropertyChanged(bg.UiText.BS());
             }
         }
         public ObservableCollection<LinkItem> Links
@@ -69,7 +69,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _links = value; 
-                RaisePropertyChanged(bg.UiText.Bs());
+                OnPropertyChanged(bg.UiText.Bs());
             }
         }
         public ObservableCollection<PhaseItem> Phases
@@ -78,7 +78,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _phases = value; 
-                RaisePropertyChanged(bg.UiText.BT());
+                OnPropertyChanged(bg.UiText.BT());
             }
         }
         public bool IncludePreviousPhases
@@ -87,7 +87,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _includePreviousPhases = value; 
-                RaisePropertyChanged(bg.UiText.Bt());
+                OnPropertyChanged(bg.UiText.Bt());
             }
         }
 
@@ -97,7 +97,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _useFilters = value; 
-                RaisePropertyChanged(bg.UiText.y());
+                OnPropertyChanged(bg.UiText.y());
             }
         }
         public ObservableCollection<FilterItem> Filters
@@ -106,7 +106,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _filters = value; 
-                RaisePropertyChanged(bg.UiText.Z());
+                OnPropertyChanged(bg.UiText.Z());
             }
         }
 
@@ -116,7 +116,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedFilter = value; 
-                RaisePropertyChanged(bg.UiText.z());
+                OnPropertyChanged(bg.UiText.z());
             }
         }
 
@@ -150,7 +150,7 @@ namespace RvRoomLink.DataModels
 
             List<FilterItem> items = new FilteredElementCollector(doc)
                 .OfClass(typeof(ParameterFilterElement))
-                .Select(x => new FilterItem() { Name = x.Name, Id = x48f48d1623759550.ElementIdConverter.ToInt(x.Id) })
+                .Select(x => new FilterItem() { Name = x.Name, Id = RevitHelpers.ElementIdConverter.ToInt(x.Id) })
                 .OrderBy(x => x.Name).ToList();
 
             string currentFilterName = SelectedFilter?.Name;

@@ -9,7 +9,7 @@ using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using AppServices;
 using DataFactory;
-using RvRoomLink.Utils;
+using RevitHelpers;
 using RvRoomLink.ViewModels;
 using RvUtils;
 
@@ -28,7 +28,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _targetPhases = value;
-                NotifyPropertyChanged(UiText.BV());
+                OnPropertyChanged(UiText.BV());
             }
         }
         private PhaseItem _selectedTargetPhase;
@@ -38,7 +38,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedTargetPhase = value;
-                NotifyPropertyChanged(UiText.Bv());
+                OnPropertyChanged(UiText.Bv());
             }
         }
         private ObservableCollection<SourceParamItem> _sourceParams;
@@ -48,7 +48,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _sourceParams = value;
-                NotifyPropertyChanged(UiText.x());
+                OnPropertyChanged(UiText.x());
             }
         }
         private SourceParamItem _selectedSourceParam;
@@ -58,7 +58,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedSourceParam = value;
-                NotifyPropertyChanged(UiText.Y());
+                OnPropertyChanged(UiText.Y());
             }
         }
         private ObservableCollection<TargetParamItem> _targetParams;
@@ -68,7 +68,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _targetParams = value;
-                NotifyPropertyChanged(UiText.BW());
+                OnPropertyChanged(UiText.BW());
             }
         }
         private TargetParamItem _selectedTargetParam;
@@ -78,7 +78,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedTargetParam = value;
-                NotifyPropertyChanged(UiText.Bw());
+                OnPropertyChanged(UiText.Bw());
             }
         }
         private bool _includePreviousPhases;
@@ -88,7 +88,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _includePreviousPhases = value;
-                NotifyPropertyChanged(UiText.Bt());
+                OnPropertyChanged(UiText.Bt());
             }
         }
         private bool _overwriteVals;
@@ -98,7 +98,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _overwriteVals = value;
-                NotifyPropertyChanged(UiText.ae());
+                OnPropertyChanged(UiText.ae());
             }
         }
         private bool _combineVals;
@@ -108,7 +108,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _combineVals = value;
-                NotifyPropertyChanged(UiText.BX());
+                OnPropertyChanged(UiText.BX());
             }
         }
 
@@ -119,7 +119,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _useFilters = value;
-                NotifyPropertyChanged(UiText.y());
+                OnPropertyChanged(UiText.y());
             }
         }
 
@@ -130,7 +130,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _filters = value;
-                NotifyPropertyChanged(UiText.Z());
+                OnPropertyChanged(UiText.Z());
             }
         }
 
@@ -141,7 +141,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedFilter = value;
-                NotifyPropertyChanged(UiText.z());
+                OnPropertyChanged(UiText.z());
             }
         }
 
@@ -164,7 +164,7 @@ namespace RvRoomLink.DataModels
 
             SourceParams.Clear();
 
-            var distinctList = list.DeepClone();
+            var distinctList = ListCopier.DeepCopy(list);
             if (distinctList.Count == 0)
             {
                 var i = new SourceParamItem()
@@ -241,12 +241,12 @@ namespace RvRoomLink.DataModels
         [Obfuscation(Exclude = false)]
         public void LoadFilters()
         {
-            var filterElements = new List<FilterItem>(new FilteredElementCollector(App.Context.Doc)
+            var filterElements = new List<FilterItem>(new FilteredElementCollector(App.Context.ActiveDocument)
                 .OfClass(typeof(ParameterFilterElement))
                 .Select(x => new FilterItem()
                 {
                     Name = x.Name,
-                    Id = x.Id.GetLongValue()
+                    Id = ElementIdConverter.ToInt(x.Id)
                 })
                 .OrderBy(x => x.Name));
 
@@ -274,7 +274,7 @@ namespace RvRoomLink.DataModels
         [Obfuscation(Exclude = false)]
         public void LoadTargetPhases()
         {
-            Document doc = App.Context.Doc;
+            Document doc = App.Context.ActiveDocument;
 
             string currentPhaseName = SelectedTargetPhase?.Name;
 
@@ -306,7 +306,7 @@ namespace RvRoomLink.DataModels
                 if (value != _containerTypes)
                 {
                     _containerTypes = value;
-                    NotifyPropertyChanged(UiText.bd());
+                    OnPropertyChanged(UiText.bd());
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace RvRoomLink.DataModels
                     _selectedContainerTypeIndex = value;
                     if (!App.IsRefreshing)
                         App.CurrentDoc.ContainerParamViewModel.RefreshContainers();
-                    NotifyPropertyChanged(UiText.bE());
+                    OnPropertyChanged(UiText.bE());
                 }
             }
         }
@@ -374,14 +374,14 @@ namespace RvRoomLink.DataModels
 
             var newItem = new ContainerParameterBridge()
             {
-                SourceParams = new ObservableCollection<SourceParamItem>(SourceParams.ToList().DeepClone()),
-                TargetParams = new ObservableCollection<TargetParamItem>(TargetParams.ToList().DeepClone()),
-                TargetPhases = new ObservableCollection<PhaseItem>(TargetPhases.ToList().DeepClone()),
+                SourceParams = new ObservableCollection<SourceParamItem>(ListCopier.DeepCopy(SourceParams.ToList())),
+                TargetParams = new ObservableCollection<TargetParamItem>(ListCopier.DeepCopy(TargetParams.ToList())),
+                TargetPhases = new ObservableCollection<PhaseItem>(ListCopier.DeepCopy(TargetPhases.ToList())),
                 SelectedContainerTypeIndex = SelectedContainerTypeIndex,
                 IncludePreviousPhases = IncludePreviousPhases,
                 OverwriteVals = OverwriteVals,
                 UseFilters = UseFilters,
-                Filters = new ObservableCollection<FilterItem>(Filters.ToList().DeepClone()),
+                Filters = new ObservableCollection<FilterItem>(ListCopier.DeepCopy(Filters.ToList())),
             };
 
             string phaseName = SelectedTargetPhase?.Name;
@@ -416,7 +416,7 @@ namespace RvRoomLink.DataModels
                 if (value != _containerTypes)
                 {
                     _containerTypes = value;
-                    NotifyPropertyChanged(UiText.bd());
+                    OnPropertyChanged(UiText.bd());
                 }
             }
         }
@@ -430,7 +430,7 @@ namespace RvRoomLink.DataModels
                 if (_selectedContainerTypeIndex != value)
                 {
                     _selectedContainerTypeIndex = value;
-                    NotifyPropertyChanged(UiText.bE());
+                    OnPropertyChanged(UiText.bE());
                 }
             }
         }
@@ -445,7 +445,7 @@ namespace RvRoomLink.DataModels
                 if (value != _expansionTypes)
                 {
                     _expansionTypes = value;
-                    NotifyPropertyChanged(UiText.be());
+                    OnPropertyChanged(UiText.be());
                 }
             }
         }
@@ -459,7 +459,7 @@ namespace RvRoomLink.DataModels
                 if (_selectedExpansionTypeIndex != value)
                 {
                     _selectedExpansionTypeIndex = value;
-                    NotifyPropertyChanged(UiText.bF());
+                    OnPropertyChanged(UiText.bF());
                 }
             }
         }
@@ -517,8 +517,8 @@ namespace RvRoomLink.DataModels
                 IncludePreviousPhases = IncludePreviousPhases,
                 SelectedContainerTypeIndex = SelectedContainerTypeIndex,
                 SelectedExpansionTypeIndex = SelectedExpansionTypeIndex,
-                TargetPhases = new ObservableCollection<PhaseItem>(TargetPhases.ToList().DeepClone()),
-                Filters = new ObservableCollection<FilterItem>(Filters.ToList().DeepClone()),
+                TargetPhases = new ObservableCollection<PhaseItem>(ListCopier.DeepCopy(TargetPhases.ToList())),
+                Filters = new ObservableCollection<FilterItem>(ListCopier.DeepCopy(Filters.ToList())),
             };
 
             string phaseName = SelectedTargetPhase?.Name;
