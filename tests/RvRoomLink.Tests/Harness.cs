@@ -93,6 +93,20 @@ namespace RvRoomLink.Tests
             }
         }
 
+        // what a user picks in a row's lists
+        public static void Choose(this BaseLinkBridge row, string link, string phase)
+        {
+            row.SelectedLink = row.Links.Pick(l => l.Name, link);
+            row.SelectedPhase = row.Phases.Pick(p => p.Name, phase);
+        }
+
+        public static void Choose(this BaseParameterBridge row, string source, string target, string targetPhase)
+        {
+            row.SelectedSourceParam = row.SourceParams.Pick(p => p.Name, source);
+            row.SelectedTargetParam = row.TargetParams.Pick(p => p.Name, target);
+            row.SelectedTargetPhase = row.TargetPhases.Pick(p => p.Name, targetPhase);
+        }
+
         public static T Pick<T>(this System.Collections.Generic.IEnumerable<T> items, Func<T, string> name, string wanted) => items.First(i => name(i) == wanted);
     }
 }

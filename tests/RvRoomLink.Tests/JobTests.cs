@@ -73,13 +73,10 @@ namespace RvRoomLink.Tests
 
             DocData data = Harness.RefreshDocData(ModeKind.First);
             var linkRow = (LinkBridgeItem)data.LinkModel.LinkBridgeCollection.Single();
-            linkRow.SelectedLink = linkRow.Links.Pick(l => l.Name, "Arch");
-            linkRow.SelectedPhase = linkRow.Phases.Pick(p => p.Name, "New Construction");
+            linkRow.Choose("Arch", "New Construction");
             var row = (ParameterBridgeItem)data.ParamModel.ParamBridgeCollection.Single();
             row.SelectedCat = row.CatCollection.Pick(c => c.Name, "Furniture");
-            row.SelectedSourceParam = row.SourceParams.Pick(p => p.Name, "Name");
-            row.SelectedTargetParam = row.TargetParams.Pick(p => p.Name, "Comments");
-            row.SelectedTargetPhase = row.TargetPhases.Pick(p => p.Name, "New Construction");
+            row.Choose("Name", "Comments", "New Construction");
 
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.LinkModel.LinkBridgeCollection.ToList());
             List<ElementId> elementIds = RoomLinkExtensions.CollectElementIds(row);
@@ -110,14 +107,11 @@ namespace RvRoomLink.Tests
 
             DocData data = Harness.RefreshDocData(ModeKind.Second);
             var elementRow = (ElementLinkBridge)data.LinkedElementsViewModel.LinkBridgeCollection.Single();
-            elementRow.SelectedLink = elementRow.Links.Pick(l => l.Name, "Furniture");
-            elementRow.SelectedPhase = elementRow.Phases.Pick(p => p.Name, "New Construction");
+            elementRow.Choose("Furniture", "New Construction");
             elementRow.SelectedCat = elementRow.CatCollection.Pick(c => c.Name, "Furniture");
             var row = (ContainerParameterBridge)data.ContainerParamViewModel.ParamBridgeCollection.Single();
             row.SelectedContainerTypeIndex = row.ContainerTypes.IndexOf(ContainerType.Room);
-            row.SelectedSourceParam = row.SourceParams.Pick(p => p.Name, "Mark");
-            row.SelectedTargetParam = row.TargetParams.Pick(p => p.Name, "Equipment");
-            row.SelectedTargetPhase = row.TargetPhases.Pick(p => p.Name, "New Construction");
+            row.Choose("Mark", "Equipment", "New Construction");
 
             List<BaseLinkBridge> linkBridges = data.LinkedElementsViewModel.LinkBridgeCollection.ToList();
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, linkBridges);
@@ -150,8 +144,7 @@ namespace RvRoomLink.Tests
 
             DocData data = Harness.RefreshDocData(ModeKind.Third);
             var boundingRow = (BoundingElementBridge)data.BoundingElementsViewModel.LinkBridgeCollection.Single();
-            boundingRow.SelectedLink = boundingRow.Links.Pick(l => l.Name, "Structure");
-            boundingRow.SelectedPhase = boundingRow.Phases.Pick(p => p.Name, "New Construction");
+            boundingRow.Choose("Structure", "New Construction");
             boundingRow.SelectedCat = boundingRow.CatCollection.Pick(c => c.Name, "Floors");
             var row = (ExpandingContainerBridge)data.ExpandingContainerViewModel.ParamBridgeCollection.Single();
             row.SelectedContainerTypeIndex = row.ContainerTypes.IndexOf(ContainerType.Room);
@@ -177,8 +170,7 @@ namespace RvRoomLink.Tests
             Harness.Click(new EntryCommand(), application, host);
             DocData data = Harness.RefreshDocData(ModeKind.First);
             var linkRow = (LinkBridgeItem)data.LinkModel.LinkBridgeCollection.Single();
-            linkRow.SelectedLink = linkRow.Links.Pick(l => l.Name, "Host");
-            linkRow.SelectedPhase = linkRow.Phases.Pick(p => p.Name, "Existing");
+            linkRow.Choose("Host", "Existing");
             var row = (ParameterBridgeItem)data.ParamModel.ParamBridgeCollection.Single();
             row.SelectedCat = row.CatCollection.Pick(c => c.Name, "Furniture");
             row.SelectedTargetParam = row.TargetParams.Pick(p => p.Name, "Comments");
@@ -227,8 +219,7 @@ namespace RvRoomLink.Tests
             data.LinkModel.IndexChanged = reported.Add;
             data.ExpandingContainerViewModel.IndexChanged = reported.Add;
             var linkRow = (LinkBridgeItem)data.LinkModel.LinkBridgeCollection[0];
-            linkRow.SelectedLink = linkRow.Links.Pick(l => l.Name, "Host");
-            linkRow.SelectedPhase = linkRow.Phases.Pick(p => p.Name, "Existing");
+            linkRow.Choose("Host", "Existing");
             linkRow.SelectedContainerTypeIndex = 1;
             var expandingRow = (ExpandingContainerBridge)data.ExpandingContainerViewModel.ParamBridgeCollection[0];
             expandingRow.SelectedExpansionTypeIndex = 2;

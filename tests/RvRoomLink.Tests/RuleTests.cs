@@ -106,13 +106,10 @@ namespace RvRoomLink.Tests
             foreach (Element desk in desks) desk.AddParameter(new Parameter("Share", StorageType.Double, null, false, UnitTypeId.Meters));
             desks[1].LookupParameter("Share").Set(UnitUtils.ConvertToInternalUnits(1, UnitTypeId.Meters));
             var linkRow = (LinkBridgeItem)data.LinkModel.LinkBridgeCollection[0];
-            linkRow.SelectedLink = linkRow.Links.Pick(l => l.Name, "Host");
-            linkRow.SelectedPhase = linkRow.Phases.Pick(p => p.Name, "New Construction");
+            linkRow.Choose("Host", "New Construction");
             var row = (ParameterBridgeItem)data.ParamModel.ParamBridgeCollection[0];
             row.SelectedCat = row.CatCollection.Pick(c => c.Name, "Furniture");
-            row.SelectedSourceParam = row.SourceParams.Pick(p => p.Name, "Budget");
-            row.SelectedTargetParam = row.TargetParams.Pick(p => p.Name, "Share");
-            row.SelectedTargetPhase = row.TargetPhases.Pick(p => p.Name, "New Construction");
+            row.Choose("Budget", "Share", "New Construction");
             row.DistributeValue = row.RecordElementCount = true;
             row.SelectedElemCountParam = row.SourceParams.Pick(p => p.Name, "Occupants");
             row.OverwriteVals = false;
@@ -136,13 +133,10 @@ namespace RvRoomLink.Tests
             host.AddRoom("Office", new XYZ(0, 0, 0), new XYZ(20, 20, 10), level);
             Element desk = host.AddFurniture("Desk", new XYZ(5, 5, 1));
             var linkRow = (LinkBridgeItem)data.LinkModel.LinkBridgeCollection[0];
-            linkRow.SelectedLink = linkRow.Links.Pick(l => l.Name, "Host");
-            linkRow.SelectedPhase = linkRow.Phases.Pick(p => p.Name, "New Construction");
+            linkRow.Choose("Host", "New Construction");
             var row = (ParameterBridgeItem)data.ParamModel.ParamBridgeCollection[0];
             row.SelectedCat = row.CatCollection.Pick(c => c.Name, "Furniture");
-            row.SelectedSourceParam = row.SourceParams.Pick(p => p.Name, "Name");
-            row.SelectedTargetParam = row.TargetParams.Pick(p => p.Name, "Comments");
-            row.SelectedTargetPhase = row.TargetPhases.Pick(p => p.Name, "New Construction");
+            row.Choose("Name", "Comments", "New Construction");
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.LinkModel.LinkBridgeCollection.ToList());
 
             AddinCore.AddinContext.GetOrCreate().Cancel();
