@@ -85,7 +85,6 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Category> items = new List<Category>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public Category Add(Category category) { items.RemoveAll(c => c.Id == category.Id); items.Add(category); return category; }
         public Category get_Item(BuiltInCategory category) => items.FirstOrDefault(c => c.Id == new ElementId(category));
         public IEnumerator<Category> GetEnumerator() => items.GetEnumerator();
@@ -95,7 +94,6 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Phase> items = new List<Phase>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public Phase get_Item(int index) => items[index];
         public void Append(Phase phase) { if (!items.Contains(phase)) items.Add(phase); }
         internal void Remove(Phase phase) => items.Remove(phase);
@@ -107,10 +105,8 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Element> items = new List<Element>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Insert(Element element) { if (items.Contains(element)) return false; items.Add(element); return true; }
         public bool Contains(Element element) => items.Contains(element);
-        public int Erase(Element element) => items.Remove(element) ? 1 : 0;
         public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -118,10 +114,8 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Document> items = new List<Document>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Insert(Document document) { if (items.Contains(document)) return false; items.Add(document); return true; }
         public bool Contains(Document document) => items.Contains(document);
-        public int Erase(Document document) => items.Remove(document) ? 1 : 0;
         public IEnumerator<Document> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

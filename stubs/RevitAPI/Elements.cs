@@ -175,7 +175,6 @@ namespace Autodesk.Revit.DB
             return document.AddElement(new ParameterFilterElement { Name = name, categories = categories?.ToList() ?? new List<ElementId>(), filter = elementFilter });
         }
         public ElementFilter GetElementFilter() => filter;
-        public ICollection<ElementId> GetCategories() => categories.ToList();
     }
     public class View : Element { }
     public class ViewFamilyType : ElementType
@@ -205,7 +204,6 @@ namespace Autodesk.Revit.DB
             return document.AddElement(new PhaseFilter { Name = name });
         }
         public void SetPhaseStatusPresentation(ElementOnPhaseStatus status, PhaseStatusPresentation presentation) => presentations[status] = presentation;
-        public PhaseStatusPresentation GetPhaseStatusPresentation(ElementOnPhaseStatus status) => presentations.TryGetValue(status, out var p) ? p : PhaseStatusPresentation.ShowByCategory;
     }
 }
 namespace Autodesk.Revit.DB.Architecture
