@@ -96,7 +96,9 @@ namespace bg
 
         // window checks
         public static string MissingBoundingInfoMessage() => "Each bounding row needs a model, a category and a phase.";
+        public static string MissingLinkInfoMessage() => "Each link row needs a model and a phase.";
         public static string MissingTargetPhaseMessage() => "Each row needs a target phase.";
+        public static string MissingTargetParamMessage() => "Each row with a source parameter needs a target parameter.";
         public static string InvalidToleranceMessage() => "The tolerance must be a number of millimetres.";
         public static string StartupNoticeKey() => "RvRoomLink2026StartupNotice";
         public static string bc() => "At least one row must remain.";
@@ -123,14 +125,14 @@ namespace bg
         public static string av() => "'.";
         public static string aW() => "The element is no longer valid.";
         public static string aX() => "The room has no source parameter '";
-        public static string aY() => "The element has no target parameter '";
+        public static string aY() => "Not written: '";
         public static string ax() => "'.";
         public static string ay() => "Value written to '";
         public static string az() => "Could not write '";
         public static string aZ() => "'.";
         public static string BA() => "'.";
-        public static string Ba() => "Element '";
-        public static string BB() => "' is in no room or space.";
+        public static string Ba() => "No room, space or element matched '";
+        public static string BB() => "'; its value is unchanged.";
         public static string Bb() => "Missing parameter '";
         public static string BC() => "Read-only parameter '";
         public static string Bc() => "Kept the value of '";

@@ -34,7 +34,9 @@ namespace RequestHandlers {
             this.DataContext = RvRoomLink.App.CurrentDoc;
             this.ElementLinksList.DataContext = RvRoomLink.App.CurrentDoc.LinkedElementsViewModel;
             this.ContainersList.DataContext = RvRoomLink.App.CurrentDoc.ContainerParamViewModel;
+            RvRoomLink.App.CurrentDoc.RefreshLinkBridges();
             RvRoomLink.App.CurrentDoc.RefreshElementLinks();
+            RvRoomLink.App.CurrentDoc.RefreshBoundingElements();
             this.AttachCallbacks();
         }
         // Window Closed event
@@ -53,6 +55,10 @@ namespace RequestHandlers {
             foreach (BaseParameterBridge paramBridge in RvRoomLink.App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection) {
                 if (paramBridge.SelectedTargetPhase == null) {
                     MessageBox.Show(bg.UiText.MissingTargetPhaseMessage());
+                    return;
+                }
+                if (paramBridge.SelectedSourceParam != null && !paramBridge.SelectedSourceParam.IsPlaceholder && paramBridge.SelectedTargetParam == null) {
+                    MessageBox.Show(bg.UiText.MissingTargetParamMessage());
                     return;
                 }
             }

@@ -35,6 +35,8 @@ namespace RequestHandlers {
             this.LinksList.DataContext = RvRoomLink.App.CurrentDoc.LinkModel;
             this.ParamsList.DataContext = RvRoomLink.App.CurrentDoc.ParamModel;
             RvRoomLink.App.CurrentDoc.RefreshLinkBridges();
+            RvRoomLink.App.CurrentDoc.RefreshElementLinks();
+            RvRoomLink.App.CurrentDoc.RefreshBoundingElements();
             this.AttachCallbacks();
         }
         // Window Closed event
@@ -46,13 +48,17 @@ namespace RequestHandlers {
         void OkButton_Click(object sender, RoutedEventArgs e) {
             foreach (BaseLinkBridge linkBridge in RvRoomLink.App.CurrentDoc.LinkModel.LinkBridgeCollection) {
                 if (linkBridge.SelectedLink == null || linkBridge.SelectedPhase == null) {
-                    MessageBox.Show(bg.UiText.MissingBoundingInfoMessage());
+                    MessageBox.Show(bg.UiText.MissingLinkInfoMessage());
                     return;
                 }
             }
             foreach (BaseParameterBridge paramBridge in RvRoomLink.App.CurrentDoc.ParamModel.ParamBridgeCollection) {
                 if (paramBridge.SelectedTargetPhase == null) {
                     MessageBox.Show(bg.UiText.MissingTargetPhaseMessage());
+                    return;
+                }
+                if (paramBridge.SelectedSourceParam != null && !paramBridge.SelectedSourceParam.IsPlaceholder && paramBridge.SelectedTargetParam == null) {
+                    MessageBox.Show(bg.UiText.MissingTargetParamMessage());
                     return;
                 }
             }
