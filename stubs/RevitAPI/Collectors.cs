@@ -34,13 +34,11 @@ namespace Autodesk.Revit.DB
     {
         readonly List<ElementFilter> filters;
         public LogicalOrFilter(IList<ElementFilter> filters) { this.filters = filters.ToList(); }
-        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) : this(new List<ElementFilter> { filter1, filter2 }) { }
         public override bool PassesFilter(Element element) => filters.Any(f => f.PassesFilter(element));
     }
     public class ElementPhaseStatusFilter : ElementFilter
     {
         readonly List<ElementOnPhaseStatus> statuses;
-        public ElementPhaseStatusFilter(ElementId phaseId, ElementOnPhaseStatus status) : this(phaseId, new List<ElementOnPhaseStatus> { status }) { }
         public ElementPhaseStatusFilter(ElementId phaseId, ICollection<ElementOnPhaseStatus> phaseStatuses) { PhaseId = phaseId; statuses = phaseStatuses.ToList(); }
         public ElementId PhaseId { get; }
         public override bool PassesFilter(Element element) => statuses.Contains(element.GetPhaseStatus(PhaseId));
@@ -52,7 +50,6 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector(Document document) { this.document = document ?? throw new ArgumentNullException(nameof(document)); }
         public FilteredElementCollector WherePasses(ElementFilter filter) { filters.Add(filter); return this; }
         public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
-        public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
         public FilteredElementCollector OfCategoryId(ElementId categoryId) => WherePasses(new ElementCategoryFilter(categoryId));
         public FilteredElementCollector WhereElementIsNotElementType() => WherePasses(new ElementIsElementTypeFilter(true));
         public IList<Element> ToElements() => this.ToList();
@@ -61,10 +58,8 @@ namespace Autodesk.Revit.DB
     }
     public class ReferenceIntersector
     {
-        public ReferenceIntersector(View3D view3d) : this(null, FindReferenceTarget.Element, view3d) { }
-        public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d) { Filter = filter; TargetType = targetType; View = view3d; }
+        public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d) { Filter = filter; View = view3d; }
         public ElementFilter Filter { get; set; }
-        public FindReferenceTarget TargetType { get; set; }
         public View3D View { get; }
         public bool FindReferencesInRevitLinks { get; set; }
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)

@@ -7,7 +7,6 @@ namespace Autodesk.Revit.DB
     {
         public ElementId(long id) { Value = id; }
         public ElementId(BuiltInCategory category) : this((long)category) { }
-        public ElementId(BuiltInParameter parameter) : this((long)parameter) { }
         public long Value { get; }
         public static ElementId InvalidElementId => new ElementId(-1);
         public bool Equals(ElementId other) => other is not null && other.Value == Value;
@@ -26,20 +25,19 @@ namespace Autodesk.Revit.DB
     }
     public enum BuiltInParameter
     {
-        INVALID = -1, VIEW_PHASE = -1012101, VIEW_PHASE_FILTER = -1012102, WALL_BASE_OFFSET = -1001108,
+        VIEW_PHASE = -1012101, VIEW_PHASE_FILTER = -1012102, WALL_BASE_OFFSET = -1001108,
         ROOM_PHASE_ID = -1012112, LEVEL_ROOM_COMPUTATION_HEIGHT = -1006939
     }
     public enum StorageType { None = 0, Integer = 1, Double = 2, String = 3, ElementId = 4 }
-    public enum CategoryType { Invalid = 0, Model = 1, Annotation = 2, Internal = 4, AnalyticalModel = 5 }
+    public enum CategoryType { Model = 1 }
     public enum ElementOnPhaseStatus { None = 0, Past = 1, Existing = 2, Demolished = 3, New = 4, Future = 5, Temporary = 6 }
-    public enum PhaseStatusPresentation { DontShow = 0, ShowByCategory = 1, ShowOverriden = 2 }
-    public enum ViewFamily { Invalid = 0, ThreeDimensional, FloorPlan, CeilingPlan, Elevation, Section, Schedule }
-    public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
-    public enum FindReferenceTarget { Element = 0, Mesh, Edge, Curve, Face, All }
-    public enum TransactionStatus { Uninitialized = 0, Started = 1, RolledBack = 2, Committed = 3, Pending = 4, Error = 5 }
+    public enum PhaseStatusPresentation { DontShow = 0, ShowByCategory = 1 }
+    public enum ViewFamily { Invalid = 0, ThreeDimensional }
+    public enum WallKind { Basic = 0, Curtain = 1 }
+    public enum FindReferenceTarget { Element = 0 }
+    public enum TransactionStatus { Uninitialized = 0, Started = 1, RolledBack = 2, Committed = 3 }
     public class ForgeTypeId : IEquatable<ForgeTypeId>
     {
-        public ForgeTypeId() : this("") { }
         public ForgeTypeId(string typeId) { TypeId = typeId ?? ""; }
         public string TypeId { get; }
         public bool Empty() => TypeId.Length == 0;
@@ -74,34 +72,30 @@ namespace Autodesk.Revit.DB
 }
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural = 0, Beam = 1, Brace = 2, Column = 3, Footing = 4, UnknownFraming = 5 }
+    public enum StructuralType { }
 }
 namespace Autodesk.Revit.Exceptions
 {
     public class ApplicationException : System.ApplicationException
     {
-        public ApplicationException() { }
         public ApplicationException(string message) : base(message) { }
     }
     public class InvalidOperationException : ApplicationException
     {
-        public InvalidOperationException() { }
         public InvalidOperationException(string message) : base(message) { }
     }
     public class InternalException : ApplicationException
     {
-        public InternalException() { }
         public InternalException(string message) : base(message) { }
     }
     public class ArgumentException : ApplicationException
     {
-        public ArgumentException() { }
         public ArgumentException(string message) : base(message) { }
     }
 }
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Manual = 1, ReadOnly = 2 }
+    public enum TransactionMode { Manual = 1 }
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute
     {

@@ -19,7 +19,6 @@ namespace Autodesk.Revit.DB
         };
         readonly SortedDictionary<long, Element> elements = new SortedDictionary<long, Element>();
         long nextId = 1000;
-        public Document() : this("Project1", "") { }
         public Document(string title, string pathName = "", bool isLinked = false)
         {
             Title = title; PathName = pathName ?? ""; IsLinked = isLinked;
@@ -54,7 +53,6 @@ namespace Autodesk.Revit.DB
             return AddElement(new RevitLinkInstance { Name = linkDocument.Title, TypeId = type.Id, LinkDocument = linkDocument, Transform = transform ?? Transform.Identity });
         }
         public Element GetElement(ElementId id) => id is not null && elements.TryGetValue(id.Value, out Element e) ? e : null;
-        public ICollection<ElementId> Delete(ElementId elementId) => Delete(new List<ElementId> { elementId });
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
         {
             var deleted = new List<ElementId>();
@@ -104,18 +102,13 @@ namespace Autodesk.Revit.DB
     public class ElementSet : IEnumerable<Element>
     {
         readonly List<Element> items = new List<Element>();
-        public int Size => items.Count;
-        public bool Insert(Element element) { if (items.Contains(element)) return false; items.Add(element); return true; }
-        public bool Contains(Element element) => items.Contains(element);
         public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
     public class DocumentSet : IEnumerable<Document>
     {
         readonly List<Document> items = new List<Document>();
-        public int Size => items.Count;
         public bool Insert(Document document) { if (items.Contains(document)) return false; items.Add(document); return true; }
-        public bool Contains(Document document) => items.Contains(document);
         public IEnumerator<Document> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -126,8 +119,6 @@ namespace Autodesk.Revit.DB.Events
     {
         public DocumentClosingEventArgs(Autodesk.Revit.DB.Document document) { Document = document; }
         public Autodesk.Revit.DB.Document Document { get; }
-        public bool IsCancelled { get; private set; }
-        public void Cancel() => IsCancelled = true;
     }
 }
 namespace Autodesk.Revit.ApplicationServices
@@ -142,13 +133,6 @@ namespace Autodesk.Revit.ApplicationServices
     }
     public class ControlledApplication
     {
-        public string VersionNumber { get; set; } = "2026";
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
-        public bool RaiseDocumentClosing(Document document)
-        {
-            var args = new DocumentClosingEventArgs(document);
-            DocumentClosing?.Invoke(this, args);
-            return !args.IsCancelled;
-        }
     }
 }

@@ -7,11 +7,9 @@ namespace Autodesk.Revit.DB
 {
     public class Category
     {
-        public Category() { }
         public Category(BuiltInCategory category, string name) { Id = new ElementId(category); Name = name; }
         public ElementId Id { get; set; } = ElementId.InvalidElementId;
         public string Name { get; set; }
-        public BuiltInCategory BuiltInCategory => (BuiltInCategory)Id.Value;
         public bool IsTagCategory { get; set; }
         public Category Parent { get; set; }
         public bool AllowsBoundParameters { get; set; } = true;
@@ -167,12 +165,11 @@ namespace Autodesk.Revit.DB
     public class ParameterFilterElement : Element
     {
         ElementFilter filter;
-        List<ElementId> categories = new List<ElementId>();
         public static ParameterFilterElement Create(Document document, string name, ICollection<ElementId> categories, ElementFilter elementFilter = null)
         {
             if (document.AllElements.OfType<ParameterFilterElement>().Any(f => f.Name == name))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("A filter named '" + name + "' already exists.");
-            return document.AddElement(new ParameterFilterElement { Name = name, categories = categories?.ToList() ?? new List<ElementId>(), filter = elementFilter });
+            return document.AddElement(new ParameterFilterElement { Name = name, filter = elementFilter });
         }
         public ElementFilter GetElementFilter() => filter;
     }

@@ -21,7 +21,6 @@ namespace Autodesk.Revit.DB
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator -(XYZ a) => new XYZ(-a.X, -a.Y, -a.Z);
         public static XYZ operator *(XYZ a, double s) => new XYZ(a.X * s, a.Y * s, a.Z * s);
-        public static XYZ operator *(double s, XYZ a) => a * s;
         public static XYZ operator /(XYZ a, double s) => new XYZ(a.X / s, a.Y / s, a.Z / s);
         public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
         public XYZ Normalize() { double l = GetLength(); return l < 1e-12 ? new XYZ() : this / l; }
@@ -33,10 +32,7 @@ namespace Autodesk.Revit.DB
     }
     public class UV
     {
-        public UV() { }
-        public UV(double u, double v) { U = u; V = v; }
-        public double U { get; }
-        public double V { get; }
+        public UV(double u, double v) { }
     }
     public class Transform
     {
@@ -48,16 +44,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisZ { get; set; } = XYZ.BasisZ;
         public static Transform Identity => new Transform();
         public static Transform CreateTranslation(XYZ vector) => new Transform { Origin = vector };
-        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
-        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
-        {
-            XYZ k = axis.Normalize();
-            double c = Math.Cos(angle), s = Math.Sin(angle);
-            XYZ R(XYZ v) => v * c + k.CrossProduct(v) * s + k * (k.DotProduct(v) * (1 - c));
-            var t = new Transform { BasisX = R(XYZ.BasisX), BasisY = R(XYZ.BasisY), BasisZ = R(XYZ.BasisZ) };
-            t.Origin = origin - t.OfVector(origin);
-            return t;
-        }
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
         public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
         public Transform Multiply(Transform right) => new Transform { Origin = OfPoint(right.Origin), BasisX = OfVector(right.BasisX), BasisY = OfVector(right.BasisY), BasisZ = OfVector(right.BasisZ) };
@@ -118,28 +104,10 @@ namespace Autodesk.Revit.DB
         public abstract XYZ Evaluate(double parameter, bool normalized);
         public abstract Transform ComputeDerivatives(double parameter, bool normalized);
     }
-    public class Line : Curve
-    {
-        readonly XYZ start, end;
-        Line(XYZ start, XYZ end) { this.start = start; this.end = end; }
-        public static Line CreateBound(XYZ endpoint1, XYZ endpoint2) => endpoint1.DistanceTo(endpoint2) < 1e-9
-            ? throw new Autodesk.Revit.Exceptions.ArgumentException("The points are too close.") : new Line(endpoint1, endpoint2);
-        public override bool IsBound => true;
-        public XYZ Direction => (end - start).Normalize();
-        public override XYZ Evaluate(double parameter, bool normalized) => normalized ? start + (end - start) * parameter : start + Direction * parameter;
-        public override Transform ComputeDerivatives(double parameter, bool normalized)
-        {
-            var t = Transform.Identity;
-            t.Origin = Evaluate(parameter, normalized); t.BasisX = normalized ? end - start : Direction; t.BasisY = XYZ.Zero; t.BasisZ = XYZ.Zero;
-            return t;
-        }
-        internal override GeometryObject TransformedBy(Transform t) => new Line(t.OfPoint(start), t.OfPoint(end));
-    }
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         readonly List<GeometryObject> objects;
         public GeometryElement(IEnumerable<GeometryObject> objects = null) { this.objects = objects?.ToList() ?? new List<GeometryObject>(); }
-        public void Add(GeometryObject geometryObject) => objects.Add(geometryObject);
         public IEnumerator<GeometryObject> GetEnumerator() => objects.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         internal override GeometryObject TransformedBy(Transform t) => new GeometryElement(objects.Select(o => o.TransformedBy(t)));
@@ -171,18 +139,8 @@ namespace Autodesk.Revit.DB
     {
         public abstract XYZ Evaluate(UV parameters);
     }
-    public class PlanarFace : Face
-    {
-        public PlanarFace(XYZ origin, XYZ xVector, XYZ yVector) { Origin = origin; XVector = xVector; YVector = yVector; }
-        public XYZ Origin { get; }
-        public XYZ XVector { get; }
-        public XYZ YVector { get; }
-        public override XYZ Evaluate(UV parameters) => Origin + XVector * parameters.U + YVector * parameters.V;
-        internal override GeometryObject TransformedBy(Transform t) => new PlanarFace(t.OfPoint(Origin), t.OfVector(XVector), t.OfVector(YVector));
-    }
     public class Options
     {
-        public bool ComputeReferences { get; set; }
     }
     public class Reference
     {
@@ -201,13 +159,11 @@ namespace Autodesk.Revit.DB
     public abstract class Location { }
     public class LocationPoint : Location
     {
-        public LocationPoint(XYZ point, double rotation = 0) { Point = point; Rotation = rotation; }
+        public LocationPoint(XYZ point) { Point = point; }
         public XYZ Point { get; set; }
-        public double Rotation { get; set; }
     }
     public class LocationCurve : Location
     {
-        public LocationCurve(Curve curve) { Curve = curve; }
         public Curve Curve { get; set; }
     }
 }

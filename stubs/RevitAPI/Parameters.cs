@@ -69,8 +69,6 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Parameter> items;
         public ParameterSet(IEnumerable<Parameter> parameters = null) { items = new List<Parameter>(parameters ?? Array.Empty<Parameter>()); }
-        public int Size => items.Count;
-        public bool Insert(Parameter parameter) { if (items.Contains(parameter)) return false; items.Add(parameter); return true; }
         public IEnumerator<Parameter> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -5,8 +5,7 @@ namespace Autodesk.Revit.DB
     public abstract class TransactionBase : IDisposable
     {
         TransactionStatus status = TransactionStatus.Uninitialized;
-        protected TransactionBase(Document document, string name) { Document = document ?? throw new ArgumentNullException(nameof(document)); Name = name; }
-        public Document Document { get; }
+        protected TransactionBase(Document document, string name) { _ = document ?? throw new ArgumentNullException(nameof(document)); Name = name; }
         public string Name { get; }
         public TransactionStatus GetStatus() => status;
         public TransactionStatus Start()

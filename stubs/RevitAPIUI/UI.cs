@@ -5,14 +5,13 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
 namespace Autodesk.Revit.UI
 {
-    public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
-    public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Retry = 4, Yes = 6, No = 7, Close = 8 }
-    public enum ContextualHelpType { None = 0, Url, ContextId, ChmFile }
-    public enum ExternalEventRequest { Accepted = 0, Pending, Denied, TimedOut }
+    public enum Result { Failed = -1, Succeeded = 0 }
+    public enum TaskDialogResult { Ok = 1 }
+    public enum ContextualHelpType { Url }
+    public enum ExternalEventRequest { Accepted = 0, Pending, Denied }
     public interface IExternalApplication
     {
         Result OnStartup(UIControlledApplication application);
@@ -40,8 +39,6 @@ namespace Autodesk.Revit.UI
         }
         public Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; }
-        public event EventHandler<IdlingEventArgs> Idling;
-        public int RaiseIdling() { Idling?.Invoke(this, new IdlingEventArgs()); return ExternalEvent.RunPending(this); }
     }
     public class UIDocument
     {
@@ -86,9 +83,8 @@ namespace Autodesk.Revit.UI
     }
     public abstract class ButtonData : RibbonItemData
     {
-        protected ButtonData(string name, string text, string assemblyName, string className) : base(name) { Text = text; AssemblyName = assemblyName; ClassName = className; }
+        protected ButtonData(string name, string text, string assemblyName, string className) : base(name) { Text = text; ClassName = className; }
         public string Text { get; set; }
-        public string AssemblyName { get; set; }
         public string ClassName { get; set; }
     }
     public class PushButtonData : ButtonData
@@ -97,27 +93,22 @@ namespace Autodesk.Revit.UI
     }
     public abstract class RibbonItem
     {
-        ContextualHelp help;
         protected RibbonItem(string name) { Name = name; }
         public string Name { get; }
         public string ItemText { get; set; }
         public string ToolTip { get; set; }
-        public void SetContextualHelp(ContextualHelp contextualHelp) => help = contextualHelp;
-        public ContextualHelp GetContextualHelp() => help;
+        public void SetContextualHelp(ContextualHelp contextualHelp) { }
     }
     public class PushButton : RibbonItem
     {
-        internal PushButton(PushButtonData data) : base(data.Name) { ItemText = data.Text; ToolTip = data.ToolTip; ClassName = data.ClassName; AssemblyName = data.AssemblyName; }
+        internal PushButton(PushButtonData data) : base(data.Name) { ItemText = data.Text; ToolTip = data.ToolTip; ClassName = data.ClassName; }
         public string ClassName { get; set; }
-        public string AssemblyName { get; set; }
         public System.Windows.Media.ImageSource LargeImage { get; set; }
         public System.Windows.Media.ImageSource Image { get; set; }
     }
     public class ContextualHelp
     {
-        public ContextualHelp(ContextualHelpType helpType, string helpPath) { HelpType = helpType; HelpPath = helpPath; }
-        public ContextualHelpType HelpType { get; }
-        public string HelpPath { get; set; }
+        public ContextualHelp(ContextualHelpType helpType, string helpPath) { }
     }
     public static class TaskDialog
     {
@@ -132,11 +123,9 @@ namespace Autodesk.Revit.UI
     public class ExternalEvent : IDisposable
     {
         static readonly List<ExternalEvent> pending = new List<ExternalEvent>();
-        readonly IExternalEventHandler handler;
         bool disposed;
-        ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
+        ExternalEvent(IExternalEventHandler handler) { }
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler ?? throw new ArgumentNullException(nameof(handler)));
-        public bool IsPending { get { lock (pending) return pending.Contains(this); } }
         public ExternalEventRequest Raise()
         {
             if (disposed) return ExternalEventRequest.Denied;
@@ -146,19 +135,6 @@ namespace Autodesk.Revit.UI
                 pending.Add(this);
             }
             return ExternalEventRequest.Accepted;
-        }
-        public static int RunPending(UIApplication app)
-        {
-            ExternalEvent[] batch;
-            lock (pending) batch = pending.ToArray();
-            int ran = 0;
-            foreach (ExternalEvent e in batch)
-            {
-                lock (pending) if (!pending.Remove(e)) continue;
-                ran++;
-                e.handler.Execute(app);
-            }
-            return ran;
         }
         public void Dispose() { disposed = true; lock (pending) pending.Remove(this); }
     }
@@ -186,7 +162,5 @@ namespace Autodesk.Revit.UI.Events
 {
     public class IdlingEventArgs : EventArgs
     {
-        public bool RaiseWithoutDelay { get; private set; }
-        public void SetRaiseWithoutDelay() => RaiseWithoutDelay = true;
     }
 }
