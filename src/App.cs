@@ -95,12 +95,15 @@ namespace RvRoomLink
 
         private void OnDocumentClosing(object sender, DocumentClosingEventArgs args)
         {
-            string docPath = args.Document.PathName;
+            string docPath = DocKey(args.Document);
             if (App.DocCache.ContainsKey(docPath))
             {
                 App.DocCache.Remove(docPath);
             }
         }
+
+        // a saved document's path; a new, never-saved one has none, so its title
+        public static string DocKey(Document document) => string.IsNullOrEmpty(document.PathName) ? document.Title : document.PathName;
 
         public static int InitialIndex = -3;
         public static Dictionary<string, DocData> DocCache = new Dictionary<string, DocData>();
@@ -146,7 +149,7 @@ namespace RvRoomLink
         {
             IsRefreshing = true;
 
-            string docKey = Context.ActiveDocument.PathName;
+            string docKey = DocKey(Context.ActiveDocument);
 
             if (!DocCache.ContainsKey(docKey))
             {

@@ -103,7 +103,7 @@ namespace AppServices
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged { add { } remove { } }
+        public event EventHandler CanExecuteChanged { add { CommandManager.RequerySuggested += value; } remove { CommandManager.RequerySuggested -= value; } }
 
         public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
 

@@ -552,7 +552,7 @@ public static class RoomLinkExtensions
                     foreach (double parameter in new double[] { 0.25, 0.5, 0.75 })
                     {
                         XYZ curvePoint = curve.Evaluate(parameter, true);
-                        Transform transform = curve.ComputeDerivatives(0.5, true);
+                        Transform transform = curve.ComputeDerivatives(parameter, true);
                         XYZ normalize = transform.BasisX.Normalize();
                         XYZ normal = XYZ.BasisZ.CrossProduct(normalize).Normalize();
                         double distance = AppServices.AssemblyHelper.MillimetersToFeet(tolerance / 2.0);
@@ -1236,7 +1236,6 @@ public static class RoomLinkExtensions
                 }
             }
         }
-        Transform boundsTransform = (Transform) null;
         List<XYZ> list1 = new List<XYZ>();
         foreach (Solid solid in solidList)
         {
@@ -1245,15 +1244,12 @@ public static class RoomLinkExtensions
             BoundingBoxXYZ boundingBox = solid.GetBoundingBox();
             if (boundingBox == null)
                 continue;
-            list1.Add(boundingBox.Min);
-            list1.Add(boundingBox.Max);
-            if (boundsTransform == null)
-                boundsTransform = boundingBox.Transform;
+            // each solid's box in its own transform
+            list1.Add(boundingBox.Transform.OfPoint(boundingBox.Min));
+            list1.Add(boundingBox.Transform.OfPoint(boundingBox.Max));
         }
         foreach (Mesh mesh in meshList)
             list1.AddRange((IEnumerable<XYZ>) mesh.Vertices);
-        if (boundsTransform != null)
-            list1 = list1.Select<XYZ, XYZ>(point => boundsTransform.OfPoint(point)).ToList<XYZ>();
         return list1;
     }
 
@@ -1300,7 +1296,7 @@ public static class RoomLinkExtensions
 
     public static double GetWallSearchRadius(this Element host, Dictionary<ElementId, double> dictWallPair)
     {
-        Document document = App.Context.ActiveDocument;
+        Document document = host?.Document;
         double offsetFromWall = AppServices.AssemblyHelper.MillimetersToFeet(50.0);
         if (host?.GetType() == typeof(Wall))
         {
@@ -1625,7 +1621,7 @@ public static class RoomLinkExtensions
                         continue;
                 }
                 if (document == null)
-                    return sourceParamItemList;
+                    continue;
                 ContainerType containerType = linkBridgeItem.ContainerTypes[linkBridgeItem.SelectedContainerTypeIndex];
                 BuiltInCategory builtInCategory = containerType == ContainerType.Room ? BuiltInCategory.OST_Rooms : BuiltInCategory.OST_MEPSpaces;
                 ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
@@ -1952,7 +1948,7 @@ public static class RoomLinkExtensions
 
     public static List<XYZ> GetDependentElementPoints(this Element element)
     {
-        Document document = App.Context.ActiveDocument;
+        Document document = element.Document;
         List<XYZ> xyzList = new List<XYZ>();
         IList<ElementId> dependentElements = element.GetDependentElements((ElementFilter)null);
         foreach (ElementId id in dependentElements)
@@ -1976,7 +1972,7 @@ public static class RoomLinkExtensions
 
     public static BoundingBoxXYZ GetElementBoundingBox(this Element element)
     {
-        Document document = App.Context.ActiveDocument;
+        Document document = element?.Document;
         if (element == null)
             return (BoundingBoxXYZ)null;
         BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;

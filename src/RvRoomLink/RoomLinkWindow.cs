@@ -25,12 +25,8 @@ public partial class RoomLinkWindow : Window {
         }
 [System.Reflection.Obfuscation(Exclude=false)]
         private void AttachCallbacks() {
-            if ((RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.IndexChanged == null)) {
-                RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.IndexChanged = FlashExpandingContainerRow;
-            }
-            if ((RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.IndexChanged == null)) {
-                RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.IndexChanged = FlashBoundingElementRow;
-            }
+            RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.IndexChanged = FlashExpandingContainerRow;
+            RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.IndexChanged = FlashBoundingElementRow;
             foreach (BaseLinkBridge key in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
                 if ((key.SelectionChangedAction == null)) {
                     key.SelectionChangedAction = delegate()  {
@@ -79,8 +75,8 @@ public partial class RoomLinkWindow : Window {
                 return;
             }
             RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.SecondText);
-            RvRoomLink.App.CurrentDoc.Executed = false;
             this.Close();
+            RvRoomLink.App.CurrentDoc.Executed = false;
         }
         // Link Boundnd 리스트뷰 Resize Mehtod
         void BoundingElementsList_SizeChanged( object a, SizeChangedEventArgs b) {
@@ -89,7 +85,7 @@ public partial class RoomLinkWindow : Window {
             double e = (((c.ActualWidth - SystemParameters.VerticalScrollBarWidth) 
                         - 10) 
                         - 65);
-            e = (e - 25);
+            e = Math.Max(0, (e - 25));
             double f = 0.25;
             double g = 0.25;
             double h = 0.25;
@@ -110,7 +106,7 @@ public partial class RoomLinkWindow : Window {
                         - 10) 
                         - 65);
             double f = 0.5;
-            e = (e - 245);
+            e = Math.Max(0, (e - 245));
             d.Columns[0].Width = 100;
             d.Columns[1].Width = (e * f);
             d.Columns[2].Width = 120;
@@ -142,7 +138,7 @@ public partial class RoomLinkWindow : Window {
                 } else {
                     RvRoomLink.App.CurrentDoc = e;
                     this.RebindData();
-                    RvRoomLink.App.DocCache[RvRoomLink.App.Context.ActiveDocument.PathName] = RvRoomLink.App.CurrentDoc;
+                    RvRoomLink.App.DocCache[RvRoomLink.App.DocKey(RvRoomLink.App.Context.ActiveDocument)] = RvRoomLink.App.CurrentDoc;
                 }
             }
             RvRoomLink.App.IsRefreshing = false;

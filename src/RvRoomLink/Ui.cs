@@ -68,8 +68,8 @@ namespace RequestHandlers {
                 return;
             }
             RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.ThirdText);
-            RvRoomLink.App.CurrentDoc.Executed = false;
             this.Close();
+            RvRoomLink.App.CurrentDoc.Executed = false;
         }
         // Save button: write the rows to an XML file
         void SaveFileButton_Click(object sender, RoutedEventArgs e) {
@@ -93,7 +93,7 @@ namespace RequestHandlers {
                 } else {
                     RvRoomLink.App.CurrentDoc = loaded;
                     this.RebindData();
-                    RvRoomLink.App.DocCache[RvRoomLink.App.Context.ActiveDocument.PathName] = RvRoomLink.App.CurrentDoc;
+                    RvRoomLink.App.DocCache[RvRoomLink.App.DocKey(RvRoomLink.App.Context.ActiveDocument)] = RvRoomLink.App.CurrentDoc;
                 }
             }
             RvRoomLink.App.IsRefreshing = false;

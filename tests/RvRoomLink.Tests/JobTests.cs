@@ -98,11 +98,15 @@ namespace RvRoomLink.Tests
             Level level = host.AddLevel(0);
             Room office = host.AddRoom("Office", new XYZ(0, 0, 0), new XYZ(20, 20, 10), level);
             Room kitchen = host.AddRoom("Kitchen", new XYZ(20, 0, 0), new XYZ(40, 20, 10), level);
-            office.AddParameter(new Parameter("Equipment", StorageType.String));
+            office.AddParameter(new Parameter("Equipment", "Old"));
             kitchen.AddParameter(new Parameter("Equipment", StorageType.String));
             host.AddLink(link, Transform.CreateTranslation(new XYZ(10, 0, 0)));
-            foreach (var (mark, x) in new[] { ("D1", 0.0), ("D2", 5.0), ("S1", 20.0) })
-                link.AddFurniture(mark, new XYZ(x, 10, 1)).AddParameter(new Parameter("Mark", mark));
+            // the office's first element, a lamp, has no mark
+            foreach (var (mark, x) in new[] { ("S1", 20.0), ((string)null, -5.0), ("D1", 0.0), ("D2", 5.0) })
+            {
+                Element furniture = link.AddFurniture(mark ?? "Lamp", new XYZ(x, 10, 1));
+                if (mark != null) furniture.AddParameter(new Parameter("Mark", mark));
+            }
             Harness.Click(new GetContainedElementData(), application, host);
 
             DocData data = Harness.RefreshDocData(ModeKind.Second);
@@ -273,6 +277,13 @@ namespace RvRoomLink.Tests
             DocData secondData = Harness.RefreshDocData(ModeKind.First);
             Assert.NotSame(firstData, secondData);
             Assert.Single(secondData.ParamModel.ParamBridgeCollection);
+
+            Document unsaved = Harness.NewDocument(application, "Project1"), otherUnsaved = Harness.NewDocument(application, "Project2");
+            unsaved.PathName = otherUnsaved.PathName = "";
+            Harness.Click(new EntryCommand(), application, unsaved);
+            DocData unsavedData = Harness.RefreshDocData(ModeKind.First);
+            Harness.Click(new EntryCommand(), application, otherUnsaved);
+            Assert.NotSame(unsavedData, Harness.RefreshDocData(ModeKind.First));
 
             typeof(App).GetMethod("OnDocumentClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(new App(), new object[] { application, new DocumentClosingEventArgs(first) });

@@ -89,9 +89,42 @@ namespace RvRoomLink.Tests
             var valid = new LinkBridgeItem { SelectedLink = missingPhase.SelectedLink };
             valid.SelectedPhase = new PhaseItem { Name = "Existing" };
 
+            host.AddRoom("Office", new XYZ(0, 0, 0), new XYZ(20, 20, 10), host.AddLevel(0));
+
             LinkTransformContext source = Assert.Single(RoomLinkExtensions.BuildLinkSources(host, new List<BaseLinkBridge> { unloaded, missingPhase, valid }));
             Assert.Same(host, source.Document);
             Assert.True(source.IsEnabled);
+            Assert.Contains(RoomLinkExtensions.GetLinkSourceParams(new List<LinkBridgeItem> { unloaded, valid }), p => p.Name == "Name");
+        }
+
+        [Fact]
+        public void ChoosingAnotherLink_DropsThePhaseThatItsModelLacks()
+        {
+            Document link = application.AddDocument(new Document("Arch", "/models/Arch.rvt"));
+            link.AddPhase("Phase 1");
+            host.AddLink(link);
+            data.LinkModel.RefreshLinks();
+            var linkRow = (LinkBridgeItem)data.LinkModel.LinkBridgeCollection[0];
+            linkRow.Choose("Host", "Existing");
+
+            linkRow.SelectedLink = linkRow.Links.Pick(l => l.Name, "Arch");
+
+            Assert.Null(linkRow.SelectedPhase);
+        }
+
+        [Fact]
+        public void CalculationPoints_OfALinkedRailing_AreItsBalustersInItsOwnModel()
+        {
+            Document link = Harness.NewDocument(application, "Arch");
+            Element baluster = link.AddElement(new Element { Geometry = new GeometryElement(new GeometryObject[] { new Solid(8, new BoundingBoxXYZ(new XYZ(4, 4, 0), new XYZ(6, 6, 2))) }) });
+            baluster.Category = link.Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel);
+            Railing railing = link.AddElement(new Railing());
+            railing.DependentElementIds.Add(baluster.Id);
+
+            List<XYZ> points = railing.GetCalculationPoints(data.OptionsModel.CreateOptionSettings(), new Dictionary<ElementId, double>(), new Dictionary<int, XYZ>());
+
+            XYZ center = Assert.Single(points);
+            Assert.Equal((5.0, 5.0, 1.0), (center.X, center.Y, center.Z));
         }
 
         [Fact]
@@ -207,7 +240,7 @@ namespace RvRoomLink.Tests
 
             row.RefreshSourceParams(new List<SourceParamItem> { new SourceParamItem { Name = "B" }, new SourceParamItem { Name = "A" }, new SourceParamItem { Name = "A" } });
             Assert.Equal(new[] { UiText.Bu(), "A", "B" }, row.SourceParams.Select(p => p.Name));
-            Assert.Equal(UiText.Bx(), row.SelectedSourceParam.Name);
+            Assert.Same(row.SourceParams[0], row.SelectedSourceParam);
             row.SelectedSourceParam = row.SourceParams[2];
             row.RefreshSourceParams(new List<SourceParamItem> { new SourceParamItem { Name = "B" }, new SourceParamItem { Name = "C" } });
             Assert.Same(row.SourceParams.Pick(p => p.Name, "B"), row.SelectedSourceParam);

@@ -239,7 +239,7 @@ namespace DataFactory
                     {
                         if (element == null || !element.IsValidObject)
                         {
-                            currentResultList.AddResultItem(element, UiText.aW());
+                            currentResultList.Add(new ResultItem { Result = UiText.aW() });
                             continue;
                         }
 
@@ -494,7 +494,7 @@ namespace DataFactory
                         var sourceParamObj = element.LookupParameter(sourceParam);
                         if (sourceParamObj == null) continue;
 
-                        if (i == 0)
+                        if (i == kv.Value.FindIndex(e => e.LookupParameter(sourceParam) != null))
                         {
                             if (ParameterExtensions.SetValueFromParameter(targetParamObj, sourceParamObj, false, 1))
                             {

@@ -165,7 +165,7 @@ namespace RvRoomLink.DataModels
 
             Filters.Insert(0, placeholder);
 
-            if (currentFilterName != null) SelectedFilter = Filters.FirstOrDefault(x => x.Name == currentFilterName);
+            if (currentFilterName != null) SelectedFilter = Filters.FirstOrDefault(x => x.Name == currentFilterName) ?? placeholder;
             else SelectedFilter = placeholder;
         }
 
@@ -186,6 +186,7 @@ namespace RvRoomLink.DataModels
             phaseName ??= SelectedPhase?.Name;
 
             Phases = RoomLinkExtensions.GetPhaseItems(doc);
+            SelectedPhase = null;
 
             //if previously selected phase exists in list of phases for current doc -> set as selected
             if (!string.IsNullOrEmpty(phaseName))

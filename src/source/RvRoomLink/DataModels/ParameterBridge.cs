@@ -196,6 +196,8 @@ namespace RvRoomLink.DataModels
                     {
                         SelectedSourceParam = match;
                     }
+                    else
+                        SelectedSourceParam = source;
                 }
 
             }
@@ -232,6 +234,8 @@ namespace RvRoomLink.DataModels
                     {
                         SelectedTargetParam = specificParam;
                     }
+                    else
+                        SelectedTargetParam = null;
                 }
 
                 TargetParams = new ObservableCollection<TargetParamItem>(list.GroupBy(x => x.Name).Select(x => x.First()).OrderBy(i => i.Name));
@@ -265,7 +269,7 @@ namespace RvRoomLink.DataModels
             Filters.Insert(0, placeholder);
 
             if (currentFilterName != null)
-                SelectedFilter = Filters.FirstOrDefault(x => x.Name == currentFilterName);
+                SelectedFilter = Filters.FirstOrDefault(x => x.Name == currentFilterName) ?? placeholder;
             else
                 SelectedFilter = placeholder;
 
@@ -380,6 +384,7 @@ namespace RvRoomLink.DataModels
                 SelectedContainerTypeIndex = SelectedContainerTypeIndex,
                 IncludePreviousPhases = IncludePreviousPhases,
                 OverwriteVals = OverwriteVals,
+                CombineVals = CombineVals,
                 UseFilters = UseFilters,
                 Filters = new ObservableCollection<FilterItem>(ListCopier.DeepCopy(Filters.ToList())),
             };
