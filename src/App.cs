@@ -1,7 +1,6 @@
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB.Events;
-using bg;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,8 +106,8 @@ namespace RvRoomLink
 
         public static int InitialIndex = -3;
         public static Dictionary<string, DocData> DocCache = new Dictionary<string, DocData>();
-        public static string TabTitle = UiText.TabTitle();
-        public static string RibbonTabName = UiText.RibbonTabName();
+        public static string TabTitle = UiText.AllCategories();
+        public static string RibbonTabName = UiText.CurrentSelection();
 
 
         public static List<StorageType> AllowedStorageTypes = new List<StorageType>() { StorageType.Double, StorageType.Integer, StorageType.String, StorageType.ElementId };

@@ -17,7 +17,7 @@ public class LinkNameConverter : IValueConverter
 			{
 				return linkItem.Name;
 			}
-			return UiText.By() + linkItem.Name;
+			return UiText.HostModelPrefix() + linkItem.Name;
 		}
 		return value?.ToString();
 	}

@@ -11,7 +11,7 @@ namespace AppServices
 {
     public static class AssemblyHelper
     {
-        public static string DataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), bg.UiText.ProductName());
+        public static string DataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), UiText.ProductName());
 
         // the add-in id that the manifest gives, kept in the assembly's Guid attribute
         public static string GetAddinId(Assembly assembly)

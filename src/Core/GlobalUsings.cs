@@ -1,1 +1,1 @@
-global using bg;
+global using RvRoomLink;

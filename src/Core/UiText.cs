@@ -1,10 +1,10 @@
 using System.IO;
 using RevitHelpers;
 
-namespace bg
+namespace RvRoomLink
 {
     /// <summary>
-    /// The add-in's texts: property names raised on change, request names, list placeholders, messages and ribbon data.
+    /// The add-in's texts: request names, list placeholders, messages and ribbon data.
     /// </summary>
     public static class UiText
     {
@@ -35,60 +35,38 @@ namespace bg
         public static string VersionMismatchMessage() => "This version of RvRoomLink runs in Revit 2026 only.";
 
         // request names raised by the windows' OK buttons
-        public static string BZ() => "ContainedElementsToRooms";
-        public static string Bz() => "ExtendContainersToBounds";
-        public static string bA() => "RoomDataToElements";
+        public static string ContainedElementsRequest() => "ContainedElementsToRooms";
+        public static string ExtendContainersRequest() => "ExtendContainersToBounds";
+        public static string RoomDataRequest() => "RoomDataToElements";
 
         // category list entries and names
-        public static string TabTitle() => "<All Categories>";
-        public static string RibbonTabName() => "<Current Selection>";
-        public static string BJ() => "Room";
-        public static string Bj() => "Space";
-        public static string ba() => "Detail Items";
-        public static string Bl() => "Sketch";
-        public static string By() => "(Host) ";
+        public static string AllCategories() => "<All Categories>";
+        public static string CurrentSelection() => "<Current Selection>";
+        public static string RoomCategoryName() => "Room";
+        public static string SpaceCategoryName() => "Space";
+        public static string DetailItemsCategoryName() => "Detail Items";
+        public static string SketchCategoryName() => "Sketch";
+        public static string HostModelPrefix() => "(Host) ";
 
         // list placeholders
-        public static string Bu() => "<None>";
-        public static string BU() => "<No Filters>";
-        public static string Bx() => "<No Source Parameters>";
-        public static string BY() => "<No Target Parameters>";
-        public static string BL() => "<No Rooms or Spaces in Model>";
-
-        // property names raised on change
-        public static string Br() => "SelectedLink";
-        public static string BS() => "SelectedPhase";
-        public static string Bs() => "Links";
-        public static string BT() => "Phases";
-        public static string Bt() => "IncludePreviousPhases";
-        public static string y() => "UseFilters";
-        public static string Z() => "Filters";
-        public static string z() => "SelectedFilter";
-        public static string BV() => "TargetPhases";
-        public static string Bv() => "SelectedTargetPhase";
-        public static string x() => "SourceParams";
-        public static string Y() => "SelectedSourceParam";
-        public static string BW() => "TargetParams";
-        public static string Bw() => "SelectedTargetParam";
-        public static string ae() => "OverwriteVals";
-        public static string BX() => "CombineVals";
-        public static string bd() => "ContainerTypes";
-        public static string bE() => "SelectedContainerTypeIndex";
-        public static string be() => "ExpansionTypes";
-        public static string bF() => "SelectedExpansionTypeIndex";
+        public static string NonePlaceholder() => "<None>";
+        public static string NoFiltersPlaceholder() => "<No Filters>";
+        public static string NoSourceParamsPlaceholder() => "<No Source Parameters>";
+        public static string NoTargetParamsPlaceholder() => "<No Target Parameters>";
+        public static string NoContainersPlaceholder() => "<No Rooms or Spaces in Model>";
 
         // saved mapping files: the root, and element names to rename on load (none renamed so far)
-        public static string BM() => "/DocData";
-        public static string Bm() => BN();
-        public static string Bn() => BO();
-        public static string Bo() => BP();
-        public static string Bp() => BQ();
-        public static string Bq() => BR();
-        public static string BN() => "LinkModel";
-        public static string BO() => "ParamModel";
-        public static string BP() => "OptionsModel";
-        public static string BQ() => "LinkBridgeCollection";
-        public static string BR() => "ParamBridgeCollection";
+        public static string DocDataRootPath() => "/DocData";
+        public static string OldLinkModelName() => LinkModelName();
+        public static string OldParamModelName() => ParamModelName();
+        public static string OldOptionsModelName() => OptionsModelName();
+        public static string OldLinkBridgeCollectionName() => LinkBridgeCollectionName();
+        public static string OldParamBridgeCollectionName() => ParamBridgeCollectionName();
+        public static string LinkModelName() => "LinkModel";
+        public static string ParamModelName() => "ParamModel";
+        public static string OptionsModelName() => "OptionsModel";
+        public static string LinkBridgeCollectionName() => "LinkBridgeCollection";
+        public static string ParamBridgeCollectionName() => "ParamBridgeCollection";
         public static string DefaultFileName() => "RoomLinkMapping.xml";
         public static string XmlFileFilter() => "XML files (*.xml)|*.xml";
         public static string LoadFailedCaption() => "Open Mapping";
@@ -101,53 +79,47 @@ namespace bg
         public static string MissingTargetParamMessage() => "Each row with a source parameter needs a target parameter.";
         public static string InvalidToleranceMessage() => "The tolerance must be a number of millimetres.";
         public static string StartupNoticeKey() => "RvRoomLink2026StartupNotice";
-        public static string bc() => "At least one row must remain.";
-        public static string bD() => "Delete Row";
+        public static string LastRowMessage() => "At least one row must remain.";
+        public static string DeleteRowCaption() => "Delete Row";
 
         // filters
-        public static string aP() => "These filters are used by rows but are not in the document:";
-        public static string aQ() => "Those rows run without their filter.";
-        public static string aq() => "Missing Filters";
+        public static string MissingFiltersMessage() => "These filters are used by rows but are not in the document:";
+        public static string MissingFiltersNote() => "Those rows run without their filter.";
+        public static string MissingFiltersCaption() => "Missing Filters";
 
         // runs, progress and results
-        public static string aU() => "Id";
-        public static string BK() => ", ";
-        public static string ar() => "Room Link";
-        public static string aT() => "Processing elements...";
-        public static string aw() => "Processing element ";
-        public static string Bk() => "Locating element ";
-        public static string aR() => "No link row has a loaded model and a phase.";
-        public static string aS() => "No elements were found for the rows' categories and phases.";
-        public static string @as() => "Copying room data to elements";
-        public static string at() => "Room Data to Elements";
-        public static string au() => "Write Room Data";
-        public static string aV() => "Element count written to '";
-        public static string av() => "'.";
-        public static string aW() => "The element is no longer valid.";
-        public static string aX() => "The room has no source parameter '";
-        public static string aY() => "Not written: '";
-        public static string ax() => "'.";
-        public static string ay() => "Value written to '";
-        public static string az() => "Could not write '";
-        public static string aZ() => "'.";
-        public static string BA() => "'.";
-        public static string Ba() => "No room, space or element matched '";
-        public static string BB() => "'; its value is unchanged.";
-        public static string Bb() => "Missing parameter '";
-        public static string BC() => "Read-only parameter '";
-        public static string Bc() => "Kept the value of '";
-        public static string BD() => "' (overwrite is off).";
-        public static string Bd() => "No element row has a loaded model and a phase.";
-        public static string BE() => "No rooms or spaces were found for the rows' types and phases.";
-        public static string Be() => "Room Link";
-        public static string BF() => "Copying element data to rooms";
-        public static string Bf() => "Element Data to Rooms";
-        public static string BG() => "Write Element Data";
-        public static string Bg() => "Value written to '";
-        public static string BH() => "Could not write '";
-        public static string Bh() => "Extending rooms and spaces";
-        public static string BI() => "Extend Rooms and Spaces";
-        public static string Bi() => "Extended to the nearest bounding element.";
+        public static string ResultSortProperty() => "Id";
+        public static string CombinedValueSeparator() => ", ";
+        public static string WarningCaption() => "Room Link";
+        public static string ProcessingStatus() => "Processing elements...";
+        public static string ProcessingElement() => "Processing element ";
+        public static string LocatingElement() => "Locating element ";
+        public static string NoLinkRowMessage() => "No link row has a loaded model and a phase.";
+        public static string NoElementsMessage() => "No elements were found for the rows' categories and phases.";
+        public static string RoomDataProgressTitle() => "Copying room data to elements";
+        public static string RoomDataTransactionGroup() => "Room Data to Elements";
+        public static string RoomDataTransaction() => "Write Room Data";
+        public static string ElementCountWritten() => "Element count written to '";
+        public static string QuoteEnd() => "'.";
+        public static string ElementNotValid() => "The element is no longer valid.";
+        public static string MissingRoomSourceParam() => "The room has no source parameter '";
+        public static string NotWritten() => "Not written: '";
+        public static string ValueWritten() => "Value written to '";
+        public static string CouldNotWrite() => "Could not write '";
+        public static string NoContainerMatched() => "No room, space or element matched '";
+        public static string ValueUnchanged() => "'; its value is unchanged.";
+        public static string MissingParameter() => "Missing parameter '";
+        public static string ReadOnlyParameter() => "Read-only parameter '";
+        public static string KeptValue() => "Kept the value of '";
+        public static string OverwriteOff() => "' (overwrite is off).";
+        public static string NoElementRowMessage() => "No element row has a loaded model and a phase.";
+        public static string NoContainersMessage() => "No rooms or spaces were found for the rows' types and phases.";
+        public static string ElementDataProgressTitle() => "Copying element data to rooms";
+        public static string ElementDataTransactionGroup() => "Element Data to Rooms";
+        public static string ElementDataTransaction() => "Write Element Data";
+        public static string ExtendProgressTitle() => "Extending rooms and spaces";
+        public static string ExtendTransaction() => "Extend Rooms and Spaces";
+        public static string ExtendedResult() => "Extended to the nearest bounding element.";
 
         private static string ImagePath(string fileName) => Path.Combine(StringHelpers.GetAssemblyDirectory(), "Resources", fileName);
     }

@@ -50,7 +50,7 @@ namespace RvRoomLink.DataModels
                         }
                     }
 
-                    OnPropertyChanged(bg.UiText.Br());
+                    OnPropertyChanged(nameof(SelectedLink));
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedPhase = value; 
-                OnPropertyChanged(bg.UiText.BS());
+                OnPropertyChanged(nameof(SelectedPhase));
             }
         }
         public ObservableCollection<LinkItem> Links
@@ -69,7 +69,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _links = value; 
-                OnPropertyChanged(bg.UiText.Bs());
+                OnPropertyChanged(nameof(Links));
             }
         }
         public ObservableCollection<PhaseItem> Phases
@@ -78,7 +78,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _phases = value; 
-                OnPropertyChanged(bg.UiText.BT());
+                OnPropertyChanged(nameof(Phases));
             }
         }
         public bool IncludePreviousPhases
@@ -87,7 +87,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _includePreviousPhases = value; 
-                OnPropertyChanged(bg.UiText.Bt());
+                OnPropertyChanged(nameof(IncludePreviousPhases));
             }
         }
 
@@ -97,7 +97,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _useFilters = value; 
-                OnPropertyChanged(bg.UiText.y());
+                OnPropertyChanged(nameof(UseFilters));
             }
         }
         public ObservableCollection<FilterItem> Filters
@@ -106,7 +106,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _filters = value; 
-                OnPropertyChanged(bg.UiText.Z());
+                OnPropertyChanged(nameof(Filters));
             }
         }
 
@@ -116,7 +116,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedFilter = value; 
-                OnPropertyChanged(bg.UiText.z());
+                OnPropertyChanged(nameof(SelectedFilter));
             }
         }
 
@@ -160,8 +160,8 @@ namespace RvRoomLink.DataModels
 
             FilterItem placeholder = new FilterItem() { IsPlaceholder = true };
 
-            if (!items.Any()) placeholder.Name = bg.UiText.BU();
-            else placeholder.Name = bg.UiText.Bu();
+            if (!items.Any()) placeholder.Name = UiText.NoFiltersPlaceholder();
+            else placeholder.Name = UiText.NonePlaceholder();
 
             Filters.Insert(0, placeholder);
 

@@ -89,7 +89,7 @@ namespace RvRoomLink.DataModels
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             xmlDoc.LoadXml(content);
 
-            System.Xml.XmlNode appNode = xmlDoc.SelectSingleNode(bg.UiText.BM());
+            System.Xml.XmlNode appNode = xmlDoc.SelectSingleNode(UiText.DocDataRootPath());
             if (appNode == null) return null;
 
             System.Xml.XmlNode appNameNode = appNode.FirstChild;
@@ -97,13 +97,13 @@ namespace RvRoomLink.DataModels
             if (appNameNode.InnerText != App.CurrentDoc.AppName) return null;
 
             // ersetzten alter Namen
-            if (content.Contains(bg.UiText.Bm()))
+            if (content.Contains(UiText.OldLinkModelName()))
             {
-                content = content.Replace(bg.UiText.Bm(), bg.UiText.BN())
-                    .Replace(bg.UiText.Bn(), bg.UiText.BO())
-                    .Replace(bg.UiText.Bo(), bg.UiText.BP())
-                    .Replace(bg.UiText.Bp(), bg.UiText.BQ())
-                    .Replace(bg.UiText.Bq(), bg.UiText.BR());
+                content = content.Replace(UiText.OldLinkModelName(), UiText.LinkModelName())
+                    .Replace(UiText.OldParamModelName(), UiText.ParamModelName())
+                    .Replace(UiText.OldOptionsModelName(), UiText.OptionsModelName())
+                    .Replace(UiText.OldLinkBridgeCollectionName(), UiText.LinkBridgeCollectionName())
+                    .Replace(UiText.OldParamBridgeCollectionName(), UiText.ParamBridgeCollectionName());
             }
 
             // Eingelesene doc ggf. ergänzen

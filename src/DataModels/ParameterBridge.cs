@@ -28,7 +28,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _targetPhases = value;
-                OnPropertyChanged(UiText.BV());
+                OnPropertyChanged(nameof(TargetPhases));
             }
         }
         private PhaseItem _selectedTargetPhase;
@@ -38,7 +38,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedTargetPhase = value;
-                OnPropertyChanged(UiText.Bv());
+                OnPropertyChanged(nameof(SelectedTargetPhase));
             }
         }
         private ObservableCollection<SourceParamItem> _sourceParams;
@@ -48,7 +48,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _sourceParams = value;
-                OnPropertyChanged(UiText.x());
+                OnPropertyChanged(nameof(SourceParams));
             }
         }
         private SourceParamItem _selectedSourceParam;
@@ -58,7 +58,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedSourceParam = value;
-                OnPropertyChanged(UiText.Y());
+                OnPropertyChanged(nameof(SelectedSourceParam));
             }
         }
         private ObservableCollection<TargetParamItem> _targetParams;
@@ -68,7 +68,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _targetParams = value;
-                OnPropertyChanged(UiText.BW());
+                OnPropertyChanged(nameof(TargetParams));
             }
         }
         private TargetParamItem _selectedTargetParam;
@@ -78,7 +78,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedTargetParam = value;
-                OnPropertyChanged(UiText.Bw());
+                OnPropertyChanged(nameof(SelectedTargetParam));
             }
         }
         private bool _includePreviousPhases;
@@ -88,7 +88,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _includePreviousPhases = value;
-                OnPropertyChanged(UiText.Bt());
+                OnPropertyChanged(nameof(IncludePreviousPhases));
             }
         }
         private bool _overwriteVals;
@@ -98,7 +98,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _overwriteVals = value;
-                OnPropertyChanged(UiText.ae());
+                OnPropertyChanged(nameof(OverwriteVals));
             }
         }
         private bool _combineVals;
@@ -108,7 +108,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _combineVals = value;
-                OnPropertyChanged(UiText.BX());
+                OnPropertyChanged(nameof(CombineVals));
             }
         }
 
@@ -119,7 +119,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _useFilters = value;
-                OnPropertyChanged(UiText.y());
+                OnPropertyChanged(nameof(UseFilters));
             }
         }
 
@@ -130,7 +130,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _filters = value;
-                OnPropertyChanged(UiText.Z());
+                OnPropertyChanged(nameof(Filters));
             }
         }
 
@@ -141,7 +141,7 @@ namespace RvRoomLink.DataModels
             set
             {
                 _selectedFilter = value;
-                OnPropertyChanged(UiText.z());
+                OnPropertyChanged(nameof(SelectedFilter));
             }
         }
 
@@ -170,7 +170,7 @@ namespace RvRoomLink.DataModels
                 var i = new SourceParamItem()
                 {
                     IsPlaceholder = true,
-                    Name = UiText.Bx(),
+                    Name = UiText.NoSourceParamsPlaceholder(),
                 };
 
                 SourceParams.Add(i);
@@ -182,7 +182,7 @@ namespace RvRoomLink.DataModels
 
                 var source = new SourceParamItem()
                 {
-                    Name = UiText.Bu(),
+                    Name = UiText.NonePlaceholder(),
                     IsPlaceholder = true,
                 };
                 SourceParams.Insert(0, source);
@@ -218,7 +218,7 @@ namespace RvRoomLink.DataModels
             {
                 var i = new TargetParamItem()
                 {
-                    Name = UiText.BY(),
+                    Name = UiText.NoTargetParamsPlaceholder(),
                 };
 
                 TargetParams = new ObservableCollection<TargetParamItem> { (i) };
@@ -262,9 +262,9 @@ namespace RvRoomLink.DataModels
             var placeholder = new FilterItem() { IsPlaceholder = true };
 
             if (!filterElements.Any())
-                placeholder.Name = UiText.BU();
+                placeholder.Name = UiText.NoFiltersPlaceholder();
             else
-                placeholder.Name = UiText.Bu();
+                placeholder.Name = UiText.NonePlaceholder();
 
             Filters.Insert(0, placeholder);
 
@@ -310,7 +310,7 @@ namespace RvRoomLink.DataModels
                 if (value != _containerTypes)
                 {
                     _containerTypes = value;
-                    OnPropertyChanged(UiText.bd());
+                    OnPropertyChanged(nameof(ContainerTypes));
                 }
             }
         }
@@ -326,7 +326,7 @@ namespace RvRoomLink.DataModels
                     _selectedContainerTypeIndex = value;
                     if (!App.IsRefreshing)
                         App.CurrentDoc.ContainerParamViewModel.RefreshContainers();
-                    OnPropertyChanged(UiText.bE());
+                    OnPropertyChanged(nameof(SelectedContainerTypeIndex));
                 }
             }
         }
@@ -351,8 +351,8 @@ namespace RvRoomLink.DataModels
         {
             if (App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Count == 1)
             {
-                string msg = UiText.bc();
-                MessageBox.Show(msg, UiText.bD(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string msg = UiText.LastRowMessage();
+                MessageBox.Show(msg, UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             var item = param as ContainerParameterBridge;
@@ -421,7 +421,7 @@ namespace RvRoomLink.DataModels
                 if (value != _containerTypes)
                 {
                     _containerTypes = value;
-                    OnPropertyChanged(UiText.bd());
+                    OnPropertyChanged(nameof(ContainerTypes));
                 }
             }
         }
@@ -435,7 +435,7 @@ namespace RvRoomLink.DataModels
                 if (_selectedContainerTypeIndex != value)
                 {
                     _selectedContainerTypeIndex = value;
-                    OnPropertyChanged(UiText.bE());
+                    OnPropertyChanged(nameof(SelectedContainerTypeIndex));
                 }
             }
         }
@@ -450,7 +450,7 @@ namespace RvRoomLink.DataModels
                 if (value != _expansionTypes)
                 {
                     _expansionTypes = value;
-                    OnPropertyChanged(UiText.be());
+                    OnPropertyChanged(nameof(ExpansionTypes));
                 }
             }
         }
@@ -464,7 +464,7 @@ namespace RvRoomLink.DataModels
                 if (_selectedExpansionTypeIndex != value)
                 {
                     _selectedExpansionTypeIndex = value;
-                    OnPropertyChanged(UiText.bF());
+                    OnPropertyChanged(nameof(SelectedExpansionTypeIndex));
                 }
             }
         }
@@ -490,8 +490,8 @@ namespace RvRoomLink.DataModels
         {
             if (App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Count == 1)
             {
-                string msg = UiText.bc();
-                MessageBox.Show(msg, UiText.bD(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string msg = UiText.LastRowMessage();
+                MessageBox.Show(msg, UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             var item = param as ExpandingContainerBridge;

@@ -35,7 +35,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 			if (value != _catCollection)
 			{
 				_catCollection = value;
-				OnPropertyChanged("CatCollection");
+				OnPropertyChanged(nameof(CatCollection));
 			}
 		}
 	}
@@ -56,7 +56,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 					List<TargetParamItem> list = RoomLinkExtensions.GetCategoryParamItems(_selectedCat);
 					RefreshTargetParams(list);
 				}
-				OnPropertyChanged("SelectedCat");
+				OnPropertyChanged(nameof(SelectedCat));
 			}
 		}
 	}
@@ -70,7 +70,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 		set
 		{
 			_distributeValue = value;
-			OnPropertyChanged("DistributeValue");
+			OnPropertyChanged(nameof(DistributeValue));
 		}
 	}
 
@@ -83,7 +83,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 		set
 		{
 			_recordElementCount = value;
-			OnPropertyChanged("RecordElementCount");
+			OnPropertyChanged(nameof(RecordElementCount));
 		}
 	}
 
@@ -96,7 +96,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 		set
 		{
 			_selectedElemCountParam = value;
-			OnPropertyChanged("SelectedElemCountParam");
+			OnPropertyChanged(nameof(SelectedElemCountParam));
 		}
 	}
 
@@ -139,8 +139,8 @@ public class ParameterBridgeItem : BaseParameterBridge
 	{
 		if (App.CurrentDoc.ParamModel.ParamBridgeCollection.Count == 1)
 		{
-			string msg = UiText.bc();
-			MessageBox.Show(msg, UiText.bD(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+			string msg = UiText.LastRowMessage();
+			MessageBox.Show(msg, UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
 		}
 		else
 		{

@@ -54,24 +54,24 @@ public partial class RoomLinkWindow : Window {
         void OkButton_Click( object a, RoutedEventArgs b) {
             foreach (BoundingElementBridge w in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
                 if (((w.SelectedLink == null) || (w.SelectedCat == null))) {
-                    MessageBox.Show(bg.UiText.MissingBoundingInfoMessage());
+                    MessageBox.Show(UiText.MissingBoundingInfoMessage());
                     return;
                 }
                 if ((w.SelectedPhase == null)) {
-                    MessageBox.Show(bg.UiText.MissingBoundingInfoMessage());
+                    MessageBox.Show(UiText.MissingBoundingInfoMessage());
                     return;
                 }
             }
             foreach (ExpandingContainerBridge z in RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection) {
                 if ((z.SelectedTargetPhase == null)) {
-                    MessageBox.Show(bg.UiText.MissingTargetPhaseMessage());
+                    MessageBox.Show(UiText.MissingTargetPhaseMessage());
                     return;
                 }
             }
             String v = RvRoomLink.App.CurrentDoc.OptionsModel.GuessTolerance;
             double cg;
             if (!(double.TryParse(v, out cg))) {
-                MessageBox.Show(bg.UiText.InvalidToleranceMessage());
+                MessageBox.Show(UiText.InvalidToleranceMessage());
                 return;
             }
             RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.SecondText);
@@ -118,8 +118,8 @@ public partial class RoomLinkWindow : Window {
         // 매핑 XML 저장 버튼 클릭 이벤트
         void SaveFileButton_Click( object a, RoutedEventArgs b) {
             SaveFileDialog c = new SaveFileDialog();
-            c.FileName = bg.UiText.DefaultFileName();
-            c.Filter = bg.UiText.XmlFileFilter();
+            c.FileName = UiText.DefaultFileName();
+            c.Filter = UiText.XmlFileFilter();
             if ((c.ShowDialog().GetValueOrDefault() == true)) {
                 RvRoomLink.App.CurrentDoc.Save(c.FileName);
             }
@@ -128,13 +128,13 @@ public partial class RoomLinkWindow : Window {
         void OpenFileButton_Click( object a, RoutedEventArgs b) {
             RvRoomLink.App.IsRefreshing = true;
             OpenFileDialog c = new OpenFileDialog();
-            c.FileName = bg.UiText.DefaultFileName();
-            c.Filter = bg.UiText.XmlFileFilter();
+            c.FileName = UiText.DefaultFileName();
+            c.Filter = UiText.XmlFileFilter();
             if ((c.ShowDialog().GetValueOrDefault() == true)) {
                 DocData e = DocData.Load(c.FileName);
                 if ((e == null)) {
-                    String h = bg.UiText.LoadFailedMessage();
-                    MessageBox.Show(h, bg.UiText.LoadFailedCaption(), MessageBoxButton.OK, MessageBoxImage.Error);
+                    String h = UiText.LoadFailedMessage();
+                    MessageBox.Show(h, UiText.LoadFailedCaption(), MessageBoxButton.OK, MessageBoxImage.Error);
                 } else {
                     RvRoomLink.App.CurrentDoc = e;
                     this.RebindData();
@@ -181,7 +181,7 @@ public partial class RoomLinkWindow : Window {
         }
         // Window Loaded 이벤트
         void Window_Loaded( object a, RoutedEventArgs b) {
-            String c = bg.UiText.StartupNoticeKey();
+            String c = UiText.StartupNoticeKey();
             if ((AppServices.AssemblyHelper.IsVerified(c) == true)) { return;
             }
             DialogWindows.TextInputDialog d = new DialogWindows.TextInputDialog(c);

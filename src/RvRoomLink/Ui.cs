@@ -48,23 +48,23 @@ namespace RequestHandlers {
         void OkButton_Click(object sender, RoutedEventArgs e) {
             foreach (BaseLinkBridge linkBridge in RvRoomLink.App.CurrentDoc.LinkModel.LinkBridgeCollection) {
                 if (linkBridge.SelectedLink == null || linkBridge.SelectedPhase == null) {
-                    MessageBox.Show(bg.UiText.MissingLinkInfoMessage());
+                    MessageBox.Show(UiText.MissingLinkInfoMessage());
                     return;
                 }
             }
             foreach (BaseParameterBridge paramBridge in RvRoomLink.App.CurrentDoc.ParamModel.ParamBridgeCollection) {
                 if (paramBridge.SelectedTargetPhase == null) {
-                    MessageBox.Show(bg.UiText.MissingTargetPhaseMessage());
+                    MessageBox.Show(UiText.MissingTargetPhaseMessage());
                     return;
                 }
                 if (paramBridge.SelectedSourceParam != null && !paramBridge.SelectedSourceParam.IsPlaceholder && paramBridge.SelectedTargetParam == null) {
-                    MessageBox.Show(bg.UiText.MissingTargetParamMessage());
+                    MessageBox.Show(UiText.MissingTargetParamMessage());
                     return;
                 }
             }
             double tolerance;
             if (!double.TryParse(RvRoomLink.App.CurrentDoc.OptionsModel.GuessTolerance, out tolerance)) {
-                MessageBox.Show(bg.UiText.InvalidToleranceMessage());
+                MessageBox.Show(UiText.InvalidToleranceMessage());
                 return;
             }
             RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.ThirdText);
@@ -74,8 +74,8 @@ namespace RequestHandlers {
         // Save button: write the rows to an XML file
         void SaveFileButton_Click(object sender, RoutedEventArgs e) {
             SaveFileDialog dialog = new SaveFileDialog();
-            dialog.FileName = bg.UiText.DefaultFileName();
-            dialog.Filter = bg.UiText.XmlFileFilter();
+            dialog.FileName = UiText.DefaultFileName();
+            dialog.Filter = UiText.XmlFileFilter();
             if (dialog.ShowDialog().GetValueOrDefault() == true) {
                 RvRoomLink.App.CurrentDoc.Save(dialog.FileName);
             }
@@ -84,12 +84,12 @@ namespace RequestHandlers {
         void OpenFileButton_Click(object sender, RoutedEventArgs e) {
             RvRoomLink.App.IsRefreshing = true;
             OpenFileDialog dialog = new OpenFileDialog();
-            dialog.FileName = bg.UiText.DefaultFileName();
-            dialog.Filter = bg.UiText.XmlFileFilter();
+            dialog.FileName = UiText.DefaultFileName();
+            dialog.Filter = UiText.XmlFileFilter();
             if (dialog.ShowDialog().GetValueOrDefault() == true) {
                 DocData loaded = DocData.Load(dialog.FileName);
                 if (loaded == null) {
-                    MessageBox.Show(bg.UiText.LoadFailedMessage(), bg.UiText.LoadFailedCaption(), MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(UiText.LoadFailedMessage(), UiText.LoadFailedCaption(), MessageBoxButton.OK, MessageBoxImage.Error);
                 } else {
                     RvRoomLink.App.CurrentDoc = loaded;
                     this.RebindData();
@@ -134,7 +134,7 @@ namespace RequestHandlers {
         }
         // Window Loaded event: the startup notice, until it is confirmed once
         void Window_Loaded(object sender, RoutedEventArgs e) {
-            string key = bg.UiText.StartupNoticeKey();
+            string key = UiText.StartupNoticeKey();
             if (AppServices.AssemblyHelper.IsVerified(key) == true) { return;
             }
             DialogWindows.TextInputDialog dialog = new DialogWindows.TextInputDialog(key);

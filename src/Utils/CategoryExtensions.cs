@@ -5,7 +5,7 @@ namespace RevitHelpers;
 
 public static class CategoryExtensions
 {
-	private static List<string> EXCLUDED_CATEGORIES = new List<string> { UiText.ba() };
+	private static List<string> EXCLUDED_CATEGORIES = new List<string> { UiText.DetailItemsCategoryName() };
 
 	public static bool IsBindableCategory(this Category c)
 	{

@@ -6,13 +6,13 @@ namespace RevitHelpers;
 internal class LabelSettings
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static string _firstText = UiText.BZ();
+	private static string _firstText = UiText.ContainedElementsRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static string _secondText = UiText.Bz();
+	private static string _secondText = UiText.ExtendContainersRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static string _thirdText = UiText.bA();
+	private static string _thirdText = UiText.RoomDataRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 	private static List<int> _excludedIds = new List<int> { -2000035, -2000032, -2000038 };

@@ -26,7 +26,7 @@ namespace RvRoomLink.Tests
         {
             Assembly assembly = typeof(App).Assembly;
             App.Context = new AddinContext(AssemblyHelper.GetAddinId(assembly), assembly.GetName().Name, assembly.GetName().Version,
-                bg.UiText.ProductName(), bg.UiText.CompanyName(), bg.UiText.HelpUrl());
+                UiText.ProductName(), UiText.CompanyName(), UiText.HelpUrl());
             App.ExternalRequests = new ExternalRequestHandler();
             App.DocCache.Clear();
             App.CurrentDoc = null;

@@ -14,7 +14,6 @@ using RevitLinkModels;
 using RvRoomLink.DataModels;
 using RvUtils.DataModels;
 using Xunit;
-using UiText = bg.UiText;
 
 namespace RvRoomLink.Tests
 {
@@ -86,7 +85,7 @@ namespace RvRoomLink.Tests
             Assert.Equal("Kitchen", stove.LookupParameter("Comments").AsString());
             Assert.Equal(WpfDefault(), bench.LookupParameter("Comments").AsString());
             Assert.Equal(new[] { ElementIdValue(desk), ElementIdValue(stove) }, results.Select(r => r.Id).OrderBy(id => id));
-            Assert.All(results, r => Assert.Equal(UiText.ay() + "Comments" + UiText.aZ(), r.Result));
+            Assert.All(results, r => Assert.Equal(UiText.ValueWritten() + "Comments" + UiText.QuoteEnd(), r.Result));
         }
 
         [Fact]
@@ -123,9 +122,9 @@ namespace RvRoomLink.Tests
             object byRoom = Harness.CallPrivate(typeof(BridgeExtensions), "GetFilteredElementByDoc", row, linkBridges, sources);
             var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunSingleRenumberer", row, roomIds, byRoom, sources);
 
-            Assert.Equal("D1" + UiText.BK() + "D2", office.LookupParameter("Equipment").AsString());
+            Assert.Equal("D1" + UiText.CombinedValueSeparator() + "D2", office.LookupParameter("Equipment").AsString());
             Assert.Equal("S1", kitchen.LookupParameter("Equipment").AsString());
-            Assert.Equal(2, results.Count(r => r.Result == UiText.Bg() + "Equipment" + UiText.aZ()));
+            Assert.Equal(2, results.Count(r => r.Result == UiText.ValueWritten() + "Equipment" + UiText.QuoteEnd()));
         }
 
         [Theory]
@@ -161,7 +160,7 @@ namespace RvRoomLink.Tests
 
             Assert.Equal(limitOffset, room.LimitOffset, 6);
             Assert.Equal(baseOffset, room.BaseOffset, 6);
-            Assert.Equal(UiText.Bi(), Assert.Single(results).Result);
+            Assert.Equal(UiText.ExtendedResult(), Assert.Single(results).Result);
             Assert.Empty(new FilteredElementCollector(host).OfClass(typeof(View3D)));
         }
 

@@ -12,7 +12,6 @@ using RevitLinkModels;
 using RvRoomLink.DataModels;
 using RvUtils.DataModels;
 using Xunit;
-using UiText = bg.UiText;
 
 namespace RvRoomLink.Tests
 {
@@ -67,12 +66,12 @@ namespace RvRoomLink.Tests
             row.IncludePreviousPhases = true;
             Assert.Equal(new[] { chair.Id, table.Id }, RoomLinkExtensions.CollectElementIds(row));
             row.IncludePreviousPhases = false;
-            row.SelectedCat = row.CatCollection.Pick(c => c.Name, UiText.TabTitle());
+            row.SelectedCat = row.CatCollection.Pick(c => c.Name, UiText.AllCategories());
             Assert.Equal(new[] { chair.Id, box.Id }, RoomLinkExtensions.CollectElementIds(row));
             row.UseFilters = true;
             row.SelectedFilter = row.Filters.Pick(f => f.Name, "Generic only");
             Assert.Equal(new[] { box.Id }, RoomLinkExtensions.CollectElementIds(row));
-            row.SelectedCat = row.CatCollection.Pick(c => c.Name, UiText.RibbonTabName());
+            row.SelectedCat = row.CatCollection.Pick(c => c.Name, UiText.CurrentSelection());
             Assert.Equal(new[] { table.Id }, RoomLinkExtensions.CollectElementIds(row));
         }
 
@@ -155,8 +154,8 @@ namespace RvRoomLink.Tests
             Assert.Equal(3.33, Share(desks[0]), 6);
             Assert.Equal(1, Share(desks[1]), 6);
             Assert.Equal(3.33, Share(desks[2]), 6);
-            Assert.Contains(results, r => r.Id == ElementIdConverter.ToInt(desks[1].Id) && r.Result == UiText.Bc() + "Share" + UiText.BD());
-            Assert.Contains(results, r => r.Id == ElementIdConverter.ToInt(office.Id) && r.Result == UiText.aV() + "Occupants" + UiText.av());
+            Assert.Contains(results, r => r.Id == ElementIdConverter.ToInt(desks[1].Id) && r.Result == UiText.KeptValue() + "Share" + UiText.OverwriteOff());
+            Assert.Contains(results, r => r.Id == ElementIdConverter.ToInt(office.Id) && r.Result == UiText.ElementCountWritten() + "Occupants" + UiText.QuoteEnd());
         }
 
         [Fact]
@@ -206,7 +205,7 @@ namespace RvRoomLink.Tests
             Assert.True(ParameterExtensions.AddParameterValue(count, new Parameter("Other", 3)));
             Assert.True(ParameterExtensions.AddParameterValue(length, new Parameter("Other", UnitUtils.ConvertToInternalUnits(304.8, UnitTypeId.Millimeters), UnitTypeId.Millimeters)));
             Assert.False(ParameterExtensions.AddParameterValue(count, new Parameter("Other", "three")));
-            Assert.Equal(("A" + UiText.BK() + "B", 5, 2.0), (text.AsString(), count.AsInteger(), length.AsDouble()));
+            Assert.Equal(("A" + UiText.CombinedValueSeparator() + "B", 5, 2.0), (text.AsString(), count.AsInteger(), length.AsDouble()));
 
             Assert.True(AssemblyHelper.SetFromString(text, "C"));
             Assert.True(AssemblyHelper.SetFromString(count, "9"));
@@ -234,12 +233,12 @@ namespace RvRoomLink.Tests
             var row = (ParameterBridgeItem)data.ParamModel.ParamBridgeCollection[0];
             row.RefreshSourceParams(new List<SourceParamItem>());
             row.RefreshTargetParams(new List<TargetParamItem>());
-            Assert.Equal(UiText.Bx(), Assert.Single(row.SourceParams).Name);
-            Assert.Equal(UiText.BY(), Assert.Single(row.TargetParams).Name);
+            Assert.Equal(UiText.NoSourceParamsPlaceholder(), Assert.Single(row.SourceParams).Name);
+            Assert.Equal(UiText.NoTargetParamsPlaceholder(), Assert.Single(row.TargetParams).Name);
             Assert.True(row.SelectedSourceParam.IsPlaceholder);
 
             row.RefreshSourceParams(new List<SourceParamItem> { new SourceParamItem { Name = "B" }, new SourceParamItem { Name = "A" }, new SourceParamItem { Name = "A" } });
-            Assert.Equal(new[] { UiText.Bu(), "A", "B" }, row.SourceParams.Select(p => p.Name));
+            Assert.Equal(new[] { UiText.NonePlaceholder(), "A", "B" }, row.SourceParams.Select(p => p.Name));
             Assert.Same(row.SourceParams[0], row.SelectedSourceParam);
             row.SelectedSourceParam = row.SourceParams[2];
             row.RefreshSourceParams(new List<SourceParamItem> { new SourceParamItem { Name = "B" }, new SourceParamItem { Name = "C" } });

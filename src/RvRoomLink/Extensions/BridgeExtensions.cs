@@ -89,14 +89,14 @@ namespace DataFactory
 
             if (!missingFilters.Any()) return;
             var sb = new StringBuilder();
-            sb.AppendLine(UiText.aP());
+            sb.AppendLine(UiText.MissingFiltersMessage());
             foreach (var missingFilter in missingFilters.Distinct())
             {
                 sb.AppendLine($"\t- {missingFilter}");
             }
-            sb.AppendLine(UiText.aQ());
+            sb.AppendLine(UiText.MissingFiltersNote());
 
-            TaskDialog.Show(UiText.aq(), sb.ToString());
+            TaskDialog.Show(UiText.MissingFiltersCaption(), sb.ToString());
         }
 
         public static void RunParameterBridgeUpdate(this UIApplication uiApp)
@@ -107,8 +107,8 @@ namespace DataFactory
 
             if (tgtElemBridges.Count == 0)
             {
-                string message = UiText.aR();
-                MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string message = UiText.NoLinkRowMessage();
+                MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -125,21 +125,21 @@ namespace DataFactory
 
             if (elementCount == 0)
             {
-                string message = UiText.aS();
-                var result = MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string message = UiText.NoElementsMessage();
+                var result = MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
             var loadingWindow = AddinContext.GetOrCreate();
-            loadingWindow.Setup(App.Context, UiText.@as(),
-                2 * elementCount, UiText.aT(), null, null);
+            loadingWindow.Setup(App.Context, UiText.RoomDataProgressTitle(),
+                2 * elementCount, UiText.ProcessingStatus(), null, null);
 
             var resultsItemList = new List<ResultItem>();
 
             var hasElementLinkBridgeFilters = App.CurrentDoc.LinkModel.LinkBridgeCollection
                 .Any(x => x.SelectedLink.IdInt == App.InitialIndex);
 
-            using (var tg = new TransactionGroup(doc, UiText.at()))
+            using (var tg = new TransactionGroup(doc, UiText.RoomDataTransactionGroup()))
             {
                 tg.Start();
 
@@ -173,7 +173,7 @@ namespace DataFactory
 
             App.Context.ResultsItems = resultsItemList;
 
-            var sortingOption = new List<SortDescription> { new SortDescription(UiText.aU(), ListSortDirection.Ascending) };
+            var sortingOption = new List<SortDescription> { new SortDescription(UiText.ResultSortProperty(), ListSortDirection.Ascending) };
             App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
@@ -203,7 +203,7 @@ namespace DataFactory
 
             var currentResultList = new List<ResultItem>();
 
-            using (var t = new Transaction(doc, UiText.au()))
+            using (var t = new Transaction(doc, UiText.RoomDataTransaction()))
             {
                 t.Start();
 
@@ -231,7 +231,7 @@ namespace DataFactory
                         if (elemCountParam != null)
                         {
                             var recorded = AssemblyHelper.SetFromString(elemCountParam, elementCount.ToString());
-                            if (recorded) currentResultList.AddResultItem(documentElement, UiText.aV() + selectedElemCountParamName + UiText.av());
+                            if (recorded) currentResultList.AddResultItem(documentElement, UiText.ElementCountWritten() + selectedElemCountParamName + UiText.QuoteEnd());
                         }
                     }
 
@@ -239,11 +239,11 @@ namespace DataFactory
                     {
                         if (element == null || !element.IsValidObject)
                         {
-                            currentResultList.Add(new ResultItem { Result = UiText.aW() });
+                            currentResultList.Add(new ResultItem { Result = UiText.ElementNotValid() });
                             continue;
                         }
 
-                        if (loadingWindow.UpdateStatus($"{UiText.aw()}{element.Id}") == ExecutionResult.Cancelled)
+                        if (loadingWindow.UpdateStatus($"{UiText.ProcessingElement()}{element.Id}") == ExecutionResult.Cancelled)
                         {
                             t.RollBack();
                             return new List<ResultItem>();
@@ -251,14 +251,14 @@ namespace DataFactory
 
                         if (sourceParamObj == null)
                         {
-                            currentResultList.AddResultItem(element, UiText.aX() + sourceParam + UiText.ax());
+                            currentResultList.AddResultItem(element, UiText.MissingRoomSourceParam() + sourceParam + UiText.QuoteEnd());
                             continue;
                         }
 
                         var targetParamObj = element.VerifyParameter(targetParam, copyValues, currentResultList);
                         if (targetParamObj == null)
                         {
-                            currentResultList.AddResultItem(element, UiText.aY() + targetParam + UiText.ax());
+                            currentResultList.AddResultItem(element, UiText.NotWritten() + targetParam + UiText.QuoteEnd());
                             continue;
                         }
 
@@ -266,11 +266,11 @@ namespace DataFactory
 
                         if (recordedVal)
                         {
-                            currentResultList.AddResultItem(element, UiText.ay() + targetParam + UiText.aZ());
+                            currentResultList.AddResultItem(element, UiText.ValueWritten() + targetParam + UiText.QuoteEnd());
                             continue;
                         }
 
-                        currentResultList.AddResultItem(element, UiText.az() + targetParam + UiText.BA());
+                        currentResultList.AddResultItem(element, UiText.CouldNotWrite() + targetParam + UiText.QuoteEnd());
                     }
                 }
 
@@ -290,7 +290,7 @@ namespace DataFactory
             {
                 if (element.Document.PathName != doc.PathName) continue;
 
-                if (loadingWindow.UpdateStatus($"{UiText.aw()}{element.Id}") == ExecutionResult.Cancelled) return null;
+                if (loadingWindow.UpdateStatus($"{UiText.ProcessingElement()}{element.Id}") == ExecutionResult.Cancelled) return null;
 
                 var targetParamObj = element.VerifyParameter(targetParam, copyValues, currentResultList);
 
@@ -305,7 +305,7 @@ namespace DataFactory
                     continue;
                 }
 
-                currentResultList.AddResultItem(element, UiText.Ba() + element.Name + UiText.BB());
+                currentResultList.AddResultItem(element, UiText.NoContainerMatched() + element.Name + UiText.ValueUnchanged());
             }
 
             return currentResultList;
@@ -318,19 +318,19 @@ namespace DataFactory
 
             if (param == null)
             {
-                currentResultList.AddResultItem(element, UiText.Bb() + paramName + UiText.av());
+                currentResultList.AddResultItem(element, UiText.MissingParameter() + paramName + UiText.QuoteEnd());
                 return null;
             }
 
             if (param.IsReadOnly)
             {
-                currentResultList.AddResultItem(element, UiText.BC() + paramName + UiText.av());
+                currentResultList.AddResultItem(element, UiText.ReadOnlyParameter() + paramName + UiText.QuoteEnd());
                 return null;
             }
 
             if (copyValues && RoomLinkExtensions.HasStorageValue(param))
             {
-                currentResultList.AddResultItem(element, UiText.Bc() + paramName + UiText.BD());
+                currentResultList.AddResultItem(element, UiText.KeptValue() + paramName + UiText.OverwriteOff());
                 return null;
             }
 
@@ -345,8 +345,8 @@ namespace DataFactory
 
             if (tgtElemBridges.Count == 0)
             {
-                string message = UiText.Bd();
-                MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string message = UiText.NoElementRowMessage();
+                MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -363,8 +363,8 @@ namespace DataFactory
 
             if (elementCount == 0)
             {
-                string message = UiText.BE();
-                var result = MessageBox.Show(message, UiText.Be(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string message = UiText.NoContainersMessage();
+                var result = MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -373,10 +373,10 @@ namespace DataFactory
             var resultsItemList = new List<ResultItem>();
 
             var loadingWindow = AddinContext.GetOrCreate();
-            loadingWindow.Setup(App.Context, UiText.BF(),
-                parameterBridgeList.Count * linkedElemCount, UiText.aT(), null, null);
+            loadingWindow.Setup(App.Context, UiText.ElementDataProgressTitle(),
+                parameterBridgeList.Count * linkedElemCount, UiText.ProcessingStatus(), null, null);
 
-            using (var tg = new TransactionGroup(doc, UiText.Bf()))
+            using (var tg = new TransactionGroup(doc, UiText.ElementDataTransactionGroup()))
             {
                 tg.Start();
 
@@ -413,7 +413,7 @@ namespace DataFactory
 
             App.Context.ResultsItems = resultsItemList;
 
-            var sortingOption = new List<SortDescription> { new SortDescription(UiText.aU(), ListSortDirection.Ascending) };
+            var sortingOption = new List<SortDescription> { new SortDescription(UiText.ResultSortProperty(), ListSortDirection.Ascending) };
             App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
@@ -464,7 +464,7 @@ namespace DataFactory
 
             var currentResultList = new List<ResultItem>();
 
-            using (var t = new Transaction(doc, UiText.BG()))
+            using (var t = new Transaction(doc, UiText.ElementDataTransaction()))
             {
                 t.Start();
 
@@ -498,11 +498,11 @@ namespace DataFactory
                         {
                             if (ParameterExtensions.SetValueFromParameter(targetParamObj, sourceParamObj, false, 1))
                             {
-                                currentResultList.AddResultItem(documentElement, UiText.Bg() + targetParam + UiText.aZ());
+                                currentResultList.AddResultItem(documentElement, UiText.ValueWritten() + targetParam + UiText.QuoteEnd());
                                 continue;
                             }
 
-                            currentResultList.AddResultItem(documentElement, UiText.BH() + targetParam + UiText.BA());
+                            currentResultList.AddResultItem(documentElement, UiText.CouldNotWrite() + targetParam + UiText.QuoteEnd());
                             continue;
                         }
 
@@ -532,8 +532,8 @@ namespace DataFactory
 
             if (tgtElemBridges.Count == 0)
             {
-                string message = UiText.Bd();
-                MessageBox.Show(message, UiText.ar(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string message = UiText.NoElementRowMessage();
+                MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -549,18 +549,18 @@ namespace DataFactory
 
             if (elementCount == 0)
             {
-                string message = UiText.BE();
-                var result = MessageBox.Show(message, UiText.Be(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                string message = UiText.NoContainersMessage();
+                var result = MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
             var resultsItemList = new List<ResultItem>();
 
             var loadingWindow = AddinContext.GetOrCreate();
-            loadingWindow.Setup(App.Context, UiText.Bh(),
-                elementCount, UiText.aT(), null, null);
+            loadingWindow.Setup(App.Context, UiText.ExtendProgressTitle(),
+                elementCount, UiText.ProcessingStatus(), null, null);
 
-            using (var tg = new TransactionGroup(doc, UiText.BI()))
+            using (var tg = new TransactionGroup(doc, UiText.ExtendTransaction()))
             {
                 tg.Start();
 
@@ -591,7 +591,7 @@ namespace DataFactory
 
             App.Context.ResultsItems = resultsItemList;
 
-            var sortingOption = new List<SortDescription> { new SortDescription(UiText.aU(), ListSortDirection.Ascending) };
+            var sortingOption = new List<SortDescription> { new SortDescription(UiText.ResultSortProperty(), ListSortDirection.Ascending) };
             App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
@@ -615,7 +615,7 @@ namespace DataFactory
                 excludeFilteredElementIdDict) 
                 = tgtDocList.GroupLinkedElements();
 
-            using (var t = new Transaction(doc, UiText.BI()))
+            using (var t = new Transaction(doc, UiText.ExtendTransaction()))
             {
                 t.Start();
 
@@ -633,7 +633,7 @@ namespace DataFactory
 
                     foreach (var id in uniqueElementIds)
                     {
-                        if (loadingWindow.UpdateStatus($"{UiText.aw()}{id}") == ExecutionResult.Cancelled)
+                        if (loadingWindow.UpdateStatus($"{UiText.ProcessingElement()}{id}") == ExecutionResult.Cancelled)
                         {
                             t.RollBack();
                             return new List<ResultItem>();
@@ -669,7 +669,7 @@ namespace DataFactory
 
                         if (successUpdateIntercepts)
                         {
-                            currentResultList.AddResultItem(documentElement, UiText.Bi());
+                            currentResultList.AddResultItem(documentElement, UiText.ExtendedResult());
                             updatedIds.Add(id);
                         }
                     }

@@ -14,7 +14,7 @@ public static class ContainerTypeExtensions
             {
                 return new CatItem
                 {
-                    Name = UiText.BJ(),
+                    Name = UiText.RoomCategoryName(),
                     IdInt = ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_Rooms))
                 };
             }
@@ -22,7 +22,7 @@ public static class ContainerTypeExtensions
             {
                 return new CatItem
                 {
-                    Name = UiText.Bj(),
+                    Name = UiText.SpaceCategoryName(),
                     IdInt = ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_MEPSpaces))
                 };
             }

@@ -43,7 +43,7 @@ public static class ParameterExtensions
                 case StorageType.ElementId:
                     //Parameter Value
                     var currentText = target.AsString() ?? target.AsValueString();
-                    return target.Set(currentText + UiText.BK() + sourceText);
+                    return target.Set(currentText + UiText.CombinedValueSeparator() + sourceText);
                 case StorageType.Integer when int.TryParse(sourceText, out intValue):
                     //Integer Value
                     var currentInt = target.AsInteger();

@@ -877,7 +877,7 @@ public static class RoomLinkExtensions
         Dictionary<SpatialElement, List<Element>> dictionary = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
         foreach (ElementId eidRevit in eIds)
         {
-            if (progressMonitor.UpdateStatus(bg.UiText.Bk() + eidRevit) == ExecutionResult.Cancelled)
+            if (progressMonitor.UpdateStatus(UiText.LocatingElement() + eidRevit) == ExecutionResult.Cancelled)
                 return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>((Dictionary<SpatialElement, List<Element>>) null, (List<Element>) null);
             Element element = document.GetElement(eidRevit);
             if (element != null && element.IsValidObject)
@@ -918,7 +918,7 @@ public static class RoomLinkExtensions
         Dictionary<SpatialElement, List<Element>> dictLinkHostByContainerOut = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
         foreach (ElementId element1 in elementIdList)
         {
-            if (progressMonitor.UpdateStatus(bg.UiText.Bk() + element1) == ExecutionResult.Cancelled)
+            if (progressMonitor.UpdateStatus(UiText.LocatingElement() + element1) == ExecutionResult.Cancelled)
                 return (Dictionary<SpatialElement, List<Element>>) null;
             Element element2 = linkDocument.GetElement(element1);
             if (element2 != null)
@@ -1520,7 +1520,7 @@ public static class RoomLinkExtensions
                 new TargetParamItem()
                 {
                     IsPlaceholder = true,
-                    Name = bg.UiText.BL()
+                    Name = UiText.NoContainersPlaceholder()
                 }
             };
         List<TargetParamItem> list1 = new List<TargetParamItem>();
@@ -1959,7 +1959,7 @@ public static class RoomLinkExtensions
             Category category = element1.Category;
             if (category == null)
                 continue;
-            if (category.Name.Contains(bg.UiText.Bl()))
+            if (category.Name.Contains(UiText.SketchCategoryName()))
                 continue;
             if (category.CategoryType != CategoryType.Model)
                 continue;
