@@ -38,12 +38,12 @@ namespace RvRoomLink
             {
                 string assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 string assemblyName = Path.GetFileNameWithoutExtension(assemblyPath);
-                string aid = AppServices.AssemblyHelper.GetAddinId(System.Reflection.Assembly.GetExecutingAssembly());
+                string addinId = AppServices.AssemblyHelper.GetAddinId(System.Reflection.Assembly.GetExecutingAssembly());
                 Version ver = Assembly.GetExecutingAssembly().GetName().Version;
                 string productName = UiText.ProductName();
                 string companyName = UiText.CompanyName();
                 string productHelpUrl = UiText.HelpUrl();
-                Context = new AddinCore.AddinContext(aid, assemblyName, ver, productName, companyName, productHelpUrl);
+                Context = new AddinCore.AddinContext(addinId, assemblyName, ver, productName, companyName, productHelpUrl);
                 Context.UiControlledApp = application;
                 Context.ControlledApp = application.ControlledApplication;
                 Context.ControlledApp.DocumentClosing += OnDocumentClosing;
@@ -52,7 +52,7 @@ namespace RvRoomLink
 
                 ExternalRequests = new ExternalRequestHandler();
 
-                RibbonPanel ricibbonFamilyPanel = Context.Manager.CreateRibbonPanel(application, UiText.PanelName());
+                RibbonPanel ribbonPanel = Context.Manager.CreateRibbonPanel(application, UiText.PanelName());
 
                 Uri logoSource = new Uri(UiText.FirstButtonLargeImage());
                 Uri imageSource = new Uri(UiText.FirstButtonImage());
@@ -61,27 +61,27 @@ namespace RvRoomLink
                 Uri logoSource3 = new Uri(UiText.ThirdButtonLargeImage());
                 Uri imageSource3 = new Uri(UiText.ThirdButtonImage());
 
-                ContextualHelp abc = new ContextualHelp(ContextualHelpType.Url, UiText.HelpUrl());
+                ContextualHelp contextualHelp = new ContextualHelp(ContextualHelpType.Url, UiText.HelpUrl());
                 PushButtonData rvuBtn01Data = new PushButtonData(UiText.FirstButtonName(), UiText.FirstButtonText(), assemblyPath, UiText.FirstButtonClass());
-                PushButton rvuBtn01 = ricibbonFamilyPanel.AddItem(rvuBtn01Data) as PushButton;
+                PushButton rvuBtn01 = ribbonPanel.AddItem(rvuBtn01Data) as PushButton;
                 rvuBtn01.ToolTip = UiText.FirstButtonToolTip();
                 rvuBtn01.LargeImage = new BitmapImage(logoSource);
                 rvuBtn01.Image = new BitmapImage(imageSource);
-                rvuBtn01.SetContextualHelp(abc);
+                rvuBtn01.SetContextualHelp(contextualHelp);
 
                 PushButtonData rvuBtn02Data = new PushButtonData(UiText.SecondButtonName(), UiText.SecondButtonText(), assemblyPath, UiText.SecondButtonClass());
-                PushButton rvuBtn02 = ricibbonFamilyPanel.AddItem(rvuBtn02Data) as PushButton;
+                PushButton rvuBtn02 = ribbonPanel.AddItem(rvuBtn02Data) as PushButton;
                 rvuBtn02.ToolTip = UiText.SecondButtonToolTip();
                 rvuBtn02.LargeImage = new BitmapImage(logoSource2);
                 rvuBtn02.Image = new BitmapImage(imageSource2);
-                rvuBtn02.SetContextualHelp(abc);
+                rvuBtn02.SetContextualHelp(contextualHelp);
 
                 PushButtonData rvuBtn03Data = new PushButtonData(UiText.ThirdButtonName(), UiText.ThirdButtonText(), assemblyPath, UiText.ThirdButtonClass());
-                PushButton rvuBtn03 = ricibbonFamilyPanel.AddItem(rvuBtn03Data) as PushButton;
+                PushButton rvuBtn03 = ribbonPanel.AddItem(rvuBtn03Data) as PushButton;
                 rvuBtn03.ToolTip = UiText.ThirdButtonToolTip();
                 rvuBtn03.LargeImage = new BitmapImage(logoSource3);
                 rvuBtn03.Image = new BitmapImage(imageSource3);
-                rvuBtn03.SetContextualHelp(abc);
+                rvuBtn03.SetContextualHelp(contextualHelp);
 
                 return Result.Succeeded;
             }
@@ -104,10 +104,11 @@ namespace RvRoomLink
         // a saved document's path; a new, never-saved one has none, so its title
         public static string DocKey(Document document) => string.IsNullOrEmpty(document.PathName) ? document.Title : document.PathName;
 
-        public static int InitialIndex = -3;
+        // the id that the link lists give the host model
+        public static int HostLinkId = -3;
         public static Dictionary<string, DocData> DocCache = new Dictionary<string, DocData>();
-        public static string TabTitle = UiText.AllCategories();
-        public static string RibbonTabName = UiText.CurrentSelection();
+        public static string AllCategoriesName = UiText.AllCategories();
+        public static string CurrentSelectionName = UiText.CurrentSelection();
 
 
         public static List<StorageType> AllowedStorageTypes = new List<StorageType>() { StorageType.Double, StorageType.Integer, StorageType.String, StorageType.ElementId };
@@ -210,15 +211,15 @@ namespace RequestHandlers
       {
           try
           {
-              if (request == LabelSettings.ThirdText)
+              if (request == LabelSettings.RoomDataRequest)
               {
                   uiApp.RunParameterBridgeUpdate();
               }
-              else if (request == LabelSettings.FirstText)
+              else if (request == LabelSettings.ContainedElementsRequest)
               {
                   uiApp.RunContainerParameterUpdate();
               }
-              else if (request == LabelSettings.SecondText)
+              else if (request == LabelSettings.ExtendContainersRequest)
               {
                   uiApp.RunExpandingContainerUpdate();
               }

@@ -30,7 +30,7 @@ namespace AddinCore
             CompanyName = companyName;
             HelpUrl = helpUrl;
             Manager = new AddinManager(this);
-            TelemeTryClient = new TelemetryClient(Log);
+            TelemetryClient = new TelemetryClient(Log);
         }
 
         public string AddinId { get; }
@@ -39,7 +39,7 @@ namespace AddinCore
         public string ProductName { get; }
         public string CompanyName { get; }
         public string HelpUrl { get; }
-        public string AppNameTitl => ProductName;
+        public string AppName => ProductName;
         public string VersionNumber => "2026";
 
         public UIControlledApplication UiControlledApp { get; set; }
@@ -54,14 +54,14 @@ namespace AddinCore
         public LicCheckResult LicenseStatus { get; private set; } = LicCheckResult.NotChecked;
         public List<ResultItem> ResultsItems { get; set; } = new List<ResultItem>();
         public List<string> Log { get; } = new List<string>();
-        public TelemetryClient TelemeTryClient { get; }
+        public TelemetryClient TelemetryClient { get; }
 
         public void CheckLicense()
         {
             LicenseStatus = new LicenseServerClient().Check(AddinId, ProductName, Version);
         }
 
-        public static ProgressMonitor GetOrCreate()
+        public static ProgressMonitor GetProgressMonitor()
         {
             return progressMonitor ??= new ProgressMonitor();
         }
@@ -70,11 +70,6 @@ namespace AddinCore
         {
             if (modal) window.ShowDialog();
             else window.Show();
-        }
-
-        public void ShowCreatedFormsWindow(Window window, bool modal)
-        {
-            ShowWindow(window, modal);
         }
 
         public void RegisterWindow(Window window, Guid windowId)

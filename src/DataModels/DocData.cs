@@ -29,7 +29,7 @@ namespace RvRoomLink.DataModels
 
         public DocData(ObservableCollection<CatItem> catData)
         {
-            AppName = App.Context.AppNameTitl;
+            AppName = App.Context.AppName;
             OptionsModel = new OptionViewModel();
             LinkModel = new LinkViewModel(new ObservableCollection<BaseLinkBridge>());
 

@@ -67,7 +67,7 @@ namespace RequestHandlers {
                 MessageBox.Show(UiText.InvalidToleranceMessage());
                 return;
             }
-            RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.FirstText);
+            RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.ContainedElementsRequest);
             this.Close();
             RvRoomLink.App.CurrentDoc.Executed = false;
         }

@@ -74,7 +74,7 @@ public partial class RoomLinkWindow : Window {
                 MessageBox.Show(UiText.InvalidToleranceMessage());
                 return;
             }
-            RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.SecondText);
+            RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.ExtendContainersRequest);
             this.Close();
             RvRoomLink.App.CurrentDoc.Executed = false;
         }

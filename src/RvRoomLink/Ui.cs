@@ -67,7 +67,7 @@ namespace RequestHandlers {
                 MessageBox.Show(UiText.InvalidToleranceMessage());
                 return;
             }
-            RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.ThirdText);
+            RvRoomLink.App.ExternalRequests.Raise(RevitHelpers.LabelSettings.RoomDataRequest);
             this.Close();
             RvRoomLink.App.CurrentDoc.Executed = false;
         }

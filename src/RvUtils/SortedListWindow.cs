@@ -8,7 +8,7 @@ namespace RvUtils {
     public partial class SortedListWindow : Window {
         public SortedListWindow(AddinCore.AddinContext context, List<SortDescription> sortDescriptions, string title) {
             this.InitializeComponent();
-            this.Title = title ?? context.AppNameTitl;
+            this.Title = title ?? context.AppName;
             this.ResultsList.ItemsSource = context.ResultsItems;
             ICollectionView view = CollectionViewSource.GetDefaultView(context.ResultsItems);
             if (sortDescriptions != null) {

@@ -6,38 +6,38 @@ namespace RevitHelpers;
 internal class LabelSettings
 {
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static string _firstText = UiText.ContainedElementsRequest();
+	private static string _containedElementsRequest = UiText.ContainedElementsRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static string _secondText = UiText.ExtendContainersRequest();
+	private static string _extendContainersRequest = UiText.ExtendContainersRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static string _thirdText = UiText.RoomDataRequest();
+	private static string _roomDataRequest = UiText.RoomDataRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static List<int> _excludedIds = new List<int> { -2000035, -2000032, -2000038 };
+	private static List<int> _boundingCategoryIds = new List<int> { -2000035, -2000032, -2000038 };
 
-	public static string FirstText
+	public static string ContainedElementsRequest
 	{
-		get => _firstText;
-		set => _firstText = value;
+		get => _containedElementsRequest;
+		set => _containedElementsRequest = value;
 	}
 
-	public static string SecondText
+	public static string ExtendContainersRequest
 	{
-		get => _secondText;
-		set => _secondText = value;
+		get => _extendContainersRequest;
+		set => _extendContainersRequest = value;
 	}
 
-	public static string ThirdText
+	public static string RoomDataRequest
 	{
-		get => _thirdText;
-		set => _thirdText = value;
+		get => _roomDataRequest;
+		set => _roomDataRequest = value;
 	}
 
-	public static List<int> ExcludedIds
+	public static List<int> BoundingCategoryIds
 	{
-		get => _excludedIds;
-		set => _excludedIds = value;
+		get => _boundingCategoryIds;
+		set => _boundingCategoryIds = value;
 	}
 }

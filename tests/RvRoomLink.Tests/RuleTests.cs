@@ -83,7 +83,7 @@ namespace RvRoomLink.Tests
             ((RevitLinkType)host.GetElement(instance.GetTypeId())).Loaded = false;
             var unloaded = new LinkBridgeItem { SelectedLink = new LinkItem { Name = "Arch", IdInt = ElementIdConverter.ToInt(instance.Id), Phases = new ObservableCollection<PhaseItem>() } };
             unloaded.SelectedPhase = new PhaseItem { Name = "Existing" };
-            var missingPhase = new LinkBridgeItem { SelectedLink = new LinkItem { Name = "Host", IdInt = App.InitialIndex, Phases = new ObservableCollection<PhaseItem>() } };
+            var missingPhase = new LinkBridgeItem { SelectedLink = new LinkItem { Name = "Host", IdInt = App.HostLinkId, Phases = new ObservableCollection<PhaseItem>() } };
             missingPhase.SelectedPhase = new PhaseItem { Name = "Demolition" };
             var valid = new LinkBridgeItem { SelectedLink = missingPhase.SelectedLink };
             valid.SelectedPhase = new PhaseItem { Name = "Existing" };
@@ -171,9 +171,9 @@ namespace RvRoomLink.Tests
             row.Choose("Name", "Comments", "New Construction");
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.LinkModel.LinkBridgeCollection.ToList());
 
-            AddinCore.AddinContext.GetOrCreate().Cancel();
+            AddinCore.AddinContext.GetProgressMonitor().Cancel();
             var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunSingleRenumberer", row, RoomLinkExtensions.CollectElementIds(row), true, sources);
-            AddinCore.AddinContext.GetOrCreate().ResetWindow();
+            AddinCore.AddinContext.GetProgressMonitor().ResetWindow();
 
             Assert.Empty(results);
             Assert.False(desk.LookupParameter("Comments").HasValue);
@@ -276,7 +276,7 @@ namespace RvRoomLink.Tests
             App.IsRefreshing = false;
 
             Assert.Contains("SelectedExpansionTypeIndex", changed);
-            Assert.Equal(3, new[] { LabelSettings.FirstText, LabelSettings.SecondText, LabelSettings.ThirdText }.Distinct().Count());
+            Assert.Equal(3, new[] { LabelSettings.ContainedElementsRequest, LabelSettings.ExtendContainersRequest, LabelSettings.RoomDataRequest }.Distinct().Count());
         }
 
         [Fact]

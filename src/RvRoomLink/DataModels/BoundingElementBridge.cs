@@ -57,7 +57,7 @@ namespace RvRoomLink.DataModels
         {
             Links = rvLinks; // Explicitly set Links first
             CatCollection = new ObservableCollection<CatItem>(catData.
-                Where(x => LabelSettings.ExcludedIds.Contains(x.IdInt)));
+                Where(x => LabelSettings.BoundingCategoryIds.Contains(x.IdInt)));
             
             DeleteCommand = new AppServices.RelayCommand(DeleteBridge, o => true);
             DuplicateCommand = new AppServices.RelayCommand(DuplicateBridge, o => true);

@@ -130,14 +130,14 @@ namespace DataFactory
                 return;
             }
 
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
             loadingWindow.Setup(App.Context, UiText.RoomDataProgressTitle(),
                 2 * elementCount, UiText.ProcessingStatus(), null, null);
 
             var resultsItemList = new List<ResultItem>();
 
             var hasElementLinkBridgeFilters = App.CurrentDoc.LinkModel.LinkBridgeCollection
-                .Any(x => x.SelectedLink.IdInt == App.InitialIndex);
+                .Any(x => x.SelectedLink.IdInt == App.HostLinkId);
 
             using (var tg = new TransactionGroup(doc, UiText.RoomDataTransactionGroup()))
             {
@@ -174,7 +174,7 @@ namespace DataFactory
             App.Context.ResultsItems = resultsItemList;
 
             var sortingOption = new List<SortDescription> { new SortDescription(UiText.ResultSortProperty(), ListSortDirection.Ascending) };
-            App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
+            App.Context.ShowWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
         private static List<ResultItem> RunSingleRenumberer(
@@ -190,7 +190,7 @@ namespace DataFactory
             string sourceParam = paramBridge.SelectedSourceParam.Name;
             string targetParam = paramBridge.SelectedTargetParam.Name;
             bool copyValues = !paramBridge.OverwriteVals;
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
 
             var distributeVals = false;
             string selectedElemCountParamName = null;
@@ -284,7 +284,7 @@ namespace DataFactory
         {
             List<ResultItem> currentResultList = new List<ResultItem>();
             var defaultVal = App.CurrentDoc.OptionsModel.DefaultVal;
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
 
             foreach (var element in uniqueElementList)
             {
@@ -372,7 +372,7 @@ namespace DataFactory
 
             var resultsItemList = new List<ResultItem>();
 
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
             loadingWindow.Setup(App.Context, UiText.ElementDataProgressTitle(),
                 parameterBridgeList.Count * linkedElemCount, UiText.ProcessingStatus(), null, null);
 
@@ -414,12 +414,12 @@ namespace DataFactory
             App.Context.ResultsItems = resultsItemList;
 
             var sortingOption = new List<SortDescription> { new SortDescription(UiText.ResultSortProperty(), ListSortDirection.Ascending) };
-            App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
+            App.Context.ShowWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
         private static Dictionary<SpatialElement, List<Element>> GetFilteredElementByDoc(this ContainerParameterBridge paramBridge, List<BaseLinkBridge> linkBridges, List<LinkTransformContext> tgtElemBridges)
         {
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
             var filteredDocElemDict = new Dictionary<SpatialElement, List<Element>>();
    
             //get filtered doc element ids
@@ -457,7 +457,7 @@ namespace DataFactory
             var targetParam = paramBridge.SelectedTargetParam.Name;
             var copyValues = !paramBridge.OverwriteVals;
 
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
 
             var eleIdList = filteredDocElemDict.Keys.Select(k => k.Id).ToList();
             var filteredLinkElemList = uniqueElementIds.Except(eleIdList).Select(id => doc.GetElement(id)).ToList();
@@ -556,7 +556,7 @@ namespace DataFactory
 
             var resultsItemList = new List<ResultItem>();
 
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
             loadingWindow.Setup(App.Context, UiText.ExtendProgressTitle(),
                 elementCount, UiText.ProcessingStatus(), null, null);
 
@@ -592,7 +592,7 @@ namespace DataFactory
             App.Context.ResultsItems = resultsItemList;
 
             var sortingOption = new List<SortDescription> { new SortDescription(UiText.ResultSortProperty(), ListSortDirection.Ascending) };
-            App.Context.ShowCreatedFormsWindow(new SortedListWindow(App.Context, sortingOption, null), true);
+            App.Context.ShowWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
 
@@ -607,7 +607,7 @@ namespace DataFactory
 
             var updatedIds = new List<ElementId>();
 
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
 
             var expansionType = paramBridge.ExpansionTypes[paramBridge.SelectedExpansionTypeIndex];
 
@@ -929,9 +929,9 @@ namespace DataFactory
         public static void ReportException(this Exception ex)
         {
             var versionNum = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            App.Context.TelemeTryClient.TrackException(ex, versionNum, true);
+            App.Context.TelemetryClient.TrackException(ex, versionNum, true);
 
-            var loadingWindow = AddinContext.GetOrCreate();
+            var loadingWindow = AddinContext.GetProgressMonitor();
             loadingWindow.ResetWindow();
         }
 

@@ -69,7 +69,7 @@ public static class RoomLinkExtensions
             }
             else
             {
-                ElementId activeDocumentId = new ElementId((long)App.InitialIndex);
+                ElementId activeDocumentId = new ElementId((long)App.HostLinkId);
                 if (!categoryIdsBySource.TryGetValue(activeDocumentId, out List<ElementId> activeCategoryIds))
                     continue;
                 found = App.Context.ActiveDocument.GetElement(reference.ElementId);
@@ -186,12 +186,12 @@ public static class RoomLinkExtensions
             new CatItem()
             {
                 IdInt = -1,
-                Name = App.TabTitle
+                Name = App.AllCategoriesName
             },
             new CatItem()
             {
                 IdInt = -2,
-                Name = App.RibbonTabName
+                Name = App.CurrentSelectionName
             }
         };
         foreach (Category category in document.Settings.Categories)
@@ -872,7 +872,7 @@ public static class RoomLinkExtensions
         Dictionary<ElementId, double> dictWallPair = document.GetWallWidthsByInsert();
         Dictionary<int, XYZ> dictLocationRegister = new Dictionary<int, XYZ>();
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
-        ProgressMonitor progressMonitor = AddinContext.GetOrCreate();
+        ProgressMonitor progressMonitor = AddinContext.GetProgressMonitor();
         List<Element> elementList = new List<Element>();
         Dictionary<SpatialElement, List<Element>> dictionary = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
         foreach (ElementId eidRevit in eIds)
@@ -912,8 +912,8 @@ public static class RoomLinkExtensions
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
         Dictionary<ElementId, double> dictionary1 = linkDocument.GetWallWidthsByInsert();
         Dictionary<int, XYZ> dictionary2 = new Dictionary<int, XYZ>();
-        ProgressMonitor progressMonitor = AddinContext.GetOrCreate();
-        bool useCheckedFamInstPhase = linkBridge.SelectedLink.IdInt == App.InitialIndex;
+        ProgressMonitor progressMonitor = AddinContext.GetProgressMonitor();
+        bool useCheckedFamInstPhase = linkBridge.SelectedLink.IdInt == App.HostLinkId;
         List<Phase> list = linkBridge.GetLinkPhaseIds().Select(phaseId => linkDocument.GetElement(phaseId) as Phase).ToList<Phase>();
         Dictionary<SpatialElement, List<Element>> dictLinkHostByContainerOut = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
         foreach (ElementId element1 in elementIdList)
@@ -946,7 +946,7 @@ public static class RoomLinkExtensions
         if (catItem == null)
             return new List<ElementId>();
         string name = catItem.Name;
-        if (name == App.RibbonTabName || App.CurrentDoc.OptionsModel.UseSelection)
+        if (name == App.CurrentSelectionName || App.CurrentDoc.OptionsModel.UseSelection)
             return list1;
         ElementFilter elementFilter = (ElementFilter)null;
         if (bridge.UseFilters)
@@ -963,7 +963,7 @@ public static class RoomLinkExtensions
         ElementId elementId = new ElementId((long)bridge.SelectedTargetPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(ljhBridgeDoc).WhereElementIsNotElementType();
-        if (name != App.TabTitle)
+        if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)catItem.IdInt));
         if (spatialCategoryIds.Contains(catItem.IdInt))
         {
@@ -1031,7 +1031,7 @@ public static class RoomLinkExtensions
         ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
-        if (name != App.TabTitle)
+        if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)selectedCat.IdInt));
         if (spatialCategoryIds.Contains(selectedCat.IdInt))
         {
@@ -1097,7 +1097,7 @@ public static class RoomLinkExtensions
         ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
-        if (name != App.TabTitle)
+        if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)selectedCat.IdInt));
         if (spatialCategoryIds.Contains(selectedCat.IdInt))
         {
@@ -1164,7 +1164,7 @@ public static class RoomLinkExtensions
         ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
-        if (name != App.TabTitle)
+        if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)catItem.IdInt));
         if (spatialCategoryIds.Contains(catItem.IdInt))
         {
@@ -1387,7 +1387,7 @@ public static class RoomLinkExtensions
         {
             Document document = ljhBridgeDoc;
             Transform identity = Transform.Identity;
-            bool isActiveDoc = taskRowMerged.SelectedLink.IdInt == App.InitialIndex;
+            bool isActiveDoc = taskRowMerged.SelectedLink.IdInt == App.HostLinkId;
             if (!isActiveDoc)
             {
                 RevitLinkInstance revitLinkInstance = ljhBridgeDoc.GetElement(new ElementId((long) taskRowMerged.SelectedLink.IdInt)) as RevitLinkInstance;
@@ -1481,7 +1481,7 @@ public static class RoomLinkExtensions
         {
             Name = ljhBridgeDoc.Title,
             IsActiveDoc = true,
-            IdInt = App.InitialIndex,
+            IdInt = App.HostLinkId,
             Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) list3)
         });
         return list1;
@@ -1545,14 +1545,14 @@ public static class RoomLinkExtensions
         int idInt = catItem.IdInt;
         Document document = App.Context.ActiveDocument;
         List<Element> list2;
-        if (catItem.Name == App.RibbonTabName)
+        if (catItem.Name == App.CurrentSelectionName)
         {
             list2 = App.Context.UiDocument.Selection.GetElementIds().Select<ElementId, Element>(elementId => document.GetElement(elementId)).ToList<Element>();
         }
         else
         {
             FilteredElementCollector elementCollector = new FilteredElementCollector(App.Context.ActiveDocument).WhereElementIsNotElementType();
-            if (catItem.Name != App.TabTitle)
+            if (catItem.Name != App.AllCategoriesName)
             {
                 list2 = elementCollector.OfCategoryId(new ElementId((long)idInt))
                     .GroupBy<Element, ElementId>(element => element.GetTypeId())
@@ -1613,7 +1613,7 @@ public static class RoomLinkExtensions
             {
                 ElementId elementId = new ElementId((long)linkBridgeItem.SelectedLink.IdInt);
                 Document document = App.Context.ActiveDocument;
-                if (ElementIdConverter.ToInt(elementId) != App.InitialIndex)
+                if (ElementIdConverter.ToInt(elementId) != App.HostLinkId)
                 {
                     if (App.Context.ActiveDocument.GetElement(elementId) is RevitLinkInstance revitLinkInstance)
                         document = revitLinkInstance.GetLinkDocument();
@@ -1657,7 +1657,7 @@ public static class RoomLinkExtensions
             if (selectedLink != null)
             {
                 Document document = (Document)null;
-                if (selectedLink.IdInt == App.InitialIndex)
+                if (selectedLink.IdInt == App.HostLinkId)
                     document = App.Context.ActiveDocument;
                 else
                 {
