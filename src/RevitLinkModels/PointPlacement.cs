@@ -4,16 +4,16 @@ namespace RevitLinkModels
 {
     public class PointPlacement
     {
-        public XYZ Point { get; set; }
-        public double Rotation { get; set; }
-        public bool IsFlipped { get; set; }
-        public bool IsLocked { get; set; }
-        public bool IsHidden { get; set; }
-        public bool IsRequired { get; set; }
-        public bool IsOptional { get; set; }
-        public bool IsSelected { get; set; }
-        public bool IsReversed { get; set; }
-        public bool IsInverted { get; set; }
+        public XYZ Offset { get; set; }
+        public double Tolerance { get; set; }
+        public bool GuessPoints { get; set; }
+        public bool NudgeUp { get; set; }
+        public bool NudgeDown { get; set; }
+        public bool NudgeFront { get; set; }
+        public bool NudgeBack { get; set; }
+        public bool NudgeLeft { get; set; }
+        public bool NudgeRight { get; set; }
+        public bool UsePointOnLevel { get; set; }
 
         public PointPlacement()
         {

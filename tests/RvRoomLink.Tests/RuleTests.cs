@@ -92,7 +92,7 @@ namespace RvRoomLink.Tests
 
             LinkTransformContext source = Assert.Single(RoomLinkExtensions.BuildLinkSources(host, new List<BaseLinkBridge> { unloaded, missingPhase, valid }));
             Assert.Same(host, source.Document);
-            Assert.True(source.IsEnabled);
+            Assert.True(source.IsHostDocument);
             Assert.Contains(RoomLinkExtensions.GetLinkSourceParams(new List<LinkBridgeItem> { unloaded, valid }), p => p.Name == "Name");
         }
 

@@ -778,12 +778,12 @@ namespace DataFactory
             GroupLinkedElements(this List<LinkTransformContext> tgtDocsList)
         {
             var filteredElementIdDict = tgtDocsList
-                .GroupBy(x => x.ElementId)
+                .GroupBy(x => x.LinkId)
                 .ToDictionary(x => x.Key, x => x.ToList());
 
             var excludeFilteredElementIdDict = tgtDocsList
-                .GroupBy(x => x.ElementId)
-                .ToDictionary(x => x.Key, x => x.Select(y => y.TargetElementId).ToList());
+                .GroupBy(x => x.LinkId)
+                .ToDictionary(x => x.Key, x => x.Select(y => y.BoundingCategoryId).ToList());
 
             return (filteredElementIdDict, excludeFilteredElementIdDict);
         }

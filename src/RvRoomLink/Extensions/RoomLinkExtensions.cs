@@ -52,7 +52,7 @@ public static class RoomLinkExtensions
             {
                 foreach (LinkTransformContext source in sources)
                 {
-                    if (!categoryIdsBySource.TryGetValue(source.ElementId, out List<ElementId> categoryIds))
+                    if (!categoryIdsBySource.TryGetValue(source.LinkId, out List<ElementId> categoryIds))
                         continue;
                     if (source.Document.IsLinked)
                         found = source.Document.GetElement(reference.LinkedElementId);
@@ -231,16 +231,16 @@ public static class RoomLinkExtensions
 
     public static List<XYZ> GetCalculationPoints(this Element element, PointPlacement placement, Dictionary<ElementId, double> wallWidths, Dictionary<int, XYZ> locationCache)
     {
-        XYZ offset = placement.Point;
-        double tolerance = placement.Rotation;
-        bool nudgeUp = placement.IsLocked;
-        bool nudgeBack = placement.IsOptional;
-        bool nudgeDown = placement.IsHidden;
-        bool guessPoints = placement.IsFlipped;
-        bool nudgeLeft = placement.IsSelected;
-        bool nudgeFront = placement.IsRequired;
-        bool nudgeRight = placement.IsReversed;
-        bool usePointOnLevel = placement.IsInverted;
+        XYZ offset = placement.Offset;
+        double tolerance = placement.Tolerance;
+        bool nudgeUp = placement.NudgeUp;
+        bool nudgeBack = placement.NudgeBack;
+        bool nudgeDown = placement.NudgeDown;
+        bool guessPoints = placement.GuessPoints;
+        bool nudgeLeft = placement.NudgeLeft;
+        bool nudgeFront = placement.NudgeFront;
+        bool nudgeRight = placement.NudgeRight;
+        bool usePointOnLevel = placement.UsePointOnLevel;
         List<XYZ> list = new List<XYZ>();
         XYZ facing = (XYZ) null;
         XYZ hand = (XYZ) null;
@@ -686,7 +686,7 @@ public static class RoomLinkExtensions
                 Category category = familyInstance.Category;
                 int? categoryId = category == null ? (int?) null : ElementIdConverter.ToInt(category.Id);
                 List<ElementId> activeElementIds = selectedLinkBridges.First(source => !source.Document.IsLinked).ElementIds;
-                ContainerType? containerType = selectedLinkBridges.Where(source => source.IsEnabled).FirstOrDefault()?.ContainerType;
+                ContainerType? containerType = selectedLinkBridges.Where(source => source.IsHostDocument).FirstOrDefault()?.ContainerType;
                 bool isRoom = containerType == ContainerType.Room;
                 SpatialElement spatialElement = (SpatialElement) null;
                 if (isRoom && (categoryId == doorCategoryId || categoryId == windowCategoryId))
@@ -1256,21 +1256,21 @@ public static class RoomLinkExtensions
     public static PointPlacement CreateOptionSettings(this OptionViewModel options)
     {
         bool guessPoints = App.CurrentDoc.OptionsModel.UseGuessPoints;
-        double result;
-        double.TryParse(App.CurrentDoc.OptionsModel.GuessTolerance, out result);
-        XYZ offset = new XYZ(0.0, 0.0, AppServices.AssemblyHelper.MillimetersToFeet(result));
+        double tolerance;
+        double.TryParse(App.CurrentDoc.OptionsModel.GuessTolerance, out tolerance);
+        XYZ offset = new XYZ(0.0, 0.0, AppServices.AssemblyHelper.MillimetersToFeet(tolerance));
         return new PointPlacement()
         {
-            Rotation = result,
-            Point = offset,
-            IsFlipped = guessPoints,
-            IsLocked = options.NudgeUp,
-            IsHidden = options.NudgeDown,
-            IsRequired = options.NudgeFront,
-            IsOptional = options.NudgeBack,
-            IsSelected = options.NudgeLeft,
-            IsReversed = options.NudgeRight,
-            IsInverted = options.UsePointOnLevel
+            Tolerance = tolerance,
+            Offset = offset,
+            GuessPoints = guessPoints,
+            NudgeUp = options.NudgeUp,
+            NudgeDown = options.NudgeDown,
+            NudgeFront = options.NudgeFront,
+            NudgeBack = options.NudgeBack,
+            NudgeLeft = options.NudgeLeft,
+            NudgeRight = options.NudgeRight,
+            UsePointOnLevel = options.UsePointOnLevel
         };
     }
 
@@ -1419,10 +1419,10 @@ public static class RoomLinkExtensions
                 LinkTransformContext linkSource = new LinkTransformContext()
                 {
                     Document = document,
-                    IsEnabled = isActiveDoc,
+                    IsHostDocument = isActiveDoc,
                     Phases = phaseList,
                     Transform = identity,
-                    ElementId = new ElementId((long)taskRowMerged.SelectedLink.IdInt)
+                    LinkId = new ElementId((long)taskRowMerged.SelectedLink.IdInt)
                 };
                 if (taskRowMerged is LinkBridgeItem linkBridgeItem)
                     linkSource.ContainerType = linkBridgeItem.ContainerTypes[linkBridgeItem.SelectedContainerTypeIndex];
@@ -1437,7 +1437,7 @@ public static class RoomLinkExtensions
                         break;
                     case BoundingElementBridge item:
                         eidsTarget = item.CollectBoundingElementIds(document);
-                        linkSource.TargetElementId = new ElementId((long)item.SelectedCat.IdInt);
+                        linkSource.BoundingCategoryId = new ElementId((long)item.SelectedCat.IdInt);
                         break;
                 }
                 linkSource.ElementIds = eidsTarget;
