@@ -33,39 +33,39 @@ namespace RvRoomLink.DataModels
             OptionsModel = new OptionViewModel();
             LinkModel = new LinkViewModel(new ObservableCollection<BaseLinkBridge>());
 
-            ObservableCollection<PhaseItem> bp_phases = RoomLinkExtensions.GetPhaseItems(App.Context.ActiveDocument);
+            ObservableCollection<PhaseItem> targetPhases = RoomLinkExtensions.GetPhaseItems(App.Context.ActiveDocument);
 
-            ParameterBridgeItem bp = new ParameterBridgeItem(catData){ TargetPhases = bp_phases };
-            ParamModel = new ParamViewModel(new ObservableCollection<BaseParameterBridge>() { bp });
+            ParameterBridgeItem paramBridge = new ParameterBridgeItem(catData){ TargetPhases = targetPhases };
+            ParamModel = new ParamViewModel(new ObservableCollection<BaseParameterBridge>() { paramBridge });
 
             List<LinkItem> allLinks = RoomLinkExtensions.GetLinkItems(App.Context.ActiveDocument);
             
-            InitLinkedElements(catData, bp_phases, allLinks);
-            InitBoundingElements(catData, bp_phases, allLinks);
+            InitLinkedElements(catData, targetPhases, allLinks);
+            InitBoundingElements(catData, targetPhases, allLinks);
         }
 
         [System.Reflection.Obfuscation(Exclude = false)]
-        public void InitLinkedElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> bp_phases, List<LinkItem> allLinks)
+        public void InitLinkedElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> targetPhases, List<LinkItem> allLinks)
         {
             ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.DeepCopy(allLinks));
-            ElementLinkBridge bp01 = new ElementLinkBridge(catData, deepCopyLinks);
-            LinkedElementsViewModel = new ElementLinkViewModel(new ObservableCollection<BaseLinkBridge>() { bp01 });
+            ElementLinkBridge elementLinkBridge = new ElementLinkBridge(catData, deepCopyLinks);
+            LinkedElementsViewModel = new ElementLinkViewModel(new ObservableCollection<BaseLinkBridge>() { elementLinkBridge });
 
             //ContainerParameterModel
-            ContainerParameterBridge bp02 = new ContainerParameterBridge() { TargetPhases = bp_phases };
-            ContainerParamViewModel = new ContainerParamViewModel(new ObservableCollection<BaseParameterBridge>() { bp02 });
+            ContainerParameterBridge containerBridge = new ContainerParameterBridge() { TargetPhases = targetPhases };
+            ContainerParamViewModel = new ContainerParamViewModel(new ObservableCollection<BaseParameterBridge>() { containerBridge });
         }
 
         [System.Reflection.Obfuscation(Exclude = false)]
-        public void InitBoundingElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> bp_phases, List<LinkItem> allLinks)
+        public void InitBoundingElements(ObservableCollection<CatItem> catData, ObservableCollection<PhaseItem> targetPhases, List<LinkItem> allLinks)
         {
             ObservableCollection<LinkItem> deepCopyLinks = new ObservableCollection<LinkItem>(AppServices.ListCopier.DeepCopy(allLinks));
-            BoundingElementBridge bp03 = new BoundingElementBridge(catData, deepCopyLinks);
-            BoundingElementsViewModel = new BoundingElementViewModel(new ObservableCollection<BaseLinkBridge>() { bp03 });
+            BoundingElementBridge boundingBridge = new BoundingElementBridge(catData, deepCopyLinks);
+            BoundingElementsViewModel = new BoundingElementViewModel(new ObservableCollection<BaseLinkBridge>() { boundingBridge });
 
             // BoundingParameterModel
-            ExpandingContainerBridge bp04 = new ExpandingContainerBridge() { TargetPhases = bp_phases };
-            ExpandingContainerViewModel = new ExpandingContainerViewModel(new ObservableCollection<BaseParameterBridge>() { bp04 });
+            ExpandingContainerBridge expandingBridge = new ExpandingContainerBridge() { TargetPhases = targetPhases };
+            ExpandingContainerViewModel = new ExpandingContainerViewModel(new ObservableCollection<BaseParameterBridge>() { expandingBridge });
         }
 
         public DocData()
@@ -149,35 +149,35 @@ namespace RvRoomLink.DataModels
         [System.Reflection.Obfuscation(Exclude = false)]
         public void RefreshLinkBridges()
         {
-            List<LinkBridgeItem> bpItems = App.CurrentDoc.LinkModel.LinkBridgeCollection.Cast<LinkBridgeItem>().ToList();
+            List<LinkBridgeItem> linkBridges = App.CurrentDoc.LinkModel.LinkBridgeCollection.Cast<LinkBridgeItem>().ToList();
             App.CurrentDoc.LinkModel.RefreshLinks();
 
-            foreach (LinkBridgeItem item in bpItems)
+            foreach (LinkBridgeItem item in linkBridges)
             {
                 item.DeleteCommand = new AppServices.RelayCommand(item.DeleteBridge, o => true);
                 item.DuplicateCommand = new AppServices.RelayCommand(item.DuplicateBridge, o => true);
             }
 
-            List<ParameterBridgeItem> elbItems = App.CurrentDoc.ParamModel.ParamBridgeCollection.Cast<ParameterBridgeItem>().ToList();
-            foreach (ParameterBridgeItem elb in elbItems)
+            List<ParameterBridgeItem> paramBridges = App.CurrentDoc.ParamModel.ParamBridgeCollection.Cast<ParameterBridgeItem>().ToList();
+            foreach (ParameterBridgeItem paramBridge in paramBridges)
             {
-                elb.DeleteCommand = new AppServices.RelayCommand(elb.DeleteParameterBridge, o => true);
-                elb.DuplicateCommand = new AppServices.RelayCommand(elb.DuplicateParameterBridge, o => true);
+                paramBridge.DeleteCommand = new AppServices.RelayCommand(paramBridge.DeleteParameterBridge, o => true);
+                paramBridge.DuplicateCommand = new AppServices.RelayCommand(paramBridge.DuplicateParameterBridge, o => true);
 
-                var catName = elb.SelectedCat?.Name;
-                elb.SelectedCat = elb.CatCollection.FirstOrDefault(x => x.Name == catName);
+                var catName = paramBridge.SelectedCat?.Name;
+                paramBridge.SelectedCat = paramBridge.CatCollection.FirstOrDefault(x => x.Name == catName);
 
-                var pName = elb.SelectedSourceParam?.Name;
-                elb.SelectedSourceParam = elb.SourceParams.FirstOrDefault(x => x.Name == pName);
+                var pName = paramBridge.SelectedSourceParam?.Name;
+                paramBridge.SelectedSourceParam = paramBridge.SourceParams.FirstOrDefault(x => x.Name == pName);
 
-                var elName = elb.SelectedElemCountParam?.Name;
-                elb.SelectedElemCountParam = elb.SourceParams.FirstOrDefault(x => x.Name == elName);
+                var elName = paramBridge.SelectedElemCountParam?.Name;
+                paramBridge.SelectedElemCountParam = paramBridge.SourceParams.FirstOrDefault(x => x.Name == elName);
 
-                var tName = elb.SelectedTargetParam?.Name;
-                elb.SelectedTargetParam = elb.TargetParams.FirstOrDefault(x => x.Name == tName);
+                var tName = paramBridge.SelectedTargetParam?.Name;
+                paramBridge.SelectedTargetParam = paramBridge.TargetParams.FirstOrDefault(x => x.Name == tName);
 
-                var pdName = elb.SelectedTargetPhase?.Name;
-                elb.SelectedTargetPhase = elb.TargetPhases.FirstOrDefault(x => x.Name == pdName);
+                var pdName = paramBridge.SelectedTargetPhase?.Name;
+                paramBridge.SelectedTargetPhase = paramBridge.TargetPhases.FirstOrDefault(x => x.Name == pdName);
             }
 
             BridgeExtensions.WarnUnusedFilters(App.CurrentDoc.ParamModel.ParamBridgeCollection.ToList());
@@ -187,10 +187,10 @@ namespace RvRoomLink.DataModels
         [System.Reflection.Obfuscation(Exclude = false)]
         public void RefreshElementLinks()
         {
-            List<ElementLinkBridge> bpItems = App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.Cast<ElementLinkBridge>().ToList();
+            List<ElementLinkBridge> linkBridges = App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.Cast<ElementLinkBridge>().ToList();
             App.CurrentDoc.LinkedElementsViewModel.RefreshLinks();
 
-            foreach (ElementLinkBridge item in bpItems)
+            foreach (ElementLinkBridge item in linkBridges)
             {
                 var catName = item.SelectedCat?.Name;
                 item.SelectedCat = item.CatCollection.FirstOrDefault(x => x.Name == catName);
@@ -199,20 +199,20 @@ namespace RvRoomLink.DataModels
                 item.DuplicateCommand = new AppServices.RelayCommand(item.DuplicateBridge, o => true);
             }
 
-            List<ContainerParameterBridge> elbItems = App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Cast<ContainerParameterBridge>().ToList();
-            foreach (ContainerParameterBridge elb in elbItems)
+            List<ContainerParameterBridge> paramBridges = App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Cast<ContainerParameterBridge>().ToList();
+            foreach (ContainerParameterBridge paramBridge in paramBridges)
             {
-                elb.DeleteCommand = new AppServices.RelayCommand(elb.ExecuteDelete, o => true);
-                elb.DuplicateCommand = new AppServices.RelayCommand(elb.ExecuteDuplicate, o => true);
+                paramBridge.DeleteCommand = new AppServices.RelayCommand(paramBridge.ExecuteDelete, o => true);
+                paramBridge.DuplicateCommand = new AppServices.RelayCommand(paramBridge.ExecuteDuplicate, o => true);
 
-                var pName = elb.SelectedSourceParam?.Name;
-                elb.SelectedSourceParam = elb.SourceParams.FirstOrDefault(x => x.Name == pName);
+                var pName = paramBridge.SelectedSourceParam?.Name;
+                paramBridge.SelectedSourceParam = paramBridge.SourceParams.FirstOrDefault(x => x.Name == pName);
 
-                var tName = elb.SelectedTargetParam?.Name;
-                elb.SelectedTargetParam = elb.TargetParams.FirstOrDefault(x => x.Name == tName);
+                var tName = paramBridge.SelectedTargetParam?.Name;
+                paramBridge.SelectedTargetParam = paramBridge.TargetParams.FirstOrDefault(x => x.Name == tName);
 
-                var pdName = elb.SelectedTargetPhase?.Name;
-                elb.SelectedTargetPhase = elb.TargetPhases.FirstOrDefault(x => x.Name == pdName);
+                var pdName = paramBridge.SelectedTargetPhase?.Name;
+                paramBridge.SelectedTargetPhase = paramBridge.TargetPhases.FirstOrDefault(x => x.Name == pdName);
             }
 
             BridgeExtensions.WarnUnusedFilters(App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.ToList());
@@ -220,10 +220,10 @@ namespace RvRoomLink.DataModels
         [System.Reflection.Obfuscation(Exclude = false)]
         public void RefreshBoundingElements()
         {
-            List<BoundingElementBridge> bpItems = App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.Cast<BoundingElementBridge>().ToList();
+            List<BoundingElementBridge> linkBridges = App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.Cast<BoundingElementBridge>().ToList();
             App.CurrentDoc.BoundingElementsViewModel.RefreshLinks();
 
-            foreach (BoundingElementBridge item in bpItems)
+            foreach (BoundingElementBridge item in linkBridges)
             {
                 var catName = item.SelectedCat?.Name;
                 item.SelectedCat = item.CatCollection.FirstOrDefault(x => x.Name == catName);
@@ -232,14 +232,14 @@ namespace RvRoomLink.DataModels
                 item.DuplicateCommand = new AppServices.RelayCommand(item.DuplicateBridge, o => true);
             }
 
-            List<ExpandingContainerBridge> elbItems = App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Cast<ExpandingContainerBridge>().ToList();
-            foreach (ExpandingContainerBridge elb in elbItems)
+            List<ExpandingContainerBridge> paramBridges = App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Cast<ExpandingContainerBridge>().ToList();
+            foreach (ExpandingContainerBridge paramBridge in paramBridges)
             {
-                elb.DeleteCommand = new AppServices.RelayCommand(elb.ExecuteDelete, o => true);
-                elb.DuplicateCommand = new AppServices.RelayCommand(elb.ExecuteDuplicate, o => true);
+                paramBridge.DeleteCommand = new AppServices.RelayCommand(paramBridge.ExecuteDelete, o => true);
+                paramBridge.DuplicateCommand = new AppServices.RelayCommand(paramBridge.ExecuteDuplicate, o => true);
 
-                var pdName = elb.SelectedTargetPhase?.Name;
-                elb.SelectedTargetPhase = elb.TargetPhases.FirstOrDefault(x => x.Name == pdName);
+                var pdName = paramBridge.SelectedTargetPhase?.Name;
+                paramBridge.SelectedTargetPhase = paramBridge.TargetPhases.FirstOrDefault(x => x.Name == pdName);
             }
 
             BridgeExtensions.WarnUnusedFilters(App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.ToList());

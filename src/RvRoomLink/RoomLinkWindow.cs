@@ -27,9 +27,9 @@ public partial class RoomLinkWindow : Window {
         private void AttachCallbacks() {
             RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.IndexChanged = FlashExpandingContainerRow;
             RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.IndexChanged = FlashBoundingElementRow;
-            foreach (BaseLinkBridge key in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
-                if ((key.SelectionChangedAction == null)) {
-                    key.SelectionChangedAction = delegate()  {
+            foreach (BaseLinkBridge linkBridge in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
+                if (linkBridge.SelectionChangedAction == null) {
+                    linkBridge.SelectionChangedAction = delegate() {
                         RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.RefreshExpandingContainers();
                     };
                 }
@@ -45,32 +45,32 @@ public partial class RoomLinkWindow : Window {
             RvRoomLink.App.CurrentDoc.RefreshBoundingElements();
             this.AttachCallbacks();
         }
-        // Window Closed 이벤트
-        void OnWindowClosed( object a, EventArgs b) {
-            AppServices.ErrorReporter.Flush( RvRoomLink.App.Context.Log );
+        // Window Closed event
+        void OnWindowClosed(object sender, EventArgs e) {
+            AppServices.ErrorReporter.Flush(RvRoomLink.App.Context.Log);
             RvRoomLink.App.CurrentDoc.Executed = true;
         }
-        // Link Mapping Execution 버튼 클릭 이벤트
-        void OkButton_Click( object a, RoutedEventArgs b) {
-            foreach (BoundingElementBridge w in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
-                if (((w.SelectedLink == null) || (w.SelectedCat == null))) {
+        // OK button: check the rows, then run the extension
+        void OkButton_Click(object sender, RoutedEventArgs e) {
+            foreach (BoundingElementBridge boundingBridge in RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection) {
+                if (boundingBridge.SelectedLink == null || boundingBridge.SelectedCat == null) {
                     MessageBox.Show(UiText.MissingBoundingInfoMessage());
                     return;
                 }
-                if ((w.SelectedPhase == null)) {
+                if (boundingBridge.SelectedPhase == null) {
                     MessageBox.Show(UiText.MissingBoundingInfoMessage());
                     return;
                 }
             }
-            foreach (ExpandingContainerBridge z in RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection) {
-                if ((z.SelectedTargetPhase == null)) {
+            foreach (ExpandingContainerBridge expandingBridge in RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection) {
+                if (expandingBridge.SelectedTargetPhase == null) {
                     MessageBox.Show(UiText.MissingTargetPhaseMessage());
                     return;
                 }
             }
-            String v = RvRoomLink.App.CurrentDoc.OptionsModel.GuessTolerance;
-            double cg;
-            if (!(double.TryParse(v, out cg))) {
+            string toleranceText = RvRoomLink.App.CurrentDoc.OptionsModel.GuessTolerance;
+            double tolerance;
+            if (!double.TryParse(toleranceText, out tolerance)) {
                 MessageBox.Show(UiText.InvalidToleranceMessage());
                 return;
             }
@@ -78,121 +78,117 @@ public partial class RoomLinkWindow : Window {
             this.Close();
             RvRoomLink.App.CurrentDoc.Executed = false;
         }
-        // Link Boundnd 리스트뷰 Resize Mehtod
-        void BoundingElementsList_SizeChanged( object a, SizeChangedEventArgs b) {
-            ListView c = ( a as ListView);
-            GridView d = ( c.View as GridView);
-            double e = (((c.ActualWidth - SystemParameters.VerticalScrollBarWidth) 
-                        - 10) 
-                        - 65);
-            e = Math.Max(0, (e - 25));
-            double f = 0.25;
-            double g = 0.25;
-            double h = 0.25;
-            double i = 0.25;
-            d.Columns[0].Width = (e * f);
-            d.Columns[1].Width = (e * g);
-            d.Columns[2].Width = (e * h);
-            d.Columns[3].Width = (e * i);
-            d.Columns[4].Width = 30;
-            d.Columns[5].Width = 30;
-            d.Columns[6].Width = 30;
+        // Bounding rows list: resize the columns with the list
+        void BoundingElementsList_SizeChanged(object sender, SizeChangedEventArgs e) {
+            ListView listView = sender as ListView;
+            GridView gridView = listView.View as GridView;
+            double width = listView.ActualWidth - SystemParameters.VerticalScrollBarWidth
+                        - 10
+                        - 65;
+            width = Math.Max(0, width - 25);
+            double share = 0.25;
+            gridView.Columns[0].Width = width * share;
+            gridView.Columns[1].Width = width * share;
+            gridView.Columns[2].Width = width * share;
+            gridView.Columns[3].Width = width * share;
+            gridView.Columns[4].Width = 30;
+            gridView.Columns[5].Width = 30;
+            gridView.Columns[6].Width = 30;
         }
-        // Expanding Container 리스트뷰 Resize Mehtod
-        void ExpandingContainersList_SizeChanged( object a, SizeChangedEventArgs b) {
-            ListView c = ( a as ListView);
-            GridView d = ( c.View as GridView);
-            double e = (((c.ActualWidth - SystemParameters.VerticalScrollBarWidth) 
-                        - 10) 
-                        - 65);
-            double f = 0.5;
-            e = Math.Max(0, (e - 245));
-            d.Columns[0].Width = 100;
-            d.Columns[1].Width = (e * f);
-            d.Columns[2].Width = 120;
-            d.Columns[3].Width = (e * f);
-            d.Columns[4].Width = 30;
-            d.Columns[5].Width = 30;
-            d.Columns[6].Width = 30;
+        // Expanding container rows list: resize the columns with the list
+        void ExpandingContainersList_SizeChanged(object sender, SizeChangedEventArgs e) {
+            ListView listView = sender as ListView;
+            GridView gridView = listView.View as GridView;
+            double width = listView.ActualWidth - SystemParameters.VerticalScrollBarWidth
+                        - 10
+                        - 65;
+            double share = 0.5;
+            width = Math.Max(0, width - 245);
+            gridView.Columns[0].Width = 100;
+            gridView.Columns[1].Width = width * share;
+            gridView.Columns[2].Width = 120;
+            gridView.Columns[3].Width = width * share;
+            gridView.Columns[4].Width = 30;
+            gridView.Columns[5].Width = 30;
+            gridView.Columns[6].Width = 30;
         }
-        // 매핑 XML 저장 버튼 클릭 이벤트
-        void SaveFileButton_Click( object a, RoutedEventArgs b) {
-            SaveFileDialog c = new SaveFileDialog();
-            c.FileName = UiText.DefaultFileName();
-            c.Filter = UiText.XmlFileFilter();
-            if ((c.ShowDialog().GetValueOrDefault() == true)) {
-                RvRoomLink.App.CurrentDoc.Save(c.FileName);
+        // Save button: write the rows to an XML file
+        void SaveFileButton_Click(object sender, RoutedEventArgs e) {
+            SaveFileDialog dialog = new SaveFileDialog();
+            dialog.FileName = UiText.DefaultFileName();
+            dialog.Filter = UiText.XmlFileFilter();
+            if (dialog.ShowDialog().GetValueOrDefault() == true) {
+                RvRoomLink.App.CurrentDoc.Save(dialog.FileName);
             }
         }
-        // 매핑 XML Load 버튼 클릭 이벤트
-        void OpenFileButton_Click( object a, RoutedEventArgs b) {
+        // Open button: read the rows from an XML file
+        void OpenFileButton_Click(object sender, RoutedEventArgs e) {
             RvRoomLink.App.IsRefreshing = true;
-            OpenFileDialog c = new OpenFileDialog();
-            c.FileName = UiText.DefaultFileName();
-            c.Filter = UiText.XmlFileFilter();
-            if ((c.ShowDialog().GetValueOrDefault() == true)) {
-                DocData e = DocData.Load(c.FileName);
-                if ((e == null)) {
-                    String h = UiText.LoadFailedMessage();
-                    MessageBox.Show(h, UiText.LoadFailedCaption(), MessageBoxButton.OK, MessageBoxImage.Error);
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.FileName = UiText.DefaultFileName();
+            dialog.Filter = UiText.XmlFileFilter();
+            if (dialog.ShowDialog().GetValueOrDefault() == true) {
+                DocData loaded = DocData.Load(dialog.FileName);
+                if (loaded == null) {
+                    MessageBox.Show(UiText.LoadFailedMessage(), UiText.LoadFailedCaption(), MessageBoxButton.OK, MessageBoxImage.Error);
                 } else {
-                    RvRoomLink.App.CurrentDoc = e;
+                    RvRoomLink.App.CurrentDoc = loaded;
                     this.RebindData();
                     RvRoomLink.App.DocCache[RvRoomLink.App.DocKey(RvRoomLink.App.Context.ActiveDocument)] = RvRoomLink.App.CurrentDoc;
                 }
             }
             RvRoomLink.App.IsRefreshing = false;
         }
-        // Window SourceInitialized Event 이벤트
-        void Window_SourceInitialized( object a, EventArgs b) {
-            RvRoomLink.App.Context.RegisterWindow( this, WindowId);
+        // Window SourceInitialized event
+        void Window_SourceInitialized(object sender, EventArgs e) {
+            RvRoomLink.App.Context.RegisterWindow(this, WindowId);
         }
-        // Window Closing Event 이벤트
-        void Window_Closing( object a, System.ComponentModel.CancelEventArgs b) {
-            RvRoomLink.App.Context.UnregisterWindow( this, WindowId);
+        // Window Closing event
+        void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
+            RvRoomLink.App.Context.UnregisterWindow(this, WindowId);
         }
-        // Change Parameter Value Button Click Event
-        void EditContainerButton_Click( object a, RoutedEventArgs b) {
-            ExpandingContainerBridge c = (( a as Button).DataContext as ExpandingContainerBridge);
-            EditRowViewModel d = DataFactory.RoomLinkExtensions.CreateExpandingEditRow( c);
-            DialogWindows.EditRowDialog e = new DialogWindows.EditRowDialog( d);
-            e.Owner = this;
-            if ((e.ShowDialog().GetValueOrDefault() == true)) DataFactory.BridgeExtensions.ApplyEditRowToExpanding( c, d);
+        // Expanding container row Edit button
+        void EditContainerButton_Click(object sender, RoutedEventArgs e) {
+            ExpandingContainerBridge expandingBridge = (sender as Button).DataContext as ExpandingContainerBridge;
+            EditRowViewModel editRow = DataFactory.RoomLinkExtensions.CreateExpandingEditRow(expandingBridge);
+            DialogWindows.EditRowDialog dialog = new DialogWindows.EditRowDialog(editRow);
+            dialog.Owner = this;
+            if (dialog.ShowDialog().GetValueOrDefault() == true) DataFactory.BridgeExtensions.ApplyEditRowToExpanding(expandingBridge, editRow);
         }
-        // Element ADD Button Click Event
-        void AddElementButton_Click( object a, RoutedEventArgs b) {
+        // Bounding row Add button
+        void AddElementButton_Click(object sender, RoutedEventArgs e) {
             RvRoomLink.App.CurrentDoc.BoundingElementsViewModel.AddBoundingElement();
-            Int32 c = (BoundingElementsList.Items.Count - 1);
-            DataFactory.BridgeExtensions.FlashListViewItem( BoundingElementsList, c, Colors.Green, 2, 2);
+            int lastIndex = BoundingElementsList.Items.Count - 1;
+            DataFactory.BridgeExtensions.FlashListViewItem(BoundingElementsList, lastIndex, Colors.Green, 2, 2);
         }
-        // Expanding Container ADD Button Click Event
-        void AddContainerButton_Click( object a, RoutedEventArgs b) {
+        // Expanding container row Add button
+        void AddContainerButton_Click(object sender, RoutedEventArgs e) {
             RvRoomLink.App.CurrentDoc.ExpandingContainerViewModel.AddExpandingContainer();
-            Int32 c = (ExpandingContainersList.Items.Count - 1);
-            DataFactory.BridgeExtensions.FlashListViewItem( ExpandingContainersList, c, Colors.Green, 2, 2);
+            int lastIndex = ExpandingContainersList.Items.Count - 1;
+            DataFactory.BridgeExtensions.FlashListViewItem(ExpandingContainersList, lastIndex, Colors.Green, 2, 2);
         }
-        // Link Bounding Data Edit Button Click Event
-        void EditBoundingButton_Click( object a, RoutedEventArgs b) {
-            BoundingElementBridge c = (( a as Button).DataContext as BoundingElementBridge);
-            EditRowViewModel d = DataFactory.RoomLinkExtensions.CreateBoundingEditRow( c);
-            DialogWindows.EditRowDialog e = new DialogWindows.EditRowDialog( d);
-            e.Owner = this;
-            if ((e.ShowDialog().GetValueOrDefault() == true)) DataFactory.BridgeExtensions.ApplyEditRowToBounding( c, d);
+        // Bounding row Edit button
+        void EditBoundingButton_Click(object sender, RoutedEventArgs e) {
+            BoundingElementBridge boundingBridge = (sender as Button).DataContext as BoundingElementBridge;
+            EditRowViewModel editRow = DataFactory.RoomLinkExtensions.CreateBoundingEditRow(boundingBridge);
+            DialogWindows.EditRowDialog dialog = new DialogWindows.EditRowDialog(editRow);
+            dialog.Owner = this;
+            if (dialog.ShowDialog().GetValueOrDefault() == true) DataFactory.BridgeExtensions.ApplyEditRowToBounding(boundingBridge, editRow);
         }
-        // Window Loaded 이벤트
-        void Window_Loaded( object a, RoutedEventArgs b) {
-            String c = UiText.StartupNoticeKey();
-            if ((AppServices.AssemblyHelper.IsVerified(c) == true)) { return;
+        // Window Loaded event: the startup notice, until it is confirmed once
+        void Window_Loaded(object sender, RoutedEventArgs e) {
+            string key = UiText.StartupNoticeKey();
+            if (AppServices.AssemblyHelper.IsVerified(key) == true) { return;
             }
-            DialogWindows.TextInputDialog d = new DialogWindows.TextInputDialog(c);
-            d.Owner = this;
-            d.ShowDialog();
+            DialogWindows.TextInputDialog dialog = new DialogWindows.TextInputDialog(key);
+            dialog.Owner = this;
+            dialog.ShowDialog();
         }
         void FlashExpandingContainerRow(int index) {
-            DataFactory.BridgeExtensions.FlashListViewItem( ExpandingContainersList, index, Colors.Green, 2, 2);
+            DataFactory.BridgeExtensions.FlashListViewItem(ExpandingContainersList, index, Colors.Green, 2, 2);
         }
         void FlashBoundingElementRow(int index) {
-            DataFactory.BridgeExtensions.FlashListViewItem( BoundingElementsList, index, Colors.Green, 2, 2);
+            DataFactory.BridgeExtensions.FlashListViewItem(BoundingElementsList, index, Colors.Green, 2, 2);
         }
     }
 }

@@ -40,7 +40,7 @@ internal class StringHelpers
 		return Path.GetDirectoryName(path);
 	}
 
-	public static string RemoveDigits(string str)
+	public static string KeepLettersAndDigits(string str)
 	{
 		str = Regex.Replace(str, @"(\r\n|\r|\n| -|-)", "");
 		StringBuilder stringBuilder = new StringBuilder();

@@ -39,8 +39,8 @@ namespace RvRoomLink.ViewModels
         [Obfuscation(Exclude = false)]
         public void AddParam()
         {
-            var links = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
-            var paramBridgeItem = new ParameterBridgeItem(links);
+            var categories = RoomLinkExtensions.GetCategoryItems(App.Context.ActiveDocument);
+            var paramBridgeItem = new ParameterBridgeItem(categories);
 
             ParamBridgeCollection.Add(paramBridgeItem);
             RefreshParams();

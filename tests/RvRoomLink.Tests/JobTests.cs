@@ -79,7 +79,7 @@ namespace RvRoomLink.Tests
 
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.LinkModel.LinkBridgeCollection.ToList());
             List<ElementId> elementIds = RoomLinkExtensions.CollectElementIds(row);
-            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunSingleRenumberer", row, elementIds, false, sources);
+            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunRoomDataBridge", row, elementIds, false, sources);
 
             Assert.Equal("Office", desk.LookupParameter("Comments").AsString());
             Assert.Equal("Kitchen", stove.LookupParameter("Comments").AsString());
@@ -120,7 +120,7 @@ namespace RvRoomLink.Tests
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, linkBridges);
             List<ElementId> roomIds = RoomLinkExtensions.CollectElementIds(row);
             object byRoom = Harness.CallPrivate(typeof(BridgeExtensions), "GetFilteredElementByDoc", row, linkBridges, sources);
-            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunSingleRenumberer", row, roomIds, byRoom, sources);
+            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunContainerBridge", row, roomIds, byRoom, sources);
 
             Assert.Equal("D1" + UiText.CombinedValueSeparator() + "D2", office.LookupParameter("Equipment").AsString());
             Assert.Equal("S1", kitchen.LookupParameter("Equipment").AsString());
@@ -156,7 +156,7 @@ namespace RvRoomLink.Tests
 
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.BoundingElementsViewModel.LinkBridgeCollection.ToList());
             List<ElementId> roomIds = RoomLinkExtensions.CollectElementIds(row);
-            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunBoundingSingleRenumberer", row, roomIds, sources);
+            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunExpandingBridge", row, roomIds, sources);
 
             Assert.Equal(limitOffset, room.LimitOffset, 6);
             Assert.Equal(baseOffset, room.BaseOffset, 6);

@@ -147,7 +147,7 @@ namespace RvRoomLink.Tests
             row.OverwriteVals = false;
 
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.LinkModel.LinkBridgeCollection.ToList());
-            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunSingleRenumberer", row, RoomLinkExtensions.CollectElementIds(row), true, sources);
+            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunRoomDataBridge", row, RoomLinkExtensions.CollectElementIds(row), true, sources);
 
             double Share(Element desk) => UnitUtils.ConvertFromInternalUnits(desk.LookupParameter("Share").AsDouble(), UnitTypeId.Meters);
             Assert.Equal(3, office.LookupParameter("Occupants").AsInteger());
@@ -172,7 +172,7 @@ namespace RvRoomLink.Tests
             List<LinkTransformContext> sources = RoomLinkExtensions.BuildLinkSources(host, data.LinkModel.LinkBridgeCollection.ToList());
 
             AddinCore.AddinContext.GetProgressMonitor().Cancel();
-            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunSingleRenumberer", row, RoomLinkExtensions.CollectElementIds(row), true, sources);
+            var results = (List<ResultItem>)Harness.CallPrivate(typeof(BridgeExtensions), "RunRoomDataBridge", row, RoomLinkExtensions.CollectElementIds(row), true, sources);
             AddinCore.AddinContext.GetProgressMonitor().ResetWindow();
 
             Assert.Empty(results);

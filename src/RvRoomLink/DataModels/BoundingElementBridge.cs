@@ -73,8 +73,8 @@ namespace RvRoomLink.DataModels
             }
             else
             {
-                var userControl = obj as BoundingElementBridge;
-                App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.Remove(userControl);
+                var bridge = obj as BoundingElementBridge;
+                App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.Remove(bridge);
             }
         }
         [System.Reflection.Obfuscation(Exclude = false)]
@@ -82,9 +82,9 @@ namespace RvRoomLink.DataModels
         {
             // Access BoundingElementsViewModel from App
             var viewModel = App.CurrentDoc.BoundingElementsViewModel;
-            var userControl = obj as BoundingElementBridge;
-            var index = viewModel.LinkBridgeCollection.IndexOf(userControl);
-            viewModel.LinkBridgeCollection.Insert(++index, CopyLink(userControl));
+            var bridge = obj as BoundingElementBridge;
+            var index = viewModel.LinkBridgeCollection.IndexOf(bridge);
+            viewModel.LinkBridgeCollection.Insert(++index, CopyLink(bridge));
             
             viewModel.IndexChanged?.Invoke(index);
         }

@@ -73,8 +73,8 @@ namespace RvRoomLink.DataModels
             }
             else
             {
-                var userControl = obj as ElementLinkBridge;
-                App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.Remove(userControl);
+                var bridge = obj as ElementLinkBridge;
+                App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.Remove(bridge);
                 App.CurrentDoc.ContainerParamViewModel.RefreshContainers();
             }
         }
@@ -83,9 +83,9 @@ namespace RvRoomLink.DataModels
         {
             // Access ElementLinkViewModel from App
             var viewModel = App.CurrentDoc.LinkedElementsViewModel;
-            var userControl = obj as ElementLinkBridge;
-            var index = viewModel.LinkBridgeCollection.IndexOf(userControl);
-            viewModel.LinkBridgeCollection.Insert(++index, CopyLink(userControl));
+            var bridge = obj as ElementLinkBridge;
+            var index = viewModel.LinkBridgeCollection.IndexOf(bridge);
+            viewModel.LinkBridgeCollection.Insert(++index, CopyLink(bridge));
             
             viewModel.IndexChanged?.Invoke(index);
         }

@@ -70,8 +70,8 @@ namespace RvRoomLink.DataModels
             }
             else
             {
-                var userControl = obj as LinkBridgeItem;
-                App.CurrentDoc.LinkModel.LinkBridgeCollection.Remove(userControl);
+                var bridge = obj as LinkBridgeItem;
+                App.CurrentDoc.LinkModel.LinkBridgeCollection.Remove(bridge);
                 App.CurrentDoc.ParamModel.RefreshParams();
             }
         }
@@ -80,9 +80,9 @@ namespace RvRoomLink.DataModels
         {
             // Access LinkViewModel from App
             var viewModel = App.CurrentDoc.LinkModel;
-            var userControl = obj as LinkBridgeItem;
-            var index = viewModel.LinkBridgeCollection.IndexOf(userControl);
-            viewModel.LinkBridgeCollection.Insert(++index, CopyLink(userControl));
+            var bridge = obj as LinkBridgeItem;
+            var index = viewModel.LinkBridgeCollection.IndexOf(bridge);
+            viewModel.LinkBridgeCollection.Insert(++index, CopyLink(bridge));
             
             viewModel.IndexChanged?.Invoke(index);
         }

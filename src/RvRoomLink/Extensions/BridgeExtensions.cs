@@ -102,10 +102,10 @@ namespace DataFactory
         public static void RunParameterBridgeUpdate(this UIApplication uiApp)
         {
             var doc = App.Context.ActiveDocument;
-            var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc,
+            var linkSources = RoomLinkExtensions.BuildLinkSources(doc,
                 App.CurrentDoc.LinkModel.LinkBridgeCollection.ToList<BaseLinkBridge>());
 
-            if (tgtElemBridges.Count == 0)
+            if (linkSources.Count == 0)
             {
                 string message = UiText.NoLinkRowMessage();
                 MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -136,7 +136,7 @@ namespace DataFactory
 
             var resultsItemList = new List<ResultItem>();
 
-            var hasElementLinkBridgeFilters = App.CurrentDoc.LinkModel.LinkBridgeCollection
+            var hasHostLinkRow = App.CurrentDoc.LinkModel.LinkBridgeCollection
                 .Any(x => x.SelectedLink.IdInt == App.HostLinkId);
 
             using (var tg = new TransactionGroup(doc, UiText.RoomDataTransactionGroup()))
@@ -153,7 +153,7 @@ namespace DataFactory
                     var paramBridge = parameterBridgeList[i];
                     var uniqueElemList = groupedElementIdList[i];
                     resultsItemList.AddRange(
-                        paramBridge.RunSingleRenumberer(uniqueElemList, hasElementLinkBridgeFilters, tgtElemBridges));
+                        paramBridge.RunRoomDataBridge(uniqueElemList, hasHostLinkRow, linkSources));
 
                 }
 
@@ -177,13 +177,13 @@ namespace DataFactory
             App.Context.ShowWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
-        private static List<ResultItem> RunSingleRenumberer(
+        private static List<ResultItem> RunRoomDataBridge(
             this BaseParameterBridge paramBridge, 
             List<ElementId> uniqueElementIds, 
-            bool hasElementLinkBridgeFilters, 
-            List<LinkTransformContext> tgtDocList)
+            bool hasHostLinkRow, 
+            List<LinkTransformContext> linkSources)
         {
-            var (filteredDocElemDict, filteredLinkElemList) = RoomLinkExtensions.SplitElementsByRoom(paramBridge, uniqueElementIds, tgtDocList, hasElementLinkBridgeFilters);
+            var (filteredDocElemDict, filteredLinkElemList) = RoomLinkExtensions.SplitElementsByRoom(paramBridge, uniqueElementIds, linkSources, hasHostLinkRow);
             if (filteredDocElemDict == null || filteredLinkElemList == null) return new List<ResultItem>();
 
             var doc = App.Context.ActiveDocument;
@@ -341,9 +341,9 @@ namespace DataFactory
         {
             var doc = App.Context.ActiveDocument;
             var linkBridges = App.CurrentDoc.LinkedElementsViewModel.LinkBridgeCollection.ToList<BaseLinkBridge>();
-            var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
+            var linkSources = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
 
-            if (tgtElemBridges.Count == 0)
+            if (linkSources.Count == 0)
             {
                 string message = UiText.NoElementRowMessage();
                 MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -368,7 +368,7 @@ namespace DataFactory
                 return;
             }
 
-            var linkedElemCount = tgtElemBridges.Sum(x => x.ElementIds.Count);
+            var linkedElemCount = linkSources.Sum(x => x.ElementIds.Count);
 
             var resultsItemList = new List<ResultItem>();
 
@@ -390,10 +390,10 @@ namespace DataFactory
                     var paramBridge = parameterBridgeList[i];
                     var uniqueElemList = groupedElementIdList[i];
 
-                    var filteredDocElemDict = paramBridge.GetFilteredElementByDoc(linkBridges, tgtElemBridges);
+                    var filteredDocElemDict = paramBridge.GetFilteredElementByDoc(linkBridges, linkSources);
 
                     resultsItemList.AddRange(
-                        paramBridge.RunSingleRenumberer(uniqueElemList, filteredDocElemDict, tgtElemBridges));
+                        paramBridge.RunContainerBridge(uniqueElemList, filteredDocElemDict, linkSources));
 
                 }
 
@@ -417,7 +417,7 @@ namespace DataFactory
             App.Context.ShowWindow(new SortedListWindow(App.Context, sortingOption, null), true);
         }
 
-        private static Dictionary<SpatialElement, List<Element>> GetFilteredElementByDoc(this ContainerParameterBridge paramBridge, List<BaseLinkBridge> linkBridges, List<LinkTransformContext> tgtElemBridges)
+        private static Dictionary<SpatialElement, List<Element>> GetFilteredElementByDoc(this ContainerParameterBridge paramBridge, List<BaseLinkBridge> linkBridges, List<LinkTransformContext> linkSources)
         {
             var loadingWindow = AddinContext.GetProgressMonitor();
             var filteredDocElemDict = new Dictionary<SpatialElement, List<Element>>();
@@ -425,7 +425,7 @@ namespace DataFactory
             //get filtered doc element ids
             for (int i = 0; i < linkBridges.Count; i++)
             {
-                var linkDoc = tgtElemBridges[i];
+                var linkDoc = linkSources[i];
                 var linkBridge = linkBridges[i];
 
                 var filteredElemDict = RoomLinkExtensions.SplitLinkElementsByRoom(linkBridge, paramBridge, linkDoc);
@@ -446,11 +446,11 @@ namespace DataFactory
             return filteredDocElemDict;
         }
 
-        private static List<ResultItem> RunSingleRenumberer(
+        private static List<ResultItem> RunContainerBridge(
             this BaseParameterBridge paramBridge, 
             List<ElementId> uniqueElementIds,
             Dictionary<SpatialElement, List<Element>> filteredDocElemDict,
-            List<LinkTransformContext> tgtDocList)
+            List<LinkTransformContext> linkSources)
         {
             var doc = App.Context.ActiveDocument;
             var sourceParam = paramBridge.SelectedSourceParam.Name;
@@ -528,9 +528,9 @@ namespace DataFactory
         {
             var doc = App.Context.ActiveDocument;
             var linkBridges = App.CurrentDoc.BoundingElementsViewModel.LinkBridgeCollection.ToList<BaseLinkBridge>();
-            var tgtElemBridges = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
+            var linkSources = RoomLinkExtensions.BuildLinkSources(doc, linkBridges);
 
-            if (tgtElemBridges.Count == 0)
+            if (linkSources.Count == 0)
             {
                 string message = UiText.NoElementRowMessage();
                 MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -575,7 +575,7 @@ namespace DataFactory
                     var uniqueElemList = groupedElementIdList[i];
 
                     resultsItemList.AddRange(
-                        paramBridge.RunBoundingSingleRenumberer(uniqueElemList,tgtElemBridges));
+                        paramBridge.RunExpandingBridge(uniqueElemList,linkSources));
 
                 }
 
@@ -596,10 +596,10 @@ namespace DataFactory
         }
 
 
-        private static List<ResultItem> RunBoundingSingleRenumberer(
+        private static List<ResultItem> RunExpandingBridge(
             this ExpandingContainerBridge paramBridge,
             List<ElementId> uniqueElementIds,
-            List<LinkTransformContext> tgtDocList)
+            List<LinkTransformContext> linkSources)
         {
             var doc = App.Context.ActiveDocument;
 
@@ -613,7 +613,7 @@ namespace DataFactory
 
             var (filteredDocElemDict, 
                 excludeFilteredElementIdDict) 
-                = tgtDocList.GroupLinkedElements();
+                = linkSources.GroupLinkedElements();
 
             using (var t = new Transaction(doc, UiText.ExtendTransaction()))
             {
@@ -621,15 +621,15 @@ namespace DataFactory
 
                 foreach (var phaseId in RoomLinkExtensions.GetTargetPhaseIds(paramBridge))
                 {
-                    var autoView3DTrial = PhaseViewExtensions.CreatePhasedView3D(doc, phaseId, out PhaseFilter phase);
+                    var view3D = PhaseViewExtensions.CreatePhasedView3D(doc, phaseId, out PhaseFilter phaseFilter);
 
-                    var deleteId = new List<ElementId>
+                    var temporaryIds = new List<ElementId>
                     {
-                        autoView3DTrial.Id,
-                        phase.Id
+                        view3D.Id,
+                        phaseFilter.Id
                     };
 
-                    var refIntersector = RoomLinkExtensions.CreateRoomReferenceIntersector(autoView3DTrial);
+                    var refIntersector = RoomLinkExtensions.CreateRoomReferenceIntersector(view3D);
 
                     foreach (var id in uniqueElementIds)
                     {
@@ -650,21 +650,21 @@ namespace DataFactory
 
                         if (expansionType == ExpandDirection.Up)
                         {
-                            successUpdateIntercepts = documentElement.UpdateUpwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                            successUpdateIntercepts = documentElement.UpdateUpwardSpaceIntercept(refIntersector, linkSources, filteredDocElemDict,
                                 excludeFilteredElementIdDict);
                         }
                         else if (expansionType == ExpandDirection.Down)
                         {
-                            successUpdateIntercepts = documentElement.UpdateDownwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                            successUpdateIntercepts = documentElement.UpdateDownwardSpaceIntercept(refIntersector, linkSources, filteredDocElemDict,
                                 excludeFilteredElementIdDict);
                         }
                         else if (expansionType == ExpandDirection.UpAndDown)
                         {
-                            var success1 = documentElement.UpdateUpwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                            var extendedUp = documentElement.UpdateUpwardSpaceIntercept(refIntersector, linkSources, filteredDocElemDict,
                                 excludeFilteredElementIdDict);
-                            var success2 = documentElement.UpdateDownwardSpaceIntercept(refIntersector, tgtDocList, filteredDocElemDict,
+                            var extendedDown = documentElement.UpdateDownwardSpaceIntercept(refIntersector, linkSources, filteredDocElemDict,
                                 excludeFilteredElementIdDict);
-                            successUpdateIntercepts = success1 || success2;
+                            successUpdateIntercepts = extendedUp || extendedDown;
                         }
 
                         if (successUpdateIntercepts)
@@ -674,7 +674,7 @@ namespace DataFactory
                         }
                     }
 
-                    doc.Delete(deleteId);
+                    doc.Delete(temporaryIds);
                 }
 
                 t.Commit();
@@ -689,11 +689,11 @@ namespace DataFactory
         private static bool UpdateUpwardSpaceIntercept(
             this SpatialElement element, 
             ReferenceIntersector refIntersector, 
-            List<LinkTransformContext> tgtDocList,
+            List<LinkTransformContext> linkSources,
             Dictionary<ElementId, List<LinkTransformContext>> filteredDocElementDict,
             Dictionary<ElementId, List<ElementId>> excludeFilteredIdDict)
         {
-            var interceptData = RoomLinkExtensions.FindNearestRoomCandidate(element, refIntersector, tgtDocList, ExpandDirection.Up, filteredDocElementDict, excludeFilteredIdDict);
+            var interceptData = RoomLinkExtensions.FindNearestBoundingElement(element, refIntersector, linkSources, ExpandDirection.Up, filteredDocElementDict, excludeFilteredIdDict);
             if (interceptData == null) return false;
 
             //get some element offset variables
@@ -727,11 +727,11 @@ namespace DataFactory
         /// </summary>
         private static bool UpdateDownwardSpaceIntercept(this SpatialElement element,
             ReferenceIntersector refIntersector,
-            List<LinkTransformContext> tgtDocList,
+            List<LinkTransformContext> linkSources,
             Dictionary<ElementId, List<LinkTransformContext>> filteredDocElementDict,
             Dictionary<ElementId, List<ElementId>> excludeFilteredIdDict)
         {
-            var interceptData = RoomLinkExtensions.FindNearestRoomCandidate(element, refIntersector, tgtDocList, ExpandDirection.Down, filteredDocElementDict, excludeFilteredIdDict);
+            var interceptData = RoomLinkExtensions.FindNearestBoundingElement(element, refIntersector, linkSources, ExpandDirection.Down, filteredDocElementDict, excludeFilteredIdDict);
             if (interceptData == null) return false;
 
             if (element is Autodesk.Revit.DB.Architecture.Room room)
@@ -748,13 +748,13 @@ namespace DataFactory
 
         private static Level GetUpperLimit(this SpatialElement element)
         {
-            if (element is Autodesk.Revit.DB.Architecture.Room spaceFormr)
+            if (element is Autodesk.Revit.DB.Architecture.Room room)
             {
-                return spaceFormr.UpperLimit;
+                return room.UpperLimit;
             }
-            if (element is Space boundingBox)
+            if (element is Space space)
             {
-                return boundingBox.UpperLimit;
+                return space.UpperLimit;
             }
 
             return null;
@@ -762,52 +762,52 @@ namespace DataFactory
 
         private static double GetUpperOffset(this SpatialElement element)
         {
-            if (element is Autodesk.Revit.DB.Architecture.Room spaceFormr)
+            if (element is Autodesk.Revit.DB.Architecture.Room room)
             {
-                return spaceFormr.LimitOffset;
+                return room.LimitOffset;
             }
-            if (element is Space boundingBox)
+            if (element is Space space)
             {
-                return boundingBox.LimitOffset;
+                return space.LimitOffset;
             }
 
             return 0;
         }
 
         public static (Dictionary<ElementId, List<LinkTransformContext>>, Dictionary<ElementId, List<ElementId>>)
-            GroupLinkedElements(this List<LinkTransformContext> tgtDocsList)
+            GroupLinkedElements(this List<LinkTransformContext> linkSources)
         {
-            var filteredElementIdDict = tgtDocsList
+            var filteredElementIdDict = linkSources
                 .GroupBy(x => x.LinkId)
                 .ToDictionary(x => x.Key, x => x.ToList());
 
-            var excludeFilteredElementIdDict = tgtDocsList
+            var excludeFilteredElementIdDict = linkSources
                 .GroupBy(x => x.LinkId)
                 .ToDictionary(x => x.Key, x => x.Select(y => y.BoundingCategoryId).ToList());
 
             return (filteredElementIdDict, excludeFilteredElementIdDict);
         }
 
-        public static void CollectSolids(this GeometryInstance geoInst, List<Solid> emptySolidList, List<Mesh> emptyMeshList)
+        public static void CollectSolids(this GeometryInstance geoInst, List<Solid> solids, List<Mesh> meshes)
 
         {
             foreach (GeometryObject geoObject in geoInst.GetSymbolGeometry())
             {
                 if (geoObject is Solid solid && RoomLinkExtensions.GetSafeVolume(solid) > 0)
                 {
-                    emptySolidList.Add(solid);
+                    solids.Add(solid);
                     continue;
                 }
 
                 if (geoObject is Mesh mesh)
                 {
-                    emptyMeshList.Add(mesh);
+                    meshes.Add(mesh);
                     continue;
                 }
 
                 if (geoObject is GeometryInstance geoObjectInstance)
                 {
-                    geoObjectInstance.CollectSolids(emptySolidList, emptyMeshList);
+                    geoObjectInstance.CollectSolids(solids, meshes);
                 }
             }
         }

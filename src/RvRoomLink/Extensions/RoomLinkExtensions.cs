@@ -27,7 +27,7 @@ public static class RoomLinkExtensions
         ElementIdConverter.ToInt(new ElementId(BuiltInCategory.OST_MEPSpaces))
     };
 
-    public static ElementOffset FindNearestRoomCandidate(this SpatialElement spatialElement, ReferenceIntersector intersector, List<LinkTransformContext> linkSources, ExpandDirection direction, Dictionary<ElementId, List<LinkTransformContext>> sourcesByHitId, Dictionary<ElementId, List<ElementId>> categoryIdsBySource)
+    public static ElementOffset FindNearestBoundingElement(this SpatialElement spatialElement, ReferenceIntersector intersector, List<LinkTransformContext> linkSources, ExpandDirection direction, Dictionary<ElementId, List<LinkTransformContext>> sourcesByHitId, Dictionary<ElementId, List<ElementId>> categoryIdsBySource)
     {
         if (spatialElement.Location == null)
             return null;
@@ -437,17 +437,17 @@ public static class RoomLinkExtensions
             Autodesk.Revit.DB.MEPSystem mepSystem = element as Autodesk.Revit.DB.MEPSystem;
             if (mepSystem != null)
             {
-                List<Element> elementList1 = new List<Element>()
+                List<Element> members = new List<Element>()
                 {
                     (Element) mepSystem.BaseEquipment
                 };
                 foreach (Element member in mepSystem.Elements)
-                    elementList1.Add(member);
+                    members.Add(member);
                 Autodesk.Revit.DB.Mechanical.MechanicalSystem mechanicalSystem = mepSystem as Autodesk.Revit.DB.Mechanical.MechanicalSystem;
                 if (mechanicalSystem != null)
                 {
                     foreach (Element member in mechanicalSystem.DuctNetwork)
-                        elementList1.Add(member);
+                        members.Add(member);
                 }
                 else
                 {
@@ -455,11 +455,11 @@ public static class RoomLinkExtensions
                     if (pipingSystem != null)
                     {
                         foreach (Element member in pipingSystem.PipingNetwork)
-                            elementList1.Add(member);
+                            members.Add(member);
                     }
                 }
-                List<Element> list1 = elementList1.Where<Element>(elem => elem != null).ToList<Element>();
-                list1.ForEach(elem => list.AddRange(elem.GetCalculationPoints(placement, wallWidths, locationCache)));
+                List<Element> existingMembers = members.Where<Element>(elem => elem != null).ToList<Element>();
+                existingMembers.ForEach(elem => list.AddRange(elem.GetCalculationPoints(placement, wallWidths, locationCache)));
             }
             else
             {
@@ -670,9 +670,9 @@ public static class RoomLinkExtensions
     public static SpatialElement FindSpatialElementForPhase(this Element element, Phase phase,
       PointPlacement placement,
       bool useCheckedFamInstPhase,
-      List<LinkTransformContext> selectedLinkBridges,
-      Dictionary<ElementId, double> dictWallPair,
-      Dictionary<int, XYZ> dictLocationRegister)
+      List<LinkTransformContext> linkSources,
+      Dictionary<ElementId, double> wallWidths,
+      Dictionary<int, XYZ> locationCache)
     {
         EnsureOpeningCategoryIds();
         SpatialElement spatialElementOut = (SpatialElement) null;
@@ -685,8 +685,8 @@ public static class RoomLinkExtensions
             {
                 Category category = familyInstance.Category;
                 int? categoryId = category == null ? (int?) null : ElementIdConverter.ToInt(category.Id);
-                List<ElementId> activeElementIds = selectedLinkBridges.First(source => !source.Document.IsLinked).ElementIds;
-                ContainerType? containerType = selectedLinkBridges.Where(source => source.IsHostDocument).FirstOrDefault()?.ContainerType;
+                List<ElementId> activeElementIds = linkSources.First(source => !source.Document.IsLinked).ElementIds;
+                ContainerType? containerType = linkSources.Where(source => source.IsHostDocument).FirstOrDefault()?.ContainerType;
                 bool isRoom = containerType == ContainerType.Room;
                 SpatialElement spatialElement = (SpatialElement) null;
                 if (isRoom && (categoryId == doorCategoryId || categoryId == windowCategoryId))
@@ -709,17 +709,16 @@ public static class RoomLinkExtensions
         }
         if (spatialElementOut == null)
         {
-            List<XYZ> point1List = element.GetCalculationPoints(placement, dictWallPair, dictLocationRegister);
-            foreach (LinkTransformContext selectedLinkBridge in selectedLinkBridges)
+            List<XYZ> points = element.GetCalculationPoints(placement, wallWidths, locationCache);
+            foreach (LinkTransformContext link in linkSources)
             {
                 if (spatialElementOut != null)
                     break;
-                LinkTransformContext link = selectedLinkBridge;
                 Document document = link.Document;
                 if (document == null || !document.IsValidObject)
                     continue;
-                Dictionary<int, int> dictionary = new Dictionary<int, int>();
-                foreach (XYZ origPoint in point1List)
+                Dictionary<int, int> hitCounts = new Dictionary<int, int>();
+                foreach (XYZ origPoint in points)
                 {
                     XYZ uvPoint = origPoint;
                     if (link.Transform != Transform.Identity)
@@ -741,17 +740,17 @@ public static class RoomLinkExtensions
                     if (spatialElement != null)
                     {
                         int key = ElementIdConverter.ToInt(spatialElement.Id);
-                        if (dictionary.ContainsKey(key))
-                            dictionary[key] = dictionary[key] + 1;
+                        if (hitCounts.ContainsKey(key))
+                            hitCounts[key] = hitCounts[key] + 1;
                         else
-                            dictionary[key] = 1;
+                            hitCounts[key] = 1;
                     }
                 }
-                if (dictionary.Count > 0)
+                if (hitCounts.Count > 0)
                 {
-                    List<KeyValuePair<int, int>> list = dictionary.ToList<KeyValuePair<int, int>>();
-                    list.Sort((first, second) => first.Value.CompareTo(second.Value));
-                    spatialElementOut = document.GetElement(new ElementId((long) list.Last<KeyValuePair<int, int>>().Key)) as SpatialElement;
+                    List<KeyValuePair<int, int>> sortedCounts = hitCounts.ToList<KeyValuePair<int, int>>();
+                    sortedCounts.Sort((first, second) => first.Value.CompareTo(second.Value));
+                    spatialElementOut = document.GetElement(new ElementId((long) sortedCounts.Last<KeyValuePair<int, int>>().Key)) as SpatialElement;
                 }
             }
         }
@@ -760,85 +759,85 @@ public static class RoomLinkExtensions
 
     public static SpatialElement FindSpatialElementInContainer(
      this Element element,
-     ContainerParameterBridge mappingRowMerged,
+     ContainerParameterBridge paramBridge,
      List<Phase> targetPhases,
      bool useCheckedFamInstPhase,
-     PointPlacement mepCurvePointModel,
-     LinkTransformContext selectedLinkBridge,
-     Dictionary<ElementId, double> dictWallPair,
-     Dictionary<int, XYZ> dictLocationRegister)
+     PointPlacement placement,
+     LinkTransformContext linkSource,
+     Dictionary<ElementId, double> wallWidths,
+     Dictionary<int, XYZ> locationCache)
     {
         EnsureOpeningCategoryIds();
         Document document = App.Context.ActiveDocument;
-        SpatialElement spatialElement1 = (SpatialElement) null;
-        ContainerType containerType = mappingRowMerged.ContainerTypes[mappingRowMerged.SelectedContainerTypeIndex];
-        FamilyInstance familyInstance1 = null;
-        bool checkFamilyInstance = useCheckedFamInstPhase && !element.Document.IsLinked && (familyInstance1 = element as FamilyInstance) != null;
+        SpatialElement spatialElementOut = (SpatialElement) null;
+        ContainerType containerType = paramBridge.ContainerTypes[paramBridge.SelectedContainerTypeIndex];
+        FamilyInstance familyInstance = null;
+        bool checkFamilyInstance = useCheckedFamInstPhase && !element.Document.IsLinked && (familyInstance = element as FamilyInstance) != null;
         if (checkFamilyInstance)
         {
-            Category category = familyInstance1.Category;
+            Category category = familyInstance.Category;
             int? categoryId = category == null ? (int?) null : ElementIdConverter.ToInt(category.Id);
             foreach (Phase phase in targetPhases)
             {
-                ElementOnPhaseStatus phaseStatus = familyInstance1.GetPhaseStatus(phase.Id);
+                ElementOnPhaseStatus phaseStatus = familyInstance.GetPhaseStatus(phase.Id);
                 if (phaseStatus != ElementOnPhaseStatus.Existing && phaseStatus != ElementOnPhaseStatus.New)
                     continue;
                 bool isOpening = containerType == ContainerType.Room && (categoryId == doorCategoryId || categoryId == windowCategoryId);
                 if (isOpening)
                 {
                     if (App.CurrentDoc.OptionsModel.UseFromRoom)
-                        spatialElement1 = familyInstance1.get_FromRoom(phase);
+                        spatialElementOut = familyInstance.get_FromRoom(phase);
                     else
-                        spatialElement1 = familyInstance1.get_ToRoom(phase);
+                        spatialElementOut = familyInstance.get_ToRoom(phase);
                 }
                 else
                 {
                     if (containerType == ContainerType.Room)
-                        spatialElement1 = familyInstance1.get_Room(phase);
+                        spatialElementOut = familyInstance.get_Room(phase);
                     else if (containerType == ContainerType.Space)
-                        spatialElement1 = familyInstance1.get_Space(phase);
+                        spatialElementOut = familyInstance.get_Space(phase);
                 }
-                if (spatialElement1 != null)
-                    return spatialElement1;
+                if (spatialElementOut != null)
+                    return spatialElementOut;
             }
         }
-        Dictionary<int, int> dictionary = new Dictionary<int, int>();
-        List<XYZ> point1List = element.GetCalculationPoints(mepCurvePointModel, dictWallPair, dictLocationRegister);
-        List<Phase> list = mappingRowMerged.GetTargetPhaseIds().Select(phaseId => document.GetElement(phaseId) as Phase).ToList<Phase>();
-        foreach (XYZ origPoint in point1List)
+        Dictionary<int, int> hitCounts = new Dictionary<int, int>();
+        List<XYZ> points = element.GetCalculationPoints(placement, wallWidths, locationCache);
+        List<Phase> hostPhases = paramBridge.GetTargetPhaseIds().Select(phaseId => document.GetElement(phaseId) as Phase).ToList<Phase>();
+        foreach (XYZ origPoint in points)
         {
             XYZ uvPoint = origPoint;
-            if (!selectedLinkBridge.Transform.IsIdentity)
-                uvPoint = selectedLinkBridge.Transform.OfPoint(origPoint);
-            SpatialElement spatialElement2 = (SpatialElement) null;
-            foreach (Phase phase in list)
+            if (!linkSource.Transform.IsIdentity)
+                uvPoint = linkSource.Transform.OfPoint(origPoint);
+            SpatialElement spatialElementAtPoint = (SpatialElement) null;
+            foreach (Phase phase in hostPhases)
             {
                 if (phase != null && phase.IsValidObject)
                 {
                     if (containerType == ContainerType.Room)
-                        spatialElement2 = document.GetRoomAtPoint(uvPoint, phase);
+                        spatialElementAtPoint = document.GetRoomAtPoint(uvPoint, phase);
                     else if (containerType == ContainerType.Space)
-                        spatialElement2 = document.GetSpaceAtPoint(uvPoint, phase);
-                    if (spatialElement2 != null)
+                        spatialElementAtPoint = document.GetSpaceAtPoint(uvPoint, phase);
+                    if (spatialElementAtPoint != null)
                         break;
                 }
             }
-            if (spatialElement2 != null)
+            if (spatialElementAtPoint != null)
             {
-                int key = ElementIdConverter.ToInt(spatialElement2.Id);
-                if (dictionary.ContainsKey(key))
-                    dictionary[key] = dictionary[key] + 1;
+                int key = ElementIdConverter.ToInt(spatialElementAtPoint.Id);
+                if (hitCounts.ContainsKey(key))
+                    hitCounts[key] = hitCounts[key] + 1;
                 else
-                    dictionary[key] = 1;
+                    hitCounts[key] = 1;
             }
         }
-        if (dictionary.Count > 0)
+        if (hitCounts.Count > 0)
         {
-            List<KeyValuePair<int, int>> list1 = dictionary.ToList<KeyValuePair<int, int>>();
-            list1.Sort((first, second) => first.Value.CompareTo(second.Value));
-            spatialElement1 = document.GetElement(new ElementId((long) list1.Last<KeyValuePair<int, int>>().Key)) as SpatialElement;
+            List<KeyValuePair<int, int>> sortedCounts = hitCounts.ToList<KeyValuePair<int, int>>();
+            sortedCounts.Sort((first, second) => first.Value.CompareTo(second.Value));
+            spatialElementOut = document.GetElement(new ElementId((long) sortedCounts.Last<KeyValuePair<int, int>>().Key)) as SpatialElement;
         }
-        return spatialElement1;
+        return spatialElementOut;
     }
 
     private static void EnsureOpeningCategoryIds()
@@ -865,115 +864,115 @@ public static class RoomLinkExtensions
         return (ElementId)null;
     }
 
-    public static ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>> SplitElementsByRoom(this BaseParameterBridge bridge, List<ElementId> eIds, List<LinkTransformContext> selectedLinkBridges, bool useCheckedFamInstPhase)
+    public static ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>> SplitElementsByRoom(this BaseParameterBridge bridge, List<ElementId> elementIds, List<LinkTransformContext> linkSources, bool useCheckedFamInstPhase)
     {
         Document document = App.Context.ActiveDocument;
         Phase phase = document.FindPhaseByName(bridge.SelectedTargetPhase.Name);
-        Dictionary<ElementId, double> dictWallPair = document.GetWallWidthsByInsert();
-        Dictionary<int, XYZ> dictLocationRegister = new Dictionary<int, XYZ>();
+        Dictionary<ElementId, double> wallWidths = document.GetWallWidthsByInsert();
+        Dictionary<int, XYZ> locationCache = new Dictionary<int, XYZ>();
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
         ProgressMonitor progressMonitor = AddinContext.GetProgressMonitor();
-        List<Element> elementList = new List<Element>();
-        Dictionary<SpatialElement, List<Element>> dictionary = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
-        foreach (ElementId eidRevit in eIds)
+        List<Element> unplacedElements = new List<Element>();
+        Dictionary<SpatialElement, List<Element>> elementsBySpatialElement = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
+        foreach (ElementId elementId in elementIds)
         {
-            if (progressMonitor.UpdateStatus(UiText.LocatingElement() + eidRevit) == ExecutionResult.Cancelled)
+            if (progressMonitor.UpdateStatus(UiText.LocatingElement() + elementId) == ExecutionResult.Cancelled)
                 return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>((Dictionary<SpatialElement, List<Element>>) null, (List<Element>) null);
-            Element element = document.GetElement(eidRevit);
+            Element element = document.GetElement(elementId);
             if (element != null && element.IsValidObject)
             {
-                SpatialElement spatialElementOut = element.FindSpatialElementForPhase(phase, placement, useCheckedFamInstPhase, selectedLinkBridges, dictWallPair, dictLocationRegister);
+                SpatialElement spatialElementOut = element.FindSpatialElementForPhase(phase, placement, useCheckedFamInstPhase, linkSources, wallWidths, locationCache);
                 if (spatialElementOut == null)
                 {
-                    elementList.Add(element);
+                    unplacedElements.Add(element);
                 }
                 else
                 {
-                    if (dictionary.TryGetValue(spatialElementOut, out List<Element> elementList1))
-                        elementList1.Add(element);
+                    if (elementsBySpatialElement.TryGetValue(spatialElementOut, out List<Element> elements))
+                        elements.Add(element);
                     else
-                        dictionary[spatialElementOut] = new List<Element>()
+                        elementsBySpatialElement[spatialElementOut] = new List<Element>()
                         {
                             element
                         };
                 }
             }
         }
-        return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>(dictionary, elementList);
+        return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>(elementsBySpatialElement, unplacedElements);
     }
 
     public static Dictionary<SpatialElement, List<Element>> SplitLinkElementsByRoom(
      this BaseLinkBridge linkBridge,
-     ContainerParameterBridge mappingRowMerged,
-     LinkTransformContext selectedLinkBridge)
+     ContainerParameterBridge paramBridge,
+     LinkTransformContext linkSource)
     {
-        Document linkDocument = selectedLinkBridge.Document;
-        List<ElementId> elementIdList = selectedLinkBridge.ElementIds;
+        Document linkDocument = linkSource.Document;
+        List<ElementId> elementIds = linkSource.ElementIds;
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
-        Dictionary<ElementId, double> dictionary1 = linkDocument.GetWallWidthsByInsert();
-        Dictionary<int, XYZ> dictionary2 = new Dictionary<int, XYZ>();
+        Dictionary<ElementId, double> wallWidths = linkDocument.GetWallWidthsByInsert();
+        Dictionary<int, XYZ> locationCache = new Dictionary<int, XYZ>();
         ProgressMonitor progressMonitor = AddinContext.GetProgressMonitor();
         bool useCheckedFamInstPhase = linkBridge.SelectedLink.IdInt == App.HostLinkId;
-        List<Phase> list = linkBridge.GetLinkPhaseIds().Select(phaseId => linkDocument.GetElement(phaseId) as Phase).ToList<Phase>();
-        Dictionary<SpatialElement, List<Element>> dictLinkHostByContainerOut = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
-        foreach (ElementId element1 in elementIdList)
+        List<Phase> linkPhases = linkBridge.GetLinkPhaseIds().Select(phaseId => linkDocument.GetElement(phaseId) as Phase).ToList<Phase>();
+        Dictionary<SpatialElement, List<Element>> elementsBySpatialElement = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
+        foreach (ElementId elementId in elementIds)
         {
-            if (progressMonitor.UpdateStatus(UiText.LocatingElement() + element1) == ExecutionResult.Cancelled)
+            if (progressMonitor.UpdateStatus(UiText.LocatingElement() + elementId) == ExecutionResult.Cancelled)
                 return (Dictionary<SpatialElement, List<Element>>) null;
-            Element element2 = linkDocument.GetElement(element1);
-            if (element2 != null)
+            Element element = linkDocument.GetElement(elementId);
+            if (element != null)
             {
-                SpatialElement spatialElementOut = element2.FindSpatialElementInContainer(mappingRowMerged, list, useCheckedFamInstPhase, placement, selectedLinkBridge, dictionary1, dictionary2);
+                SpatialElement spatialElementOut = element.FindSpatialElementInContainer(paramBridge, linkPhases, useCheckedFamInstPhase, placement, linkSource, wallWidths, locationCache);
                 if (spatialElementOut == null)
                     continue;
-                if (dictLinkHostByContainerOut.TryGetValue(spatialElementOut, out List<Element> elementList))
-                    elementList.Add(element2);
+                if (elementsBySpatialElement.TryGetValue(spatialElementOut, out List<Element> elements))
+                    elements.Add(element);
                 else
-                    dictLinkHostByContainerOut[spatialElementOut] = new List<Element>()
+                    elementsBySpatialElement[spatialElementOut] = new List<Element>()
                     {
-                        element2
+                        element
                     };
             }
         }
-        return dictLinkHostByContainerOut;
+        return elementsBySpatialElement;
     }
 
     public static List<ElementId> CollectElementIds(this BaseParameterBridge bridge)
     {
-        Document ljhBridgeDoc = App.Context.ActiveDocument;
-        List<ElementId> list1 = App.Context.UiDocument.Selection.GetElementIds().ToList<ElementId>();
+        Document document = App.Context.ActiveDocument;
+        List<ElementId> selectedIds = App.Context.UiDocument.Selection.GetElementIds().ToList<ElementId>();
         CatItem catItem = bridge.GetSelectedCategory();
         if (catItem == null)
             return new List<ElementId>();
         string name = catItem.Name;
         if (name == App.CurrentSelectionName || App.CurrentDoc.OptionsModel.UseSelection)
-            return list1;
+            return selectedIds;
         ElementFilter elementFilter = (ElementFilter)null;
         if (bridge.UseFilters)
         {
             FilterItem selectedFilter = bridge.SelectedFilter;
             if (selectedFilter != null && !selectedFilter.IsPlaceholder)
             {
-                Element element = ljhBridgeDoc.GetElement(new ElementId((long)selectedFilter.Id));
+                Element element = document.GetElement(new ElementId((long)selectedFilter.Id));
                 ParameterFilterElement filterElement;
                 if (element != null && (filterElement = element as ParameterFilterElement) != null)
                     elementFilter = filterElement.GetElementFilter();
             }
         }
-        ElementId elementId = new ElementId((long)bridge.SelectedTargetPhase.IdInt);
+        ElementId phaseId = new ElementId((long)bridge.SelectedTargetPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
-        FilteredElementCollector elementCollector = new FilteredElementCollector(ljhBridgeDoc).WhereElementIsNotElementType();
+        FilteredElementCollector elementCollector = new FilteredElementCollector(document).WhereElementIsNotElementType();
         if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)catItem.IdInt));
         if (spatialCategoryIds.Contains(catItem.IdInt))
         {
-            List<ElementId> eidListPhaseReference = bridge.GetTargetPhaseIds();
+            List<ElementId> phaseIds = bridge.GetTargetPhaseIds();
             foreach (Element element in elementCollector)
             {
-                Parameter parameter1 = element.get_Parameter((BuiltInParameter)(-1012112));
-                if (parameter1 == null)
+                Parameter phaseParameter = element.get_Parameter((BuiltInParameter)(-1012112));
+                if (phaseParameter == null)
                     continue;
-                if (!eidListPhaseReference.Contains(parameter1.AsElementId()))
+                if (!phaseIds.Contains(phaseParameter.AsElementId()))
                     continue;
                 if (elementFilter != null && !elementFilter.PassesFilter(element))
                     continue;
@@ -985,12 +984,12 @@ public static class RoomLinkExtensions
             List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
-            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
-                if (element.Category?.Id == builtInCategoryId)
+                if (element.Category?.Id == assemblyCategoryId)
                     isEligible = true;
                 else
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
@@ -1028,20 +1027,20 @@ public static class RoomLinkExtensions
                     elementFilter = filterElement.GetElementFilter();
             }
         }
-        ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
+        ElementId phaseId = new ElementId((long)bridge.SelectedPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
         if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)selectedCat.IdInt));
         if (spatialCategoryIds.Contains(selectedCat.IdInt))
         {
-            List<ElementId> eidListPhaseReference = bridge.GetLinkPhaseIds();
+            List<ElementId> phaseIds = bridge.GetLinkPhaseIds();
             foreach (Element element in elementCollector)
             {
-                Parameter parameter1 = element.get_Parameter((BuiltInParameter)(-1012112));
-                if (parameter1 == null)
+                Parameter phaseParameter = element.get_Parameter((BuiltInParameter)(-1012112));
+                if (phaseParameter == null)
                     continue;
-                if (!eidListPhaseReference.Contains(parameter1.AsElementId()))
+                if (!phaseIds.Contains(phaseParameter.AsElementId()))
                     continue;
                 if (elementFilter != null && !elementFilter.PassesFilter(element))
                     continue;
@@ -1053,12 +1052,12 @@ public static class RoomLinkExtensions
             List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
-            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
-                if (element.Category?.Id == builtInCategoryId)
+                if (element.Category?.Id == assemblyCategoryId)
                     isEligible = true;
                 else
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
@@ -1094,18 +1093,18 @@ public static class RoomLinkExtensions
                     elementFilter = filterElement.GetElementFilter();
             }
         }
-        ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
+        ElementId phaseId = new ElementId((long)bridge.SelectedPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
         if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)selectedCat.IdInt));
         if (spatialCategoryIds.Contains(selectedCat.IdInt))
         {
-            List<ElementId> eidListPhaseReference = bridge.GetLinkPhaseIds();
+            List<ElementId> phaseIds = bridge.GetLinkPhaseIds();
             foreach (Element element in elementCollector)
             {
-                ElementId elementId1 = element.get_Parameter((BuiltInParameter)(-1012112)).AsElementId();
-                if (eidListPhaseReference.Contains(elementId1))
+                ElementId roomPhaseId = element.get_Parameter((BuiltInParameter)(-1012112)).AsElementId();
+                if (phaseIds.Contains(roomPhaseId))
                 {
                     if (elementFilter != null && !elementFilter.PassesFilter(element))
                         continue;
@@ -1118,12 +1117,12 @@ public static class RoomLinkExtensions
             List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
-            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
-                if (element.Category?.Id == builtInCategoryId)
+                if (element.Category?.Id == assemblyCategoryId)
                     isEligible = true;
                 else
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
@@ -1161,20 +1160,20 @@ public static class RoomLinkExtensions
                     elementFilter = filterElement.GetElementFilter();
             }
         }
-        ElementId elementId = new ElementId((long)bridge.SelectedPhase.IdInt);
+        ElementId phaseId = new ElementId((long)bridge.SelectedPhase.IdInt);
         List<ElementId> elementIdList = new List<ElementId>();
         FilteredElementCollector elementCollector = new FilteredElementCollector(linkDoc).WhereElementIsNotElementType();
         if (name != App.AllCategoriesName)
             elementCollector.OfCategoryId(new ElementId((long)catItem.IdInt));
         if (spatialCategoryIds.Contains(catItem.IdInt))
         {
-            List<ElementId> eidListPhaseReference = bridge.GetLinkPhaseIds();
+            List<ElementId> phaseIds = bridge.GetLinkPhaseIds();
             foreach (Element element in elementCollector)
             {
-                Parameter parameter1 = element.get_Parameter((BuiltInParameter)(-1012112));
-                if (parameter1 == null)
+                Parameter phaseParameter = element.get_Parameter((BuiltInParameter)(-1012112));
+                if (phaseParameter == null)
                     continue;
-                if (!eidListPhaseReference.Contains(parameter1.AsElementId()))
+                if (!phaseIds.Contains(phaseParameter.AsElementId()))
                     continue;
                 if (elementFilter != null && !elementFilter.PassesFilter(element))
                     continue;
@@ -1186,12 +1185,12 @@ public static class RoomLinkExtensions
             List<ElementOnPhaseStatus> onPhaseStatusList = new List<ElementOnPhaseStatus> { ElementOnPhaseStatus.New };
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
-            ElementId builtInCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(elementId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
-                if (element.Category?.Id == builtInCategoryId)
+                if (element.Category?.Id == assemblyCategoryId)
                     isEligible = true;
                 else
                     isEligible = element.Category != null && CategoryExtensions.IsBindableCategory(element.Category);
@@ -1294,29 +1293,29 @@ public static class RoomLinkExtensions
         }
     }
 
-    public static double GetWallSearchRadius(this Element host, Dictionary<ElementId, double> dictWallPair)
+    public static double GetWallSearchRadius(this Element host, Dictionary<ElementId, double> wallWidths)
     {
         Document document = host?.Document;
         double offsetFromWall = AppServices.AssemblyHelper.MillimetersToFeet(50.0);
         if (host?.GetType() == typeof(Wall))
         {
-            Wall wall1 = host as Wall;
-            if (wall1.WallType.Kind != WallKind.Curtain)
+            Wall wall = host as Wall;
+            if (wall.WallType.Kind != WallKind.Curtain)
             {
-                offsetFromWall = wall1.Width * 1.5;
+                offsetFromWall = wall.Width * 1.5;
             }
             else
             {
-                foreach (ElementId mullionId in wall1.CurtainGrid.GetMullionIds())
+                foreach (ElementId mullionId in wall.CurtainGrid.GetMullionIds())
                 {
                     Element element = document.GetElement(mullionId);
-                    List<double> first = element != null ? element.GetBoundingDimensions() : (List<double>)null;
-                    if (first != null && first[0] > offsetFromWall)
-                        offsetFromWall = first[0];
+                    List<double> dimensions = element != null ? element.GetBoundingDimensions() : (List<double>)null;
+                    if (dimensions != null && dimensions[0] > offsetFromWall)
+                        offsetFromWall = dimensions[0];
                 }
-                double result;
-                if (dictWallPair.TryGetValue(wall1.Id, out result) && offsetFromWall < result * 1.5)
-                    offsetFromWall = result * 1.5;
+                double hostWallWidth;
+                if (wallWidths.TryGetValue(wall.Id, out hostWallWidth) && offsetFromWall < hostWallWidth * 1.5)
+                    offsetFromWall = hostWallWidth * 1.5;
             }
         }
         return offsetFromWall;
@@ -1327,10 +1326,10 @@ public static class RoomLinkExtensions
         ElementId levelId = element.LevelId;
         if (levelId.IsValidId())
             return levelId;
-        MEPCurve mepCurve1 = element as MEPCurve;
-        if (mepCurve1 != null)
+        MEPCurve mepCurve = element as MEPCurve;
+        if (mepCurve != null)
         {
-            levelId = mepCurve1.ReferenceLevel?.Id;
+            levelId = mepCurve.ReferenceLevel?.Id;
             if (levelId.IsValidId())
                 return levelId;
         }
@@ -1379,32 +1378,32 @@ public static class RoomLinkExtensions
     }
 
     public static List<LinkTransformContext> BuildLinkSources(
-  this Document ljhBridgeDoc,
-  List<BaseLinkBridge> taskRowMergedList)
+  this Document hostDocument,
+  List<BaseLinkBridge> linkBridges)
     {
         List<LinkTransformContext> linkSourceList = new List<LinkTransformContext>();
-        foreach (BaseLinkBridge taskRowMerged in taskRowMergedList)
+        foreach (BaseLinkBridge linkBridge in linkBridges)
         {
-            Document document = ljhBridgeDoc;
-            Transform identity = Transform.Identity;
-            bool isActiveDoc = taskRowMerged.SelectedLink.IdInt == App.HostLinkId;
-            if (!isActiveDoc)
+            Document document = hostDocument;
+            Transform transform = Transform.Identity;
+            bool isHostDocument = linkBridge.SelectedLink.IdInt == App.HostLinkId;
+            if (!isHostDocument)
             {
-                RevitLinkInstance revitLinkInstance = ljhBridgeDoc.GetElement(new ElementId((long) taskRowMerged.SelectedLink.IdInt)) as RevitLinkInstance;
+                RevitLinkInstance revitLinkInstance = hostDocument.GetElement(new ElementId((long) linkBridge.SelectedLink.IdInt)) as RevitLinkInstance;
                 if (revitLinkInstance == null)
                     continue;
                 document = revitLinkInstance.GetLinkDocument();
                 if (document == null)
                     continue;
-                identity = revitLinkInstance.GetTotalTransform();
+                transform = revitLinkInstance.GetTotalTransform();
             }
-            string phaseName = taskRowMerged.SelectedPhase.Name;
+            string phaseName = linkBridge.SelectedPhase.Name;
             List<Phase> phaseList = new List<Phase>();
             foreach (Phase phase in document.Phases)
             {
                 if (phase.Name != phaseName)
                 {
-                    if (taskRowMerged.IncludePreviousPhases)
+                    if (linkBridge.IncludePreviousPhases)
                         phaseList.Add(phase);
                 }
                 else
@@ -1419,72 +1418,72 @@ public static class RoomLinkExtensions
                 LinkTransformContext linkSource = new LinkTransformContext()
                 {
                     Document = document,
-                    IsHostDocument = isActiveDoc,
+                    IsHostDocument = isHostDocument,
                     Phases = phaseList,
-                    Transform = identity,
-                    LinkId = new ElementId((long)taskRowMerged.SelectedLink.IdInt)
+                    Transform = transform,
+                    LinkId = new ElementId((long)linkBridge.SelectedLink.IdInt)
                 };
-                if (taskRowMerged is LinkBridgeItem linkBridgeItem)
+                if (linkBridge is LinkBridgeItem linkBridgeItem)
                     linkSource.ContainerType = linkBridgeItem.ContainerTypes[linkBridgeItem.SelectedContainerTypeIndex];
-                List<ElementId> eidsTarget = new List<ElementId>();
-                switch (taskRowMerged)
+                List<ElementId> elementIds = new List<ElementId>();
+                switch (linkBridge)
                 {
                     case LinkBridgeItem item:
-                        eidsTarget = item.CollectLinkBridgeIds(document);
+                        elementIds = item.CollectLinkBridgeIds(document);
                         break;
                     case ElementLinkBridge item:
-                        eidsTarget = item.CollectElementLinkIds(document);
+                        elementIds = item.CollectElementLinkIds(document);
                         break;
                     case BoundingElementBridge item:
-                        eidsTarget = item.CollectBoundingElementIds(document);
+                        elementIds = item.CollectBoundingElementIds(document);
                         linkSource.BoundingCategoryId = new ElementId((long)item.SelectedCat.IdInt);
                         break;
                 }
-                linkSource.ElementIds = eidsTarget;
+                linkSource.ElementIds = elementIds;
                 linkSourceList.Add(linkSource);
             }
         }
         return linkSourceList;
     }
 
-    public static List<LinkItem> GetLinkItems(this Document ljhBridgeDoc)
+    public static List<LinkItem> GetLinkItems(this Document document)
     {
-        List<LinkItem> list1 = new List<LinkItem>();
-        foreach (RevitLinkInstance revitLinkInstance in new FilteredElementCollector(ljhBridgeDoc)
+        List<LinkItem> linkItems = new List<LinkItem>();
+        foreach (RevitLinkInstance revitLinkInstance in new FilteredElementCollector(document)
         .OfClass(typeof (RevitLinkInstance)))
         {
-            if (RevitLinkType.IsLoaded(ljhBridgeDoc, revitLinkInstance.GetTypeId()))
+            if (RevitLinkType.IsLoaded(document, revitLinkInstance.GetTypeId()))
             {
-                List<PhaseItem> list2 = new List<PhaseItem>();
+                List<PhaseItem> phases = new List<PhaseItem>();
                 foreach (Phase phase in revitLinkInstance.GetLinkDocument().Phases)
-                    list2.Add(new PhaseItem()
+                    phases.Add(new PhaseItem()
                     {
                         IdInt = ElementIdConverter.ToInt(phase.Id),
                         Name = phase.Name
                     });
-                list1.Add(new LinkItem()
+                linkItems.Add(new LinkItem()
                 {
                     Name = AppServices.AssemblyHelper.GetLinkName(revitLinkInstance),
                     IdInt = ElementIdConverter.ToInt(revitLinkInstance.Id),
-                    Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) list2)
+                    Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) phases)
                 });
             }
         }
-        List<PhaseItem> list3 = new List<PhaseItem>();
-        foreach (Phase phase in ljhBridgeDoc.Phases)
-            list3.Add(new PhaseItem()
+        List<PhaseItem> hostPhases = new List<PhaseItem>();
+        foreach (Phase phase in document.Phases)
+            hostPhases.Add(new PhaseItem()
             {
                 IdInt = ElementIdConverter.ToInt(phase.Id),
                 Name = phase.Name
             });
-        list1.Insert(0, new LinkItem()
+        linkItems.Insert(0, new LinkItem()
         {
-            Name = ljhBridgeDoc.Title,
+            Name = document.Title,
             IsActiveDoc = true,
             IdInt = App.HostLinkId,
-            Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) list3)
+            Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) hostPhases)
         });
-        return list1;
+        return linkItems;
     }
 
     public static XYZ GetElementAnchorPoint(this Element element)
@@ -1523,19 +1522,19 @@ public static class RoomLinkExtensions
                     Name = UiText.NoContainersPlaceholder()
                 }
             };
-        List<TargetParamItem> list1 = new List<TargetParamItem>();
+        List<TargetParamItem> paramItems = new List<TargetParamItem>();
         foreach (Parameter parameter in element.Parameters)
         {
             StorageType storageType = parameter.StorageType;
             if (App.AllowedStorageTypes.Contains(storageType))
-                list1.Add(new TargetParamItem()
+                paramItems.Add(new TargetParamItem()
                 {
                     Type = (int)storageType,
                     Name = parameter.Definition.Name,
                     IsDouble = storageType == StorageType.Double
                 });
         }
-        return list1;
+        return paramItems;
     }
 
     public static List<TargetParamItem> GetCategoryParamItems(this CatItem catItem)
@@ -1544,17 +1543,17 @@ public static class RoomLinkExtensions
             return (List<TargetParamItem>) null;
         int idInt = catItem.IdInt;
         Document document = App.Context.ActiveDocument;
-        List<Element> list2;
+        List<Element> elements;
         if (catItem.Name == App.CurrentSelectionName)
         {
-            list2 = App.Context.UiDocument.Selection.GetElementIds().Select<ElementId, Element>(elementId => document.GetElement(elementId)).ToList<Element>();
+            elements = App.Context.UiDocument.Selection.GetElementIds().Select<ElementId, Element>(elementId => document.GetElement(elementId)).ToList<Element>();
         }
         else
         {
             FilteredElementCollector elementCollector = new FilteredElementCollector(App.Context.ActiveDocument).WhereElementIsNotElementType();
             if (catItem.Name != App.AllCategoriesName)
             {
-                list2 = elementCollector.OfCategoryId(new ElementId((long)idInt))
+                elements = elementCollector.OfCategoryId(new ElementId((long)idInt))
                     .GroupBy<Element, ElementId>(element => element.GetTypeId())
                     .Where<IGrouping<ElementId, Element>>(group => group.Key != (ElementId) null)
                     .Select<IGrouping<ElementId, Element>, Element>(group => group.FirstOrDefault<Element>())
@@ -1562,7 +1561,7 @@ public static class RoomLinkExtensions
             }
             else
             {
-                list2 = elementCollector.ToElements()
+                elements = elementCollector.ToElements()
                     .Where<Element>(element => element.Category != null && element.Category.IsVisibleInUI)
                     .GroupBy<Element, int>(element => ElementIdConverter.ToInt(element.Category.Id))
                     .SelectMany<IGrouping<int, Element>, IGrouping<ElementId, Element>>(categoryGroup => categoryGroup.GroupBy<Element, ElementId>(element => element.GetTypeId()))
@@ -1572,21 +1571,21 @@ public static class RoomLinkExtensions
             }
         }
         List<TargetParamItem> targetParamItemList = new List<TargetParamItem>();
-        foreach (Element element in list2)
+        foreach (Element element in elements)
         {
             if (element != null)
             {
                 foreach (Parameter parameter in element.Parameters)
                 {
-                    bool flag = false;
+                    bool isWritable = false;
                     try
                     {
-                        flag = !parameter.IsReadOnly && App.AllowedStorageTypes.Contains(parameter.StorageType);
+                        isWritable = !parameter.IsReadOnly && App.AllowedStorageTypes.Contains(parameter.StorageType);
                     }
                     catch (Exception)
                     {
                     }
-                    if (flag)
+                    if (isWritable)
                     {
                         StorageType storageType = parameter.StorageType;
                         TargetParamItem targetParamItem = new TargetParamItem()
@@ -1649,7 +1648,7 @@ public static class RoomLinkExtensions
 
     public static List<SourceParamItem> GetElementLinkSourceParams(this List<ElementLinkBridge> linkBridges)
     {
-        List<Element> elementList1 = new List<Element>();
+        List<Element> elements = new List<Element>();
         List<SourceParamItem> sourceParamItemList = new List<SourceParamItem>();
         foreach (ElementLinkBridge elementLinkBridge in linkBridges)
         {
@@ -1677,16 +1676,16 @@ public static class RoomLinkExtensions
                 Element element = new FilteredElementCollector(document).WherePasses((ElementFilter)elementCategoryFilter).WhereElementIsNotElementType().FirstOrDefault<Element>();
                 if (element != null)
                 {
-                    elementList1.Add(element);
+                    elements.Add(element);
                     Element elementType = document.GetElement(element.GetTypeId());
                     if (elementType != null)
-                        elementList1.Add(elementType);
+                        elements.Add(elementType);
                 }
             }
         }
-        foreach (Element elementList2 in elementList1)
+        foreach (Element element in elements)
         {
-            foreach (Parameter parameter in elementList2.Parameters)
+            foreach (Parameter parameter in element.Parameters)
             {
                 StorageType storageType = parameter.StorageType;
                 if (App.AllowedStorageTypes.Contains(storageType))
@@ -1708,11 +1707,11 @@ public static class RoomLinkExtensions
     public static Phase FindPhaseByName(this Document document, string phaseName)
     {
         Phase phase = (Phase)null;
-        foreach (Phase phase1 in document.Phases)
+        foreach (Phase candidate in document.Phases)
         {
-            if (phase1.Name == phaseName)
+            if (candidate.Name == phaseName)
             {
-                phase = phase1;
+                phase = candidate;
                 break;
             }
         }
@@ -1802,49 +1801,48 @@ public static class RoomLinkExtensions
         if (geometryElement == null)
             return (XYZ)null;
         BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;
-        foreach (GeometryObject geometryObject1 in geometryElement)
+        foreach (GeometryObject geometryObject in geometryElement)
         {
             List<Mesh> meshList = new List<Mesh>();
             List<Solid> solidList = new List<Solid>();
-            GeometryObject geometryObject2 = geometryObject1;
             Solid solid;
-            if ((solid = geometryObject2 as Solid) != null && solid.GetSafeVolume() > 0.0)
+            if ((solid = geometryObject as Solid) != null && solid.GetSafeVolume() > 0.0)
             {
                 solidList.Add(solid);
             }
             else
             {
                 Mesh mesh;
-                if ((mesh = geometryObject2 as Mesh) != null)
+                if ((mesh = geometryObject as Mesh) != null)
                 {
                     meshList.Add(mesh);
                 }
                 else
                 {
                     GeometryInstance geometryInstance;
-                    if ((geometryInstance = geometryObject2 as GeometryInstance) != null)
+                    if ((geometryInstance = geometryObject as GeometryInstance) != null)
                     {
-                        GeometryElement instanceGeometry1 = (GeometryElement)null;
+                        GeometryElement instanceGeometry = (GeometryElement)null;
                         try
                         {
-                            instanceGeometry1 = geometryInstance.GetInstanceGeometry();
+                            instanceGeometry = geometryInstance.GetInstanceGeometry();
                         }
                         catch (Autodesk.Revit.Exceptions.InternalException)
                         {
                             continue;
                         }
-                        foreach (GeometryObject geometryObject3 in instanceGeometry1)
+                        foreach (GeometryObject instanceObject in instanceGeometry)
                         {
                             Solid solid2;
-                            if ((solid2 = geometryObject3 as Solid) != null && solid2.GetSafeVolume() > 0.0)
+                            if ((solid2 = instanceObject as Solid) != null && solid2.GetSafeVolume() > 0.0)
                             {
                                 solidList.Add(solid2);
                             }
                             else
                             {
-                                Mesh mesh1;
-                                if ((mesh1 = geometryObject3 as Mesh) != null)
-                                    meshList.Add(mesh1);
+                                Mesh instanceMesh;
+                                if ((instanceMesh = instanceObject as Mesh) != null)
+                                    meshList.Add(instanceMesh);
                             }
                         }
                     }
@@ -1859,16 +1857,16 @@ public static class RoomLinkExtensions
                 Transform transform = boundingBox.Transform;
                 if (transform == null)
                     continue;
-                XYZ xyz1 = transform.OfPoint(boundingBox.Min);
-                XYZ point = transform.OfPoint(boundingBox.Max);
+                XYZ minPoint = transform.OfPoint(boundingBox.Min);
+                XYZ maxPoint = transform.OfPoint(boundingBox.Max);
                 if (boundingBoxXyz == null)
                 {
                     boundingBoxXyz = new BoundingBoxXYZ();
-                    boundingBoxXyz.Min = xyz1;
-                    boundingBoxXyz.Max = xyz1;
+                    boundingBoxXyz.Min = minPoint;
+                    boundingBoxXyz.Max = minPoint;
                 }
-                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, xyz1);
-                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, point);
+                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, minPoint);
+                boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, maxPoint);
             }
             foreach (Mesh mesh in meshList)
             {
@@ -1953,17 +1951,17 @@ public static class RoomLinkExtensions
         IList<ElementId> dependentElements = element.GetDependentElements((ElementFilter)null);
         foreach (ElementId id in dependentElements)
         {
-            Element element1 = document.GetElement(id);
-            if (element1 == null)
+            Element dependent = document.GetElement(id);
+            if (dependent == null)
                 continue;
-            Category category = element1.Category;
+            Category category = dependent.Category;
             if (category == null)
                 continue;
             if (category.Name.Contains(UiText.SketchCategoryName()))
                 continue;
             if (category.CategoryType != CategoryType.Model)
                 continue;
-            XYZ xyz = element1.GetElementCenter();
+            XYZ xyz = dependent.GetElementCenter();
             if (xyz != null)
                 xyzList.Add(xyz);
         }
@@ -1988,23 +1986,22 @@ public static class RoomLinkExtensions
                 boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, point);
         }
         Type type = element.GetType();
-        Type typeFromHandle = typeof(FamilyInstance);
-        if (boundingBoxXyz == null && type == typeFromHandle)
+        if (boundingBoxXyz == null && type == typeof(FamilyInstance))
         {
             FamilyInstance familyInstance = element as FamilyInstance;
             foreach (ElementId subComponentId in familyInstance.GetSubComponentIds())
             {
-                BoundingBoxXYZ boundingBoxXyz1 = document.GetElement(subComponentId).GetElementBoundingBox();
-                if (boundingBoxXyz1 != null)
+                BoundingBoxXYZ subComponentBox = document.GetElement(subComponentId).GetElementBoundingBox();
+                if (subComponentBox != null)
                 {
                     if (boundingBoxXyz == null)
                     {
-                        boundingBoxXyz = boundingBoxXyz1;
+                        boundingBoxXyz = subComponentBox;
                     }
                     else
                     {
-                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, boundingBoxXyz1.Min);
-                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, boundingBoxXyz1.Max);
+                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, subComponentBox.Min);
+                        boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, subComponentBox.Max);
                     }
                 }
             }
@@ -2015,7 +2012,7 @@ public static class RoomLinkExtensions
 
     public static ObservableCollection<PhaseItem> GetPhaseItems(this Document document)
     {
-        List<PhaseItem> list1 = new List<PhaseItem>();
+        List<PhaseItem> phaseItems = new List<PhaseItem>();
         foreach (Phase phase in document.Phases)
         {
             string name = phase.Name;
@@ -2024,9 +2021,9 @@ public static class RoomLinkExtensions
                 IdInt = ElementIdConverter.ToInt(phase.Id),
                 Name = name
             };
-            list1.Add(phaseItem);
+            phaseItems.Add(phaseItem);
         }
-        return new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>)list1);
+        return new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>)phaseItems);
     }
 
     public static List<ElementId> GetTargetPhaseIds(this BaseParameterBridge bridge)
@@ -2074,21 +2071,20 @@ public static class RoomLinkExtensions
 
     public static Dictionary<ElementId, double> GetWallWidthsByInsert(this Document document)
     {
-        Dictionary<ElementId, double> dictionary = new Dictionary<ElementId, double>();
-        foreach (Wall element1 in new FilteredElementCollector(document).OfClass(typeof(Wall)))
+        Dictionary<ElementId, double> wallWidths = new Dictionary<ElementId, double>();
+        foreach (Wall wall in new FilteredElementCollector(document).OfClass(typeof(Wall)))
         {
-            foreach (ElementId insertId in element1.FindInserts(false, false, true, true))
+            foreach (ElementId insertId in wall.FindInserts(false, false, true, true))
             {
-                if (document.GetElement(insertId) is Wall element2)
-                    dictionary[element2.Id] = element1.Width;
+                if (document.GetElement(insertId) is Wall insertedWall)
+                    wallWidths[insertedWall.Id] = wall.Width;
             }
         }
-        return dictionary;
+        return wallWidths;
     }
 
     public static List<double> GetBoundingDimensions(this Element element)
     {
-        Document document = App.Context.ActiveDocument;
         BoundingBoxXYZ boundingBox = element != null ? element.GetElementBoundingBox() : (BoundingBoxXYZ)null;
         if (boundingBox == null)
             return (List<double>)null;
