@@ -351,8 +351,7 @@ namespace RvRoomLink.DataModels
         {
             if (App.CurrentDoc.ContainerParamViewModel.ParamBridgeCollection.Count == 1)
             {
-                string msg = UiText.LastRowMessage();
-                MessageBox.Show(msg, UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.LastRowMessage(), UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             var item = param as ContainerParameterBridge;
@@ -490,8 +489,7 @@ namespace RvRoomLink.DataModels
         {
             if (App.CurrentDoc.ExpandingContainerViewModel.ParamBridgeCollection.Count == 1)
             {
-                string msg = UiText.LastRowMessage();
-                MessageBox.Show(msg, UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.LastRowMessage(), UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             var item = param as ExpandingContainerBridge;

@@ -139,8 +139,7 @@ public class ParameterBridgeItem : BaseParameterBridge
 	{
 		if (App.CurrentDoc.ParamModel.ParamBridgeCollection.Count == 1)
 		{
-			string msg = UiText.LastRowMessage();
-			MessageBox.Show(msg, UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+			MessageBox.Show(UiText.LastRowMessage(), UiText.DeleteRowCaption(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
 		}
 		else
 		{

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using Autodesk.Revit.DB;
 
 namespace RevitHelpers;
 
@@ -15,7 +16,7 @@ internal class LabelSettings
 	private static string _roomDataRequest = UiText.RoomDataRequest();
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private static List<int> _boundingCategoryIds = new List<int> { -2000035, -2000032, -2000038 };
+	private static List<int> _boundingCategoryIds = new List<int> { (int)BuiltInCategory.OST_Roofs, (int)BuiltInCategory.OST_Floors, (int)BuiltInCategory.OST_Ceilings };
 
 	public static string ContainedElementsRequest
 	{

@@ -72,7 +72,6 @@ namespace DataFactory
         {
             var filtersInDoc = new FilteredElementCollector(App.Context.ActiveDocument)
                 .OfClass(typeof(ParameterFilterElement))
-                .Cast<Element>()
                 .Select(f => f.Name)
                 .ToList();
 
@@ -107,8 +106,7 @@ namespace DataFactory
 
             if (linkSources.Count == 0)
             {
-                string message = UiText.NoLinkRowMessage();
-                MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.NoLinkRowMessage(), UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -125,13 +123,12 @@ namespace DataFactory
 
             if (elementCount == 0)
             {
-                string message = UiText.NoElementsMessage();
-                var result = MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.NoElementsMessage(), UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
-            var loadingWindow = AddinContext.GetProgressMonitor();
-            loadingWindow.Setup(App.Context, UiText.RoomDataProgressTitle(),
+            var progressMonitor = AddinContext.GetProgressMonitor();
+            progressMonitor.Setup(App.Context, UiText.RoomDataProgressTitle(),
                 2 * elementCount, UiText.ProcessingStatus(), null, null);
 
             var resultsItemList = new List<ResultItem>();
@@ -145,7 +142,7 @@ namespace DataFactory
 
                 for (int i = 0; i < parameterBridgeList.Count; i++)
                 {
-                    if (loadingWindow.HasCancelled())
+                    if (progressMonitor.HasCancelled())
                     {
                         break;
                     }
@@ -157,7 +154,7 @@ namespace DataFactory
 
                 }
 
-                if (loadingWindow.HasCancelled()) //rollback if get cancelled
+                if (progressMonitor.HasCancelled()) //rollback if get cancelled
                 {
                     resultsItemList.Clear();
                     tg.RollBack();
@@ -169,7 +166,7 @@ namespace DataFactory
 
             }
 
-            loadingWindow.ResetWindow();
+            progressMonitor.ResetWindow();
 
             App.Context.ResultsItems = resultsItemList;
 
@@ -190,7 +187,7 @@ namespace DataFactory
             string sourceParam = paramBridge.SelectedSourceParam.Name;
             string targetParam = paramBridge.SelectedTargetParam.Name;
             bool copyValues = !paramBridge.OverwriteVals;
-            var loadingWindow = AddinContext.GetProgressMonitor();
+            var progressMonitor = AddinContext.GetProgressMonitor();
 
             var distributeVals = false;
             string selectedElemCountParamName = null;
@@ -209,7 +206,7 @@ namespace DataFactory
 
                 var errorLogList = doc.EnumerateElements(filteredLinkElemList, targetParam, copyValues);
 
-                if (loadingWindow.HasCancelled())
+                if (progressMonitor.HasCancelled())
                 {
                     t.RollBack();
                     return currentResultList;
@@ -243,7 +240,7 @@ namespace DataFactory
                             continue;
                         }
 
-                        if (loadingWindow.UpdateStatus($"{UiText.ProcessingElement()}{element.Id}") == ExecutionResult.Cancelled)
+                        if (progressMonitor.UpdateStatus($"{UiText.ProcessingElement()}{element.Id}") == ExecutionResult.Cancelled)
                         {
                             t.RollBack();
                             return new List<ResultItem>();
@@ -284,13 +281,13 @@ namespace DataFactory
         {
             List<ResultItem> currentResultList = new List<ResultItem>();
             var defaultVal = App.CurrentDoc.OptionsModel.DefaultVal;
-            var loadingWindow = AddinContext.GetProgressMonitor();
+            var progressMonitor = AddinContext.GetProgressMonitor();
 
             foreach (var element in uniqueElementList)
             {
                 if (element.Document.PathName != doc.PathName) continue;
 
-                if (loadingWindow.UpdateStatus($"{UiText.ProcessingElement()}{element.Id}") == ExecutionResult.Cancelled) return null;
+                if (progressMonitor.UpdateStatus($"{UiText.ProcessingElement()}{element.Id}") == ExecutionResult.Cancelled) return null;
 
                 var targetParamObj = element.VerifyParameter(targetParam, copyValues, currentResultList);
 
@@ -345,8 +342,7 @@ namespace DataFactory
 
             if (linkSources.Count == 0)
             {
-                string message = UiText.NoElementRowMessage();
-                MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.NoElementRowMessage(), UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -363,8 +359,7 @@ namespace DataFactory
 
             if (elementCount == 0)
             {
-                string message = UiText.NoContainersMessage();
-                var result = MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.NoContainersMessage(), UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -372,8 +367,8 @@ namespace DataFactory
 
             var resultsItemList = new List<ResultItem>();
 
-            var loadingWindow = AddinContext.GetProgressMonitor();
-            loadingWindow.Setup(App.Context, UiText.ElementDataProgressTitle(),
+            var progressMonitor = AddinContext.GetProgressMonitor();
+            progressMonitor.Setup(App.Context, UiText.ElementDataProgressTitle(),
                 parameterBridgeList.Count * linkedElemCount, UiText.ProcessingStatus(), null, null);
 
             using (var tg = new TransactionGroup(doc, UiText.ElementDataTransactionGroup()))
@@ -382,7 +377,7 @@ namespace DataFactory
 
                 for (int i = 0; i < parameterBridgeList.Count; i++)
                 {
-                    if (loadingWindow.HasCancelled())
+                    if (progressMonitor.HasCancelled())
                     {
                         break;
                     }
@@ -397,7 +392,7 @@ namespace DataFactory
 
                 }
 
-                if (loadingWindow.HasCancelled()) //rollback if get cancelled
+                if (progressMonitor.HasCancelled()) //rollback if get cancelled
                 {
                     resultsItemList.Clear();
                     tg.RollBack();
@@ -409,7 +404,7 @@ namespace DataFactory
 
             }
 
-            loadingWindow.ResetWindow();
+            progressMonitor.ResetWindow();
 
             App.Context.ResultsItems = resultsItemList;
 
@@ -419,7 +414,7 @@ namespace DataFactory
 
         private static Dictionary<SpatialElement, List<Element>> GetFilteredElementByDoc(this ContainerParameterBridge paramBridge, List<BaseLinkBridge> linkBridges, List<LinkTransformContext> linkSources)
         {
-            var loadingWindow = AddinContext.GetProgressMonitor();
+            var progressMonitor = AddinContext.GetProgressMonitor();
             var filteredDocElemDict = new Dictionary<SpatialElement, List<Element>>();
    
             //get filtered doc element ids
@@ -430,7 +425,7 @@ namespace DataFactory
 
                 var filteredElemDict = RoomLinkExtensions.SplitLinkElementsByRoom(linkBridge, paramBridge, linkDoc);
 
-                if (loadingWindow.HasCancelled())
+                if (progressMonitor.HasCancelled())
                 {
                     break;
                 }
@@ -457,7 +452,7 @@ namespace DataFactory
             var targetParam = paramBridge.SelectedTargetParam.Name;
             var copyValues = !paramBridge.OverwriteVals;
 
-            var loadingWindow = AddinContext.GetProgressMonitor();
+            var progressMonitor = AddinContext.GetProgressMonitor();
 
             var eleIdList = filteredDocElemDict.Keys.Select(k => k.Id).ToList();
             var filteredLinkElemList = uniqueElementIds.Except(eleIdList).Select(id => doc.GetElement(id)).ToList();
@@ -470,7 +465,7 @@ namespace DataFactory
 
                 var errorLogList = doc.EnumerateElements(filteredLinkElemList, targetParam, copyValues);
 
-                if (loadingWindow.HasCancelled())
+                if (progressMonitor.HasCancelled())
                 {
                     t.RollBack();
                     return currentResultList;
@@ -532,8 +527,7 @@ namespace DataFactory
 
             if (linkSources.Count == 0)
             {
-                string message = UiText.NoElementRowMessage();
-                MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.NoElementRowMessage(), UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -549,15 +543,14 @@ namespace DataFactory
 
             if (elementCount == 0)
             {
-                string message = UiText.NoContainersMessage();
-                var result = MessageBox.Show(message, UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(UiText.NoContainersMessage(), UiText.WarningCaption(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
             var resultsItemList = new List<ResultItem>();
 
-            var loadingWindow = AddinContext.GetProgressMonitor();
-            loadingWindow.Setup(App.Context, UiText.ExtendProgressTitle(),
+            var progressMonitor = AddinContext.GetProgressMonitor();
+            progressMonitor.Setup(App.Context, UiText.ExtendProgressTitle(),
                 elementCount, UiText.ProcessingStatus(), null, null);
 
             using (var tg = new TransactionGroup(doc, UiText.ExtendTransaction()))
@@ -566,7 +559,7 @@ namespace DataFactory
 
                 for (int i = 0; i < parameterBridgeList.Count; i++)
                 {
-                    if (loadingWindow.HasCancelled())
+                    if (progressMonitor.HasCancelled())
                     {
                         break;
                     }
@@ -579,7 +572,7 @@ namespace DataFactory
 
                 }
 
-                if (loadingWindow.HasCancelled()) //rollback if get cancelled
+                if (progressMonitor.HasCancelled()) //rollback if get cancelled
                 {
                     resultsItemList.Clear();
                     tg.RollBack();
@@ -587,7 +580,7 @@ namespace DataFactory
                 else tg.Assimilate();
             }
 
-            loadingWindow.ResetWindow();
+            progressMonitor.ResetWindow();
 
             App.Context.ResultsItems = resultsItemList;
 
@@ -607,7 +600,7 @@ namespace DataFactory
 
             var updatedIds = new List<ElementId>();
 
-            var loadingWindow = AddinContext.GetProgressMonitor();
+            var progressMonitor = AddinContext.GetProgressMonitor();
 
             var expansionType = paramBridge.ExpansionTypes[paramBridge.SelectedExpansionTypeIndex];
 
@@ -633,7 +626,7 @@ namespace DataFactory
 
                     foreach (var id in uniqueElementIds)
                     {
-                        if (loadingWindow.UpdateStatus($"{UiText.ProcessingElement()}{id}") == ExecutionResult.Cancelled)
+                        if (progressMonitor.UpdateStatus($"{UiText.ProcessingElement()}{id}") == ExecutionResult.Cancelled)
                         {
                             t.RollBack();
                             return new List<ResultItem>();
@@ -853,7 +846,7 @@ namespace DataFactory
             {
                 return brush.Color;
             }
-            return Color.FromRgb(255, 255, 255);
+            return Colors.White;
         }
 
         /// <summary>
@@ -931,8 +924,8 @@ namespace DataFactory
             var versionNum = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             App.Context.TelemetryClient.TrackException(ex, versionNum, true);
 
-            var loadingWindow = AddinContext.GetProgressMonitor();
-            loadingWindow.ResetWindow();
+            var progressMonitor = AddinContext.GetProgressMonitor();
+            progressMonitor.ResetWindow();
         }
 
     }

@@ -91,7 +91,7 @@ public static class RoomLinkExtensions
     private static double GetComputationElevation(this Level level)
     {
         double projectElevation = level.ProjectElevation;
-        Parameter parameter = level.get_Parameter((BuiltInParameter)(-1006939));
+        Parameter parameter = level.get_Parameter(BuiltInParameter.LEVEL_ROOM_COMPUTATION_HEIGHT);
         if (parameter != null)
             projectElevation += parameter.AsDouble();
         return projectElevation;
@@ -117,14 +117,14 @@ public static class RoomLinkExtensions
             case ExpandDirection.UpAndDown:
                 break;
         }
-        return (XYZ) null;
+        return null;
     }
 
     public static ReferenceIntersector CreateRoomReferenceIntersector(this View3D view) => 
-        new ReferenceIntersector((ElementFilter) new LogicalOrFilter((IList<ElementFilter>) new List<ElementFilter>() {
-          (ElementFilter) new ElementClassFilter(typeof (Floor)), 
-          (ElementFilter) new ElementClassFilter(typeof (Autodesk.Revit.DB.Ceiling)), 
-          (ElementFilter) new ElementClassFilter(typeof (RoofBase))
+        new ReferenceIntersector(new LogicalOrFilter(new List<ElementFilter>() {
+          new ElementClassFilter(typeof (Floor)), 
+          new ElementClassFilter(typeof (Autodesk.Revit.DB.Ceiling)), 
+          new ElementClassFilter(typeof (RoofBase))
         }), FindReferenceTarget.Element, view)
         {
             FindReferencesInRevitLinks = true
@@ -132,7 +132,7 @@ public static class RoomLinkExtensions
 
     public static CatItem GetSelectedCategory(this BaseParameterBridge bridge)
     {
-        CatItem selectedCategory = (CatItem) null;
+        CatItem selectedCategory = null;
         ParameterBridgeItem parameterBridgeItem = bridge as ParameterBridgeItem;
         if (parameterBridgeItem != null)
         {
@@ -161,7 +161,7 @@ public static class RoomLinkExtensions
 
     public static CatItem GetSelectedLinkCategory(this BaseLinkBridge bridge)
     {
-        CatItem selectedCategory = (CatItem) null;
+        CatItem selectedCategory = null;
         ElementLinkBridge elementLinkBridge = bridge as ElementLinkBridge;
         if (elementLinkBridge != null)
         {
@@ -215,7 +215,7 @@ public static class RoomLinkExtensions
             return new CatItem()
             {
                 Name = ContainerType.Space.ToString(),
-                IdInt = -2003600
+                IdInt = (int)BuiltInCategory.OST_MEPSpaces
             };
         }
         else if (containerType == ContainerType.Room)
@@ -223,7 +223,7 @@ public static class RoomLinkExtensions
             return new CatItem()
             {
                 Name = ContainerType.Room.ToString(),
-                IdInt = -2000160
+                IdInt = (int)BuiltInCategory.OST_Rooms
             };
         }
         return null;
@@ -242,8 +242,8 @@ public static class RoomLinkExtensions
         bool nudgeRight = placement.NudgeRight;
         bool usePointOnLevel = placement.UsePointOnLevel;
         List<XYZ> list = new List<XYZ>();
-        XYZ facing = (XYZ) null;
-        XYZ hand = (XYZ) null;
+        XYZ facing = null;
+        XYZ hand = null;
         Type elementType = element.GetType();
         XYZ location = element.GetElementAnchorPoint();
         if (elementType == typeof (FamilyInstance))
@@ -258,7 +258,7 @@ public static class RoomLinkExtensions
                 facing = hand.CrossProduct(offset).Normalize();
                 hand = facing.CrossProduct(offset).Normalize();
             }
-            IList<XYZ> spatialElementFromPts = (IList<XYZ>) null;
+            IList<XYZ> spatialElementFromPts = null;
             if (familyInstance.HasSpatialElementFromToCalculationPoints)
             {
                 try
@@ -372,7 +372,7 @@ public static class RoomLinkExtensions
                     if (host.GetType() == typeof (Wall))
                     {
                         int idInt = ElementIdConverter.ToInt(familyInstance.Id);
-                        XYZ center = (XYZ) null;
+                        XYZ center = null;
                         if (!locationCache.TryGetValue(idInt, out center))
                         {
                             center = familyInstance.GetElementCenter();
@@ -439,7 +439,7 @@ public static class RoomLinkExtensions
             {
                 List<Element> members = new List<Element>()
                 {
-                    (Element) mepSystem.BaseEquipment
+                    mepSystem.BaseEquipment
                 };
                 foreach (Element member in mepSystem.Elements)
                     members.Add(member);
@@ -466,7 +466,7 @@ public static class RoomLinkExtensions
                 Autodesk.Revit.DB.Floor floor = element as Autodesk.Revit.DB.Floor;
                 if (floor != null)
                 {
-                    foreach (Reference topFace in HostObjectUtils.GetTopFaces((HostObject) floor))
+                    foreach (Reference topFace in HostObjectUtils.GetTopFaces(floor))
                     {
                         Autodesk.Revit.DB.Face face = floor.GetGeometryObjectFromReference(topFace) as Autodesk.Revit.DB.Face;
                         XYZ xyz = face.Evaluate(new UV(0.5, 0.5));
@@ -493,7 +493,7 @@ public static class RoomLinkExtensions
         {
             Location elementLocation = element.Location;
             double halfWidth = -1.0;
-            XYZ side = (XYZ) null;
+            XYZ side = null;
             if (elementLocation != null)
             {
                 Type locationType = elementLocation.GetType();
@@ -583,7 +583,7 @@ public static class RoomLinkExtensions
             if (list.Count == 0 || halfWidth == -1.0)
             {
                 int idInt = ElementIdConverter.ToInt(element.Id);
-                XYZ center = (XYZ) null;
+                XYZ center = null;
                 if (!locationCache.TryGetValue(idInt, out center))
                 {
                     center = element.GetElementCenter();
@@ -641,7 +641,7 @@ public static class RoomLinkExtensions
         if (usePointOnLevel && location != null)
         {
             ElementId levelId = element.GetElementLevelId();
-            if (levelId != (ElementId) null)
+            if (levelId != null)
             {
                 Element levelElement = element.Document.GetElement(levelId);
                 if (levelElement != null)
@@ -675,7 +675,7 @@ public static class RoomLinkExtensions
       Dictionary<int, XYZ> locationCache)
     {
         EnsureOpeningCategoryIds();
-        SpatialElement spatialElementOut = (SpatialElement) null;
+        SpatialElement spatialElementOut = null;
         FamilyInstance familyInstance = null;
         bool createdInPhase = useCheckedFamInstPhase && (familyInstance = element as FamilyInstance) != null && familyInstance.CreatedPhaseId == phase.Id;
         if (createdInPhase)
@@ -688,7 +688,7 @@ public static class RoomLinkExtensions
                 List<ElementId> activeElementIds = linkSources.First(source => !source.Document.IsLinked).ElementIds;
                 ContainerType? containerType = linkSources.Where(source => source.IsHostDocument).FirstOrDefault()?.ContainerType;
                 bool isRoom = containerType == ContainerType.Room;
-                SpatialElement spatialElement = (SpatialElement) null;
+                SpatialElement spatialElement = null;
                 if (isRoom && (categoryId == doorCategoryId || categoryId == windowCategoryId))
                 {
                     if (App.CurrentDoc.OptionsModel.UseFromRoom)
@@ -723,12 +723,12 @@ public static class RoomLinkExtensions
                     XYZ uvPoint = origPoint;
                     if (link.Transform != Transform.Identity)
                         uvPoint = link.Transform.Inverse.OfPoint(origPoint);
-                    SpatialElement spatialElement = (SpatialElement) null;
+                    SpatialElement spatialElement = null;
                     foreach (Phase linkPhase in link.Phases)
                     {
                         if (linkPhase != null && linkPhase.IsValidObject)
                         {
-                            SpatialElement roomAtPoint = (SpatialElement) null;
+                            SpatialElement roomAtPoint = null;
                             if (link.ContainerType == ContainerType.Room)
                                 roomAtPoint = document.GetRoomAtPoint(uvPoint, linkPhase);
                             else if (link.ContainerType == ContainerType.Space)
@@ -769,7 +769,7 @@ public static class RoomLinkExtensions
     {
         EnsureOpeningCategoryIds();
         Document document = App.Context.ActiveDocument;
-        SpatialElement spatialElementOut = (SpatialElement) null;
+        SpatialElement spatialElementOut = null;
         ContainerType containerType = paramBridge.ContainerTypes[paramBridge.SelectedContainerTypeIndex];
         FamilyInstance familyInstance = null;
         bool checkFamilyInstance = useCheckedFamInstPhase && !element.Document.IsLinked && (familyInstance = element as FamilyInstance) != null;
@@ -809,7 +809,7 @@ public static class RoomLinkExtensions
             XYZ uvPoint = origPoint;
             if (!linkSource.Transform.IsIdentity)
                 uvPoint = linkSource.Transform.OfPoint(origPoint);
-            SpatialElement spatialElementAtPoint = (SpatialElement) null;
+            SpatialElement spatialElementAtPoint = null;
             foreach (Phase phase in hostPhases)
             {
                 if (phase != null && phase.IsValidObject)
@@ -861,7 +861,7 @@ public static class RoomLinkExtensions
             if (viewFamilyType.ViewFamily == ViewFamily.ThreeDimensional)
                 return viewFamilyType.Id;
         }
-        return (ElementId)null;
+        return null;
     }
 
     public static ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>> SplitElementsByRoom(this BaseParameterBridge bridge, List<ElementId> elementIds, List<LinkTransformContext> linkSources, bool useCheckedFamInstPhase)
@@ -873,11 +873,11 @@ public static class RoomLinkExtensions
         PointPlacement placement = App.CurrentDoc.OptionsModel.CreateOptionSettings();
         ProgressMonitor progressMonitor = AddinContext.GetProgressMonitor();
         List<Element> unplacedElements = new List<Element>();
-        Dictionary<SpatialElement, List<Element>> elementsBySpatialElement = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
+        Dictionary<SpatialElement, List<Element>> elementsBySpatialElement = new Dictionary<SpatialElement, List<Element>>(new ElementEqualityComparer());
         foreach (ElementId elementId in elementIds)
         {
             if (progressMonitor.UpdateStatus(UiText.LocatingElement() + elementId) == ExecutionResult.Cancelled)
-                return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>((Dictionary<SpatialElement, List<Element>>) null, (List<Element>) null);
+                return new ValueTuple<Dictionary<SpatialElement, List<Element>>, List<Element>>(null, null);
             Element element = document.GetElement(elementId);
             if (element != null && element.IsValidObject)
             {
@@ -914,11 +914,11 @@ public static class RoomLinkExtensions
         ProgressMonitor progressMonitor = AddinContext.GetProgressMonitor();
         bool useCheckedFamInstPhase = linkBridge.SelectedLink.IdInt == App.HostLinkId;
         List<Phase> linkPhases = linkBridge.GetLinkPhaseIds().Select(phaseId => linkDocument.GetElement(phaseId) as Phase).ToList<Phase>();
-        Dictionary<SpatialElement, List<Element>> elementsBySpatialElement = new Dictionary<SpatialElement, List<Element>>((IEqualityComparer<SpatialElement>) new ElementEqualityComparer());
+        Dictionary<SpatialElement, List<Element>> elementsBySpatialElement = new Dictionary<SpatialElement, List<Element>>(new ElementEqualityComparer());
         foreach (ElementId elementId in elementIds)
         {
             if (progressMonitor.UpdateStatus(UiText.LocatingElement() + elementId) == ExecutionResult.Cancelled)
-                return (Dictionary<SpatialElement, List<Element>>) null;
+                return null;
             Element element = linkDocument.GetElement(elementId);
             if (element != null)
             {
@@ -947,7 +947,7 @@ public static class RoomLinkExtensions
         string name = catItem.Name;
         if (name == App.CurrentSelectionName || App.CurrentDoc.OptionsModel.UseSelection)
             return selectedIds;
-        ElementFilter elementFilter = (ElementFilter)null;
+        ElementFilter elementFilter = null;
         if (bridge.UseFilters)
         {
             FilterItem selectedFilter = bridge.SelectedFilter;
@@ -969,7 +969,7 @@ public static class RoomLinkExtensions
             List<ElementId> phaseIds = bridge.GetTargetPhaseIds();
             foreach (Element element in elementCollector)
             {
-                Parameter phaseParameter = element.get_Parameter((BuiltInParameter)(-1012112));
+                Parameter phaseParameter = element.get_Parameter(BuiltInParameter.ROOM_PHASE_ID);
                 if (phaseParameter == null)
                     continue;
                 if (!phaseIds.Contains(phaseParameter.AsElementId()))
@@ -985,7 +985,7 @@ public static class RoomLinkExtensions
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
             ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
@@ -1015,7 +1015,7 @@ public static class RoomLinkExtensions
         if (selectedCat == null)
             return new List<ElementId>();
         string name = selectedCat.Name;
-        ElementFilter elementFilter = (ElementFilter)null;
+        ElementFilter elementFilter = null;
         if (bridge.UseFilters)
         {
             FilterItem selectedFilter = bridge.SelectedFilter;
@@ -1037,7 +1037,7 @@ public static class RoomLinkExtensions
             List<ElementId> phaseIds = bridge.GetLinkPhaseIds();
             foreach (Element element in elementCollector)
             {
-                Parameter phaseParameter = element.get_Parameter((BuiltInParameter)(-1012112));
+                Parameter phaseParameter = element.get_Parameter(BuiltInParameter.ROOM_PHASE_ID);
                 if (phaseParameter == null)
                     continue;
                 if (!phaseIds.Contains(phaseParameter.AsElementId()))
@@ -1053,7 +1053,7 @@ public static class RoomLinkExtensions
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
             ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
@@ -1081,7 +1081,7 @@ public static class RoomLinkExtensions
             return new List<ElementId>();
         CatItem selectedCat = bridge.SelectedCat;
         string name = selectedCat.Name;
-        ElementFilter elementFilter = (ElementFilter)null;
+        ElementFilter elementFilter = null;
         if (bridge.UseFilters)
         {
             FilterItem selectedFilter = bridge.SelectedFilter;
@@ -1103,7 +1103,7 @@ public static class RoomLinkExtensions
             List<ElementId> phaseIds = bridge.GetLinkPhaseIds();
             foreach (Element element in elementCollector)
             {
-                ElementId roomPhaseId = element.get_Parameter((BuiltInParameter)(-1012112)).AsElementId();
+                ElementId roomPhaseId = element.get_Parameter(BuiltInParameter.ROOM_PHASE_ID).AsElementId();
                 if (phaseIds.Contains(roomPhaseId))
                 {
                     if (elementFilter != null && !elementFilter.PassesFilter(element))
@@ -1118,7 +1118,7 @@ public static class RoomLinkExtensions
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
             ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
@@ -1148,7 +1148,7 @@ public static class RoomLinkExtensions
         if (catItem == null)
             return new List<ElementId>();
         string name = catItem.Name;
-        ElementFilter elementFilter = (ElementFilter)null;
+        ElementFilter elementFilter = null;
         if (bridge.UseFilters)
         {
             FilterItem selectedFilter = bridge.SelectedFilter;
@@ -1170,7 +1170,7 @@ public static class RoomLinkExtensions
             List<ElementId> phaseIds = bridge.GetLinkPhaseIds();
             foreach (Element element in elementCollector)
             {
-                Parameter phaseParameter = element.get_Parameter((BuiltInParameter)(-1012112));
+                Parameter phaseParameter = element.get_Parameter(BuiltInParameter.ROOM_PHASE_ID);
                 if (phaseParameter == null)
                     continue;
                 if (!phaseIds.Contains(phaseParameter.AsElementId()))
@@ -1186,7 +1186,7 @@ public static class RoomLinkExtensions
             if (bridge.IncludePreviousPhases)
                 onPhaseStatusList.Add(ElementOnPhaseStatus.Existing);
             ElementId assemblyCategoryId = new ElementId(BuiltInCategory.OST_Assemblies);
-            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, (ICollection<ElementOnPhaseStatus>)onPhaseStatusList);
+            ElementPhaseStatusFilter phaseStatusFilter = new ElementPhaseStatusFilter(phaseId, onPhaseStatusList);
             foreach (Element element in elementCollector)
             {
                 bool isEligible;
@@ -1248,7 +1248,7 @@ public static class RoomLinkExtensions
             list1.Add(boundingBox.Transform.OfPoint(boundingBox.Max));
         }
         foreach (Mesh mesh in meshList)
-            list1.AddRange((IEnumerable<XYZ>) mesh.Vertices);
+            list1.AddRange(mesh.Vertices);
         return list1;
     }
 
@@ -1309,7 +1309,7 @@ public static class RoomLinkExtensions
                 foreach (ElementId mullionId in wall.CurtainGrid.GetMullionIds())
                 {
                     Element element = document.GetElement(mullionId);
-                    List<double> dimensions = element != null ? element.GetBoundingDimensions() : (List<double>)null;
+                    List<double> dimensions = element != null ? element.GetBoundingDimensions() : null;
                     if (dimensions != null && dimensions[0] > offsetFromWall)
                         offsetFromWall = dimensions[0];
                 }
@@ -1360,21 +1360,21 @@ public static class RoomLinkExtensions
                     return levelId;
             }
         }
-        return (ElementId)null;
+        return null;
     }
 
-    private static bool IsValidId(this ElementId elementId) => elementId != (ElementId)null && elementId != ElementId.InvalidElementId;
+    private static bool IsValidId(this ElementId elementId) => elementId != null && elementId != ElementId.InvalidElementId;
 
     public static Document FindDocumentByTitle(this string title)
     {
         if (title == null)
-            return (Document)null;
+            return null;
         foreach (Document document in App.Context.Application.Documents)
         {
             if (document.Title.Contains(title))
                 return document;
         }
-        return (Document)null;
+        return null;
     }
 
     public static List<LinkTransformContext> BuildLinkSources(
@@ -1465,7 +1465,7 @@ public static class RoomLinkExtensions
                 {
                     Name = AppServices.AssemblyHelper.GetLinkName(revitLinkInstance),
                     IdInt = ElementIdConverter.ToInt(revitLinkInstance.Id),
-                    Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) phases)
+                    Phases = new ObservableCollection<PhaseItem>(phases)
                 });
             }
         }
@@ -1481,7 +1481,7 @@ public static class RoomLinkExtensions
             Name = document.Title,
             IsActiveDoc = true,
             IdInt = App.HostLinkId,
-            Phases = new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>) hostPhases)
+            Phases = new ObservableCollection<PhaseItem>(hostPhases)
         });
         return linkItems;
     }
@@ -1496,10 +1496,10 @@ public static class RoomLinkExtensions
                 break;
             case LocationCurve locationCurve:
                 Curve curve = locationCurve.Curve;
-                xyz = !curve.IsBound ? (XYZ) null : curve.Evaluate(0.5, true);
+                xyz = !curve.IsBound ? null : curve.Evaluate(0.5, true);
                 break;
             default:
-                xyz = (XYZ) null;
+                xyz = null;
                 break;
         }
         return xyz;
@@ -1511,7 +1511,7 @@ public static class RoomLinkExtensions
         BuiltInCategory builtInCategory = containerType == ContainerType.Room ? BuiltInCategory.OST_Rooms : BuiltInCategory.OST_MEPSpaces;
         ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
         Element element = new FilteredElementCollector(document)
-            .WherePasses((ElementFilter) elementCategoryFilter)
+            .WherePasses(elementCategoryFilter)
             .FirstOrDefault<Element>();
         if (element == null)
             return new List<TargetParamItem>()
@@ -1540,7 +1540,7 @@ public static class RoomLinkExtensions
     public static List<TargetParamItem> GetCategoryParamItems(this CatItem catItem)
     {
         if (catItem == null)
-            return (List<TargetParamItem>) null;
+            return null;
         int idInt = catItem.IdInt;
         Document document = App.Context.ActiveDocument;
         List<Element> elements;
@@ -1555,7 +1555,7 @@ public static class RoomLinkExtensions
             {
                 elements = elementCollector.OfCategoryId(new ElementId((long)idInt))
                     .GroupBy<Element, ElementId>(element => element.GetTypeId())
-                    .Where<IGrouping<ElementId, Element>>(group => group.Key != (ElementId) null)
+                    .Where<IGrouping<ElementId, Element>>(group => group.Key != null)
                     .Select<IGrouping<ElementId, Element>, Element>(group => group.FirstOrDefault<Element>())
                     .ToList<Element>();
             }
@@ -1565,7 +1565,7 @@ public static class RoomLinkExtensions
                     .Where<Element>(element => element.Category != null && element.Category.IsVisibleInUI)
                     .GroupBy<Element, int>(element => ElementIdConverter.ToInt(element.Category.Id))
                     .SelectMany<IGrouping<int, Element>, IGrouping<ElementId, Element>>(categoryGroup => categoryGroup.GroupBy<Element, ElementId>(element => element.GetTypeId()))
-                    .Where<IGrouping<ElementId, Element>>(group => group.Key != (ElementId) null)
+                    .Where<IGrouping<ElementId, Element>>(group => group.Key != null)
                     .Select<IGrouping<ElementId, Element>, Element>(group => group.FirstOrDefault<Element>())
                     .ToList<Element>();
             }
@@ -1624,7 +1624,7 @@ public static class RoomLinkExtensions
                 ContainerType containerType = linkBridgeItem.ContainerTypes[linkBridgeItem.SelectedContainerTypeIndex];
                 BuiltInCategory builtInCategory = containerType == ContainerType.Room ? BuiltInCategory.OST_Rooms : BuiltInCategory.OST_MEPSpaces;
                 ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
-                Element element = new FilteredElementCollector(document).WherePasses((ElementFilter)elementCategoryFilter).FirstOrDefault<Element>();
+                Element element = new FilteredElementCollector(document).WherePasses(elementCategoryFilter).FirstOrDefault<Element>();
                 if (element != null)
                     spatialElementList.Add(element as SpatialElement);
             }
@@ -1655,7 +1655,7 @@ public static class RoomLinkExtensions
             LinkItem selectedLink = elementLinkBridge.SelectedLink;
             if (selectedLink != null)
             {
-                Document document = (Document)null;
+                Document document = null;
                 if (selectedLink.IdInt == App.HostLinkId)
                     document = App.Context.ActiveDocument;
                 else
@@ -1671,9 +1671,9 @@ public static class RoomLinkExtensions
                 CatItem selectedCat = elementLinkBridge.SelectedCat;
                 if (selectedCat == null)
                     continue;
-                BuiltInCategory builtInCategory = (BuiltInCategory)(long)selectedCat.IdInt;
+                BuiltInCategory builtInCategory = (BuiltInCategory)selectedCat.IdInt;
                 ElementCategoryFilter elementCategoryFilter = new ElementCategoryFilter(builtInCategory);
-                Element element = new FilteredElementCollector(document).WherePasses((ElementFilter)elementCategoryFilter).WhereElementIsNotElementType().FirstOrDefault<Element>();
+                Element element = new FilteredElementCollector(document).WherePasses(elementCategoryFilter).WhereElementIsNotElementType().FirstOrDefault<Element>();
                 if (element != null)
                 {
                     elements.Add(element);
@@ -1706,7 +1706,7 @@ public static class RoomLinkExtensions
 
     public static Phase FindPhaseByName(this Document document, string phaseName)
     {
-        Phase phase = (Phase)null;
+        Phase phase = null;
         foreach (Phase candidate in document.Phases)
         {
             if (candidate.Name == phaseName)
@@ -1799,8 +1799,8 @@ public static class RoomLinkExtensions
     {
         GeometryElement geometryElement = element?.get_Geometry(new Options());
         if (geometryElement == null)
-            return (XYZ)null;
-        BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;
+            return null;
+        BoundingBoxXYZ boundingBoxXyz = null;
         foreach (GeometryObject geometryObject in geometryElement)
         {
             List<Mesh> meshList = new List<Mesh>();
@@ -1822,7 +1822,7 @@ public static class RoomLinkExtensions
                     GeometryInstance geometryInstance;
                     if ((geometryInstance = geometryObject as GeometryInstance) != null)
                     {
-                        GeometryElement instanceGeometry = (GeometryElement)null;
+                        GeometryElement instanceGeometry = null;
                         try
                         {
                             instanceGeometry = geometryInstance.GetInstanceGeometry();
@@ -1877,7 +1877,7 @@ public static class RoomLinkExtensions
                     boundingBoxXyz.Min = vertices[0];
                     boundingBoxXyz.Max = vertices[0];
                 }
-                foreach (XYZ point in (IEnumerable<XYZ>)vertices)
+                foreach (XYZ point in vertices)
                     boundingBoxXyz = ParameterExtensions.ExpandToInclude(boundingBoxXyz, point);
             }
         }
@@ -1886,7 +1886,7 @@ public static class RoomLinkExtensions
         {
             foreach (ElementId subComponentId in familyInstance.GetSubComponentIds())
             {
-                BoundingBoxXYZ boundingBox = element.Document.GetElement(subComponentId)?.get_BoundingBox((View)null);
+                BoundingBoxXYZ boundingBox = element.Document.GetElement(subComponentId)?.get_BoundingBox(null);
                 if (boundingBox != null)
                 {
                     if (boundingBoxXyz == null)
@@ -1899,7 +1899,7 @@ public static class RoomLinkExtensions
                 }
             }
         }
-        return boundingBoxXyz == null ? (XYZ)null : (boundingBoxXyz.Min + boundingBoxXyz.Max) / 2.0;
+        return boundingBoxXyz == null ? null : (boundingBoxXyz.Min + boundingBoxXyz.Max) / 2.0;
     }
 
     public static string FormatParameterValue(
@@ -1909,10 +1909,10 @@ public static class RoomLinkExtensions
      int divideVal = 1)
     {
         if (parameter == null)
-            return (string)null;
+            return null;
         if (pReference == null)
             pReference = parameter;
-        string str = (string)null;
+        string str = null;
         switch (parameter.StorageType)
         {
             case StorageType.Integer:
@@ -1925,7 +1925,7 @@ public static class RoomLinkExtensions
                     {
                         double num = UnitUtils.ConvertFromInternalUnits(parameter.AsDouble(), pReference.GetUnitTypeId());
                         if (divideCheck)
-                            num /= (double)divideVal;
+                            num /= divideVal;
                         str = Math.Round(num, 2).ToString();
                         break;
                     }
@@ -1948,7 +1948,7 @@ public static class RoomLinkExtensions
     {
         Document document = element.Document;
         List<XYZ> xyzList = new List<XYZ>();
-        IList<ElementId> dependentElements = element.GetDependentElements((ElementFilter)null);
+        IList<ElementId> dependentElements = element.GetDependentElements(null);
         foreach (ElementId id in dependentElements)
         {
             Element dependent = document.GetElement(id);
@@ -1972,8 +1972,8 @@ public static class RoomLinkExtensions
     {
         Document document = element?.Document;
         if (element == null)
-            return (BoundingBoxXYZ)null;
-        BoundingBoxXYZ boundingBoxXyz = (BoundingBoxXYZ)null;
+            return null;
+        BoundingBoxXYZ boundingBoxXyz = null;
         foreach (XYZ point in element.GetSolidOrMeshVertices())
         {
             if (boundingBoxXyz == null)
@@ -2015,15 +2015,14 @@ public static class RoomLinkExtensions
         List<PhaseItem> phaseItems = new List<PhaseItem>();
         foreach (Phase phase in document.Phases)
         {
-            string name = phase.Name;
             PhaseItem phaseItem = new PhaseItem()
             {
                 IdInt = ElementIdConverter.ToInt(phase.Id),
-                Name = name
+                Name = phase.Name
             };
             phaseItems.Add(phaseItem);
         }
-        return new ObservableCollection<PhaseItem>((IEnumerable<PhaseItem>)phaseItems);
+        return new ObservableCollection<PhaseItem>(phaseItems);
     }
 
     public static List<ElementId> GetTargetPhaseIds(this BaseParameterBridge bridge)
@@ -2085,9 +2084,9 @@ public static class RoomLinkExtensions
 
     public static List<double> GetBoundingDimensions(this Element element)
     {
-        BoundingBoxXYZ boundingBox = element != null ? element.GetElementBoundingBox() : (BoundingBoxXYZ)null;
+        BoundingBoxXYZ boundingBox = element != null ? element.GetElementBoundingBox() : null;
         if (boundingBox == null)
-            return (List<double>)null;
+            return null;
         XYZ min = boundingBox.Min;
         XYZ max = boundingBox.Max;
         XYZ point1 = new XYZ(max.X, max.Y, min.Z);
